@@ -1,0 +1,6 @@
+namespace LogicaNegocios.EvvoVan {
+    public class EvvoVanLogicaNegocio {
+        public void EnviarListaVentas() {
+        }
+    }
+}
