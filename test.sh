@@ -1,0 +1,17 @@
+#!/bin/bash
+# Pruebas:  bash test.sh          Ejemplo:  bash test.sh example
+# Arranca PostgreSQL si no corre, crea de nuevo las bases desde db/, compila, arranca los sustitutos y corre.
+set -e
+cd "$(dirname "$0")"
+pg_lsclusters -h | grep -q online || pg_ctlcluster "$(pg_lsclusters -h | awk 'NR==1{print $1}')" main start
+psql_su() { su postgres -c "psql -q -v ON_ERROR_STOP=1 $*"; }
+psql_su "-c \"do \\\$\\\$ begin if not exists (select from pg_roles where rolname = 'puntoventa') then create role puntoventa login createdb password 'puntoventa'; end if; end \\\$\\\$\"" >/dev/null
+for base in puntoventa puntoventa_nube; do
+  psql_su "-c 'drop database if exists $base' -c 'create database $base owner puntoventa'" 2>/dev/null
+  for f in db/*.sql; do PGPASSWORD=puntoventa psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U puntoventa -d $base -f "$f" >/dev/null; done
+done
+if [ "$1" = "example" ]; then
+  dotnet build example -c Release -v q -nologo
+  exec mono example/bin/Release/net48/Ejemplo.exe
+fi
+dotnet test tests -v q -nologo

@@ -1,0 +1,4 @@
+using Xunit;
+
+// Las pruebas comparten una base de datos: corren una tras otra.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
