@@ -12,7 +12,7 @@ using TheArtOfDev.HtmlRenderer.PdfSharp;
 
 namespace LogicaNegocios
 {
-    public class UtilidadesLogicaNegocios
+    public partial class UtilidadesLogicaNegocios
     {
         public int RespaldarBD(string unidad)
         {

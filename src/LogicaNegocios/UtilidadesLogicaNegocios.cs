@@ -19,7 +19,7 @@ using System.Threading.Tasks;
 
 namespace LogicaNegocios
 {
-    public class UtilidadesLogicaNegocios
+    public partial class UtilidadesLogicaNegocios
     {
         public RootExoneracion ObtenerExoneracion(string autorizacion)
         {

@@ -2,6 +2,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 {
     using BelbeFen.PuntoVenta.AccesoDatos;
     using BelbeFen.PuntoVenta.Entidades;
+    using LogicaNegocios;
     using System;
     using System.Collections.Generic;
     using System.Data;

@@ -491,7 +491,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 if (fc != null && fc.IdClienteSucursal != null)
                 {
                     var clienteSucursalLogica = new LogicaNegocios.Ventas.ClienteSucursalLogicaNegocios();
-                    var sucursal = clienteSucursalLogica.Obtener(sucursalId: fc.IdClienteSucursal).FirstOrDefault();
+                    var sucursal = clienteSucursalLogica.Obtener(null, null, fc.IdClienteSucursal).FirstOrDefault();
                     if (sucursal != null)
                     {
                         nt.Receptor.NombreComercial = sucursal.Nombre;
