@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Net.Mail;
 using System.Text;
-using TheArtOfDev.HtmlRenderer.Core.Entities;
 using TheArtOfDev.HtmlRenderer.PdfSharp;
 
 namespace LogicaNegocios

@@ -1,8 +1,6 @@
 using ActiveUp.Net.Mail;
 using Entidades;
 using Entidades.Ventas;
-using iTextSharp.text;
-using iTextSharp.text.pdf;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -14,14 +12,12 @@ using System.Net.Http.Headers;
 using System.Security.Cryptography.X509Certificates;
 using FirmaXadesNet;
 using FirmaXadesNet.Crypto;
-using FirmaXadesNet.Clients.Ocsp;
 using System.Threading.Tasks;
 using System.Linq;
 using AccesoDatos;
 using BelbeFen.PuntoVenta.Entidades;
 using PdfSharp.Pdf;
 using PdfSharp;
-using ICSharpCode.SharpZipLib.Zip;
 using System.Web.Script.Serialization;
 
 namespace LogicaNegocios

@@ -3,15 +3,12 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Comun;
-using System.Data.SqlClient;
 using System.IO.Compression;
 using System.Xml.Serialization;
 using MonkeyPrint;
-using MonkeyPrint.Generic;
 using Newtonsoft.Json;
 using System.Net.Cache;
 using System.Security.Cryptography;
-using QRCoder;
 
 
 namespace BelbeFen.PuntoVenta.LogicaNegocio

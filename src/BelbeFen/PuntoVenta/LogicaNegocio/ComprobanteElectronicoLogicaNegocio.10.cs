@@ -1,22 +1,9 @@
-using ActiveUp.Net.Security;
 using AccesoDatos;
-using Comun.Utils;
-using Comun.Utils.Hacienda;
 using Entidades;
 using FirmaXadesNet;
-using BelbeFen.PuntoVenta.DataAccess;
-using BelbeFen.PuntoVenta.DataAccess.SenasaPDV;
-using BelbeFen.PuntoVenta.DTO;
-using BelbeFen.PuntoVenta.DTO.AddendaDynamicProperties.Sintesys;
-using BelbeFen.PuntoVenta.DTO.InvoiceXml;
 using BelbeFen.PuntoVenta.Entidades;
-using BelbeFen.PuntoVenta.LogicaNegocio.ClienteElectronico;
-using MonkeyPrint.Class;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using QRCoder;
-using Services.BcCrc;
-using Services.Concredito.FacturaDescuento;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -29,12 +16,6 @@ using System.Web;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 using Comun;
-using BelbeFen.PuntoVenta.PdfGenerator.Models;
-using BelbeFen.PuntoVenta.PdfGenerator.CoreLogic.LogoConfiguration;
-using BelbeFen.PuntoVenta.PdfGenerator.CoreLogic;
-using BelbeFen.PuntoVenta.PdfGenerator;
-using iTextSharp.text.pdf;
-using PlantillaDocumentosComerciales;
 using System.Web.Script.Serialization;
 
 namespace BelbeFen.PuntoVenta.LogicaNegocio

@@ -4,7 +4,6 @@ using BelbeFen.PuntoVenta.AccesoDatos;
 using BelbeFen.PuntoVenta.Entidades;
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
 using System.Linq;
 
 

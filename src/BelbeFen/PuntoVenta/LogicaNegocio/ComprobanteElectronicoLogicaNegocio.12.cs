@@ -359,14 +359,14 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     ConfirmacionComprobanteElectronicoLogicaNegocio confirmacionComprobanteElectronicoLogicaNegocio = new ConfirmacionComprobanteElectronicoLogicaNegocio();
                     ConfirmacionComprobanteElectronico confirmacionComprobanteElectronico = confirmacionComprobanteElectronicoLogicaNegocio.Obtener(new ConfirmacionComprobanteElectronico { IdConfirmacionComprobanteElectronico = Convert.ToInt32(comprobanteElectronico.IdEmitio) });
 
-                    MensajeReceptor MensajeReceptorxml = new MensajeReceptor();
+                    FacturaElectronicaV_4_2.MensajeReceptor MensajeReceptorxml = new FacturaElectronicaV_4_2.MensajeReceptor();
 
                     MensajeReceptorxml = CrearEstructuraMensajeReceptor(comprobanteElectronico, confirmacionComprobanteElectronico);
 
                     using (System.Xml.XmlWriter writer = xmlDoc.CreateNavigator().AppendChild())
                     {
                         // Creamos un serializador pasandole el tipo
-                        System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(MensajeReceptor));
+                        System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(FacturaElectronicaV_4_2.MensajeReceptor));
                         // Lo serializamos con el writer de xpathnabigator
                         serializer.Serialize(writer, MensajeReceptorxml);
                     }

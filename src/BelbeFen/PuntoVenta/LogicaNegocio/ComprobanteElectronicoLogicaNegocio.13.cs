@@ -1,6 +1,5 @@
 using BelbeFen.PuntoVenta.Entidades;
 using LogicaNegocios;
-using QRCoder;
 using System.Data;
 using System.Linq;
 using Comun;
@@ -13,17 +12,15 @@ using System.Net.Http.Headers;
 using System.Globalization;
 using System.Text;
 using System.Xml.Serialization;
-using BelbeFen.PuntoVenta.Datos;
+using FacturaElectronicaV_4_2;
 using ActiveUp.Net.Mail;
 using System.Xml.Linq;
-using Comprobantes;
 using FirmaXadesNet;
 using FirmaXadesNet.Crypto;
 using FirmaXadesNet.Signature.Parameters;
 using System.Security.Cryptography.X509Certificates;
 using System.Web.Script.Serialization;
 using System.Xml.Schema;
-using ActiveUp.Net.Mail.Configurations;
 
 namespace BelbeFen.PuntoVenta.LogicaNegocio
 {

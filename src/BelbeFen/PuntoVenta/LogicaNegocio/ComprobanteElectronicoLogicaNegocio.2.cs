@@ -11,8 +11,8 @@ using FirmaXadesNet.Crypto;
 using System.Web;
 using ActiveUp.Net.Mail;
 using Comun;
-using System.Data.SqlClient;
 using System.Transactions;
+using FacturaElectronicaV_4_2;
 
 namespace BelbeFen.PuntoVenta.LogicaNegocio {
     public partial class ComprobanteElectronicoLogicaNegocio {

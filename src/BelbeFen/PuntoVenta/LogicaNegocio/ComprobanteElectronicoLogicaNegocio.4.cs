@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
-using System.Data.SqlClient;
-using BelbeFen.PuntoVenta.Comun;
 using BelbeFen.PuntoVenta.Entidades;
 using BelbeFen.PuntoVenta.AccesoDatos;
 using System.Net.Http;

@@ -1,16 +1,13 @@
 using System.Windows.Forms;
 using BelbeFen.PuntoVenta.AccesoDatos;
 using BelbeFen.PuntoVenta.Entidades;
-using BelbeFen.PuntoVenta.Comun;
 using System;
 using System.Globalization;
 using System.Collections.Generic;
 using ActiveUp.Net.Mail;
 using System.Net.Http;
-using ICSharpCode.SharpZipLib.Zip;
 using System.Security.Cryptography;
 using System.IO.Compression;
-using iTextSharp.text.pdf;
 using System.Transactions;
 using LogicaNegocios;
 using System.Linq;

@@ -5,6 +5,7 @@ using BelbeFen.PuntoVenta.Entidades;
 using LogicaNegocios;
 using System.Linq;
 using System.Globalization;
+using FacturaElectronicaV_4_2;
 
 namespace BelbeFen.PuntoVenta.LogicaNegocio
 

@@ -8,7 +8,6 @@ using System.Data;
 using System.Diagnostics;
 using Comun;
 using System.IO;
-using System.Data.SqlClient;
 using System.Drawing.Printing;
 using System.Windows.Forms;
 using MonkeyPrint.Printer;

@@ -1,0 +1,8 @@
+using Entidades.Restaurante;
+
+namespace AccesoDatos.Restaurante
+{
+    public class CategoriasMenuAccesoDatos : AccesoDatosBase<CategoriasMenu>
+    {
+    }
+}

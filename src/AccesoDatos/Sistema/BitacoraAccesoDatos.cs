@@ -1,0 +1,8 @@
+using Entidades.Sistema;
+
+namespace AccesoDatos.Sistema
+{
+    public class BitacoraAccesoDatos : AccesoDatosBase<Bitacora>
+    {
+    }
+}

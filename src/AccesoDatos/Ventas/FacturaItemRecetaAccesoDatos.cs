@@ -1,0 +1,8 @@
+using Entidades.Ventas;
+
+namespace AccesoDatos.Ventas
+{
+    public class FacturaItemRecetaAccesoDatos : AccesoDatosBase<FacturaItemReceta>
+    {
+    }
+}

@@ -1,0 +1,18 @@
+using System.Data;
+using AccesoDatos;
+using BelbeFen.PuntoVenta.Entidades;
+
+namespace BelbeFen.PuntoVenta.AccesoDatos
+{
+    public class CompraItemAccesoDatos : AccesoDatosBase<CompraItem>
+    {
+        /// <summary>Líneas de la compra (todas si idCompra es null) con el código y nombre del ítem.</summary>
+        public DataSet CompraItem(int? idCompra)
+        {
+            var sql = "select ci.*, i.codigo, i.nombre from compraitem ci left join item i on i.iditem = ci.iditem";
+            if (idCompra == null)
+                return Sql.DataSet(sql + " order by ci.idcompra, ci.numerolinea");
+            return Sql.DataSet(sql + " where ci.idcompra = @p0 order by ci.numerolinea", idCompra);
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Entidades
+{
+    public class Caby
+    {
+    }
+}

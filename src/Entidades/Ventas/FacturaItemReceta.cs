@@ -1,0 +1,10 @@
+namespace Entidades.Ventas
+{
+    public class FacturaItemReceta
+    {
+        public int? IdFacturaItemReceta { get; set; }
+        public int? IdFactura { get; set; }
+        public int? NumeroLineaPadre { get; set; }
+        public int? IdItemPadre { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace FacturaElectronicaV_4_2
+{
+    public class FacturaElectronicaOtros
+    {
+    }
+}

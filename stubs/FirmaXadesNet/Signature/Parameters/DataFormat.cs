@@ -1,0 +1,8 @@
+// Sustituto de FirmaXadesNet.Signature.Parameters.DataFormat (FirmaXadesNet no está en NuGet):
+// presente, la firma declara el formato del documento (DataObjectFormat, text/xml).
+namespace FirmaXadesNet.Signature.Parameters
+{
+    public class DataFormat
+    {
+    }
+}

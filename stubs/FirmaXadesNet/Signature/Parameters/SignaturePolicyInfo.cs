@@ -1,0 +1,14 @@
+// Sustituto de FirmaXadesNet.Signature.Parameters.SignaturePolicyInfo (FirmaXadesNet no está en NuGet): la política de firma.
+using FirmaXadesNet.Crypto;
+
+namespace FirmaXadesNet.Signature.Parameters
+{
+    public class SignaturePolicyInfo
+    {
+        public string PolicyIdentifier { get; set; }
+
+        public string PolicyHash { get; set; }
+
+        public DigestMethod PolicyDigestAlgorithm { get; set; } = DigestMethod.SHA1;
+    }
+}
