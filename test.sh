@@ -10,8 +10,13 @@ for base in puntoventa puntoventa_nube; do
   psql_su "-c 'drop database if exists $base' -c 'create database $base owner puntoventa'" 2>/dev/null
   for f in db/*.sql; do PGPASSWORD=puntoventa psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U puntoventa -d $base -f "$f" >/dev/null; done
 done
+# El sustituto de Hacienda y GoMeta (usuario y contraseña ATV con que lo conoce el emisor de las pruebas y del ejemplo)
+dotnet build stubs/HaciendaServidor/HaciendaServidor.csproj -v q -nologo >/dev/null
+mono stubs/HaciendaServidor/bin/Debug/net48/HaciendaServidor.exe 8089 usuario-atv clave-atv stubs/HaciendaServidor/datos.json > hacienda.log 2>&1 &
+hacienda=$!
+trap 'kill $hacienda 2>/dev/null' EXIT
 if [ "$1" = "example" ]; then
   dotnet build example -c Release -v q -nologo
-  exec mono example/bin/Release/net48/Ejemplo.exe
+  mono example/bin/Release/net48/Ejemplo.exe; exit $?
 fi
 dotnet test tests -v q -nologo
