@@ -185,23 +185,23 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
                 if (mp.IdMedioPago == "04")
                 {
-                    mpdpp.TipoMedioPago = MonkeyPrint.FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaMedioPagoTipoMedioPago.Item04;
+                    mpdpp.TipoMedioPago = FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaMedioPagoTipoMedioPago.Item04;
                 }
                 else if (mp.IdMedioPago == "07")
                 {
-                    mpdpp.TipoMedioPago = MonkeyPrint.FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaMedioPagoTipoMedioPago.Item07;
+                    mpdpp.TipoMedioPago = FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaMedioPagoTipoMedioPago.Item07;
                 }
                 else if (mp.IdMedioPago == "03")
                 {
-                    mpdpp.TipoMedioPago = MonkeyPrint.FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaMedioPagoTipoMedioPago.Item03;
+                    mpdpp.TipoMedioPago = FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaMedioPagoTipoMedioPago.Item03;
                 }
                 else if (mp.IdMedioPago == "02")
                 {
-                    mpdpp.TipoMedioPago = MonkeyPrint.FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaMedioPagoTipoMedioPago.Item02;
+                    mpdpp.TipoMedioPago = FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaMedioPagoTipoMedioPago.Item02;
                 }
                 else
                 {
-                    mpdpp.TipoMedioPago = MonkeyPrint.FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaMedioPagoTipoMedioPago.Item01;
+                    mpdpp.TipoMedioPago = FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaMedioPagoTipoMedioPago.Item01;
                 }
 
                 mp.Monto = notaCliente.Total;

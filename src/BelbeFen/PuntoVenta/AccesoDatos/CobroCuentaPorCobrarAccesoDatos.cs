@@ -1,0 +1,9 @@
+using AccesoDatos;
+using BelbeFen.PuntoVenta.Entidades;
+
+namespace BelbeFen.PuntoVenta.AccesoDatos
+{
+    public class CobroCuentaPorCobrarAccesoDatos : AccesoDatosBase<CobroCuentaPorCobrar>
+    {
+    }
+}

@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BelbeFen.PuntoVenta.AccesoDatos;
+using BelbeFen.PuntoVenta.Entidades;
+
+namespace BelbeFen.PuntoVenta.LogicaNegocio
+{
+    public class CompraLogicaNegocio
+    {
+        public Compra Obtener(Compra compra)
+        {
+            return new CompraAccesoDatos().Obtener(compra);
+        }
+
+        public List<Compra> ReporteComprasEnviadasHacienda(DateTime fechaInicio, DateTime fechaFinal, string identificacionProveedor)
+        {
+            return new CompraAccesoDatos().ReporteComprasEnviadasHacienda(fechaInicio, fechaFinal, identificacionProveedor);
+        }
+
+        /// <summary>
+        /// Calcula los montos de cada línea (descuento, subtotal, impuesto, total), le carga su Item y totaliza la compra
+        /// </summary>
+        public void CarcularMontosCompraEnviarHacienda(Compra compra)
+        {
+            ItemLogicaNegocio itemLogicaNegocio = new ItemLogicaNegocio();
+            foreach (CompraItem compraItem in compra.ListadoCompraItem)
+            {
+                compraItem.Cantidad = compraItem.Cantidad ?? 0;
+                compraItem.CostoSinImpuesto = compraItem.CostoSinImpuesto ?? 0;
+                compraItem.ImpuestoPorcentaje = compraItem.ImpuestoPorcentaje ?? 0;
+                compraItem.ExoneracionPorcentaje = compraItem.ExoneracionPorcentaje ?? 0;
+                compraItem.DescuentoMonto = (compraItem.DescuentoPorcentaje ?? 0) == 0 ? (compraItem.DescuentoMonto ?? 0)
+                    : Math.Round(compraItem.SubTotalSinDescuento() * compraItem.DescuentoPorcentaje.Value / 100, 5);
+                compraItem.SubTotal = compraItem.SubTotalSinDescuento() - compraItem.DescuentoMonto;
+                compraItem.ImpuestoMonto = Math.Round(compraItem.SubTotal.Value * compraItem.ImpuestoPorcentaje.Value / 100, 5);
+                compraItem.Total = compraItem.SubTotal + compraItem.ImpuestoMonto;
+                compraItem.Item = compraItem.Item ?? (compraItem.IdItem == null ? null : itemLogicaNegocio.Obtener(new Item { IdItem = compraItem.IdItem })) ?? new Item();
+            }
+            List<CompraItem> lineas = compra.ListadoCompraItem;
+            compra.TotalGravada = lineas.Where(x => x.ImpuestoPorcentaje != 0).Sum(x => x.SubTotalSinDescuento());
+            compra.TotalExento = lineas.Where(x => x.ImpuestoPorcentaje == 0).Sum(x => x.SubTotalSinDescuento());
+            compra.Descuento = lineas.Sum(x => x.DescuentoMonto);
+            compra.Impuestos = lineas.Sum(x => x.ImpuestoMonto);
+            compra.TotalImpuesto1 = lineas.Where(x => x.ImpuestoPorcentaje == 1).Sum(x => x.ImpuestoMonto);
+            compra.TotalImpuesto2 = lineas.Where(x => x.ImpuestoPorcentaje == 2).Sum(x => x.ImpuestoMonto);
+            compra.TotalImpuesto4 = lineas.Where(x => x.ImpuestoPorcentaje == 4).Sum(x => x.ImpuestoMonto);
+            compra.TotalImpuesto13 = lineas.Where(x => x.ImpuestoPorcentaje == 13).Sum(x => x.ImpuestoMonto);
+            compra.Total = lineas.Sum(x => x.Total);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace FacturaElectronicaV_4_4
+{
+    public class CodigoTypeFE
+    {
+        public string Codigo { get; set; }
+    }
+}

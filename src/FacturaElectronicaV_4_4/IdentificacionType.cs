@@ -1,0 +1,16 @@
+using System.Xml.Serialization;
+
+namespace FacturaElectronicaV_4_4
+{
+    public class IdentificacionType
+    {
+        public IdentificacionTypeTipo Tipo { get; set; }
+        public string Numero { get; set; }
+    }
+
+    public enum IdentificacionTypeTipo
+    {
+        [XmlEnum("01")] Item01, [XmlEnum("02")] Item02, [XmlEnum("03")] Item03, [XmlEnum("04")] Item04,
+        [XmlEnum("05")] Item05, [XmlEnum("06")] Item06
+    }
+}

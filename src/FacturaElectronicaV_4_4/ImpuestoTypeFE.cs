@@ -1,0 +1,7 @@
+namespace FacturaElectronicaV_4_4
+{
+    public class ImpuestoTypeFE
+    {
+        public decimal Tarifa { get; set; }
+    }
+}

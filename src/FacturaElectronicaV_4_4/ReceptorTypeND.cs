@@ -1,0 +1,11 @@
+namespace FacturaElectronicaV_4_4
+{
+    public class ReceptorTypeND
+    {
+        public string Nombre { get; set; }
+        public IdentificacionTypeND Identificacion { get; set; }
+        public string NombreComercial { get; set; }
+        public string OtrasSenasExtranjero { get; set; }
+        public string CorreoElectronico { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace FacturaElectronicaV_4_4
+{
+    public class TiqueteElectronicoOtros
+    {
+    }
+}
