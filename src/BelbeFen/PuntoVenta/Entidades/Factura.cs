@@ -33,6 +33,7 @@ namespace BelbeFen.PuntoVenta.Entidades
         public string ReferenciaCodigoReferencia { get; set; }
         public string ReferenciaRazon { get; set; }
         public List<FacturaItem> ListadoFacturaItem { get; set; } = new List<FacturaItem>();
+        public List<FacturaMedioPago> ListadoFacturaMedioPago { get; set; } = new List<FacturaMedioPago>();
         public NotaCliente notaCliente { get; set; }
         public global::Entidades.Ventas.Orden Orden { get; set; }
     }
