@@ -6,13 +6,14 @@ cd "$(dirname "$0")"
 pg_lsclusters -h | grep -q online || pg_ctlcluster "$(pg_lsclusters -h | awk 'NR==1{print $1}')" main start
 psql_su() { su postgres -c "psql -q -v ON_ERROR_STOP=1 $*"; }
 psql_su "-c \"do \\\$\\\$ begin if not exists (select from pg_roles where rolname = 'puntoventa') then create role puntoventa login createdb password 'puntoventa'; end if; end \\\$\\\$\"" >/dev/null
-for base in puntoventa puntoventa_nube; do
+BASE=${BASE:-puntoventa}; PUERTO=${PUERTO:-8089}
+for base in $BASE ${BASE}_nube; do
   psql_su "-c 'drop database if exists $base' -c 'create database $base owner puntoventa'" 2>/dev/null
   for f in db/*.sql; do PGPASSWORD=puntoventa psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U puntoventa -d $base -f "$f" >/dev/null; done
 done
 # El sustituto de Hacienda y GoMeta (usuario y contraseña ATV con que lo conoce el emisor de las pruebas y del ejemplo)
 dotnet build stubs/HaciendaServidor/HaciendaServidor.csproj -v q -nologo >/dev/null
-mono stubs/HaciendaServidor/bin/Debug/net48/HaciendaServidor.exe 8089 usuario-atv clave-atv stubs/HaciendaServidor/datos.json > hacienda.log 2>&1 &
+mono stubs/HaciendaServidor/bin/Debug/net48/HaciendaServidor.exe $PUERTO usuario-atv clave-atv stubs/HaciendaServidor/datos.json > hacienda.log 2>&1 &
 hacienda=$!
 trap 'kill $hacienda 2>/dev/null' EXIT
 if [ "$1" = "example" ]; then

@@ -264,6 +264,7 @@ create table confirmacioncomprobanteelectronico (
     subtipo varchar(250),
     esdeotroreceptor boolean,
     pendientederevisar integer,
+    urlreceptor text,
     idcomprobanteelectronico integer,
     codigomoneda varchar(250),
     tipocambio numeric(18,5),

@@ -23,6 +23,7 @@ namespace BelbeFen.PuntoVenta.Entidades
         public string SubTipo { get; set; }
         public bool? EsDeOtroReceptor { get; set; }
         public bool? PendienteDeRevisar { get; set; }
+        public string urlReceptor { get; set; }
         public int? IdComprobanteElectronico { get; set; }
         public string CodigoMoneda { get; set; }
         public decimal? TipoCambio { get; set; }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Net.Http;
 using BelbeFen.PuntoVenta.Entidades;
@@ -12,6 +13,18 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
     public class TokenHacienda
     {
         public string accessToken;
+
+        // Token de refresco de cada token de acceso entregado: el cierre de sesión del IdP lo pide
+        private static readonly ConcurrentDictionary<string, string> refrescos = new ConcurrentDictionary<string, string>();
+
+        /// <summary>
+        /// El token de refresco que vino con accessToken (null si no se conoce); lo olvida al devolverlo
+        /// </summary>
+        public static string ObtenerRefreshToken(string accessToken)
+        {
+            string refresco;
+            return accessToken != null && refrescos.TryRemove(accessToken, out refresco) ? refresco : null;
+        }
 
         public void GetTokenHacienda(string usuario, string contrasenna)
         {
@@ -33,7 +46,12 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 {
                     if (respuesta.IsSuccessStatusCode)
                     {
-                        accessToken = (string)JObject.Parse(respuesta.Content.ReadAsStringAsync().Result)["access_token"];
+                        JObject token = JObject.Parse(respuesta.Content.ReadAsStringAsync().Result);
+                        accessToken = (string)token["access_token"];
+                        if (accessToken != null && token["refresh_token"] != null)
+                        {
+                            refrescos[accessToken] = (string)token["refresh_token"];
+                        }
                     }
                 }
             }
