@@ -51,7 +51,7 @@ namespace LogicaNegocios
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 try
                 {
-                    Task<HttpResponseMessage> response = client.GetAsync("http://apis.gometa.org/cedulas/" + cedula);
+                    Task<HttpResponseMessage> response = client.GetAsync(Comun.Utilidades.Direccion("http://apis.gometa.org/cedulas/") + cedula);
                     if (response.Result.IsSuccessStatusCode)
                     {
                         var resultado = response.Result.Content.ReadAsStringAsync().Result;

@@ -45,7 +45,7 @@ namespace BelbeFen.PuntoVenta.AccesoDatos
 
         public DataSet ReporteMovimientoInventarioPorCaja(int idCaja, bool mostrarItemsConReceta, bool tomarEnCuentaMoviemientoInventario, bool? soloMostrarItemActivos)
         {
-            return Reporte("f.idcaja = @p0", "m.idcaja = @p0", mostrarItemsConReceta, tomarEnCuentaMoviemientoInventario, soloMostrarItemActivos, idCaja);
+            return Reporte("f.idfactura in (select md.idfactura from movimientodinero md where md.idcaja = @p0)", "m.idcaja = @p0", mostrarItemsConReceta, tomarEnCuentaMoviemientoInventario, soloMostrarItemActivos, idCaja);
         }
 
         /// <summary>

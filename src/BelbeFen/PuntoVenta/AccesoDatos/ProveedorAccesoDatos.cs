@@ -6,10 +6,10 @@ namespace BelbeFen.PuntoVenta.AccesoDatos
 {
     public class ProveedorAccesoDatos : AccesoDatosBase<Proveedor>
     {
-        /// <summary>Los emisores distintos de los comprobantes recibidos (confirmaciones), con el nombre del proveedor registrado si lo hay.</summary>
+        /// <summary>Los emisores distintos de los comprobantes recibidos (confirmaciones), con el nombre del proveedor registrado si lo hay, si no el del comprobante.</summary>
         public List<Proveedor> ObtenerProveedorSegunConfirmacionComprobantes()
         {
-            return Sql.Lista<Proveedor>("select c.identificacionproveedor as identificacion, max(coalesce(p.nombre, c.identificacionproveedor)) as nombre"
+            return Sql.Lista<Proveedor>("select c.identificacionproveedor as identificacion, max(coalesce(p.nombre, c.nombreproveedor, c.identificacionproveedor)) as nombre"
                 + " from confirmacioncomprobanteelectronico c left join proveedor p on p.identificacion = c.identificacionproveedor"
                 + " where c.identificacionproveedor is not null group by c.identificacionproveedor order by 2");
         }

@@ -29,7 +29,7 @@ namespace BelbeFen.PuntoVenta.Entidades
         public decimal? PrecioItemNuevoConImp { get; set; }
         public bool ActualizarDatos { get; set; }
         public string Accion { get; set; }
-        public Item Item { get; set; }
+        public Item Item { get; set; } = new Item();
 
         public decimal SubTotalSinDescuento()
         {

@@ -32,7 +32,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 compraItem.ExoneracionPorcentaje = compraItem.ExoneracionPorcentaje ?? 0;
                 compraItem.DescuentoMonto = (compraItem.DescuentoPorcentaje ?? 0) == 0 ? (compraItem.DescuentoMonto ?? 0)
                     : Math.Round(compraItem.SubTotalSinDescuento() * compraItem.DescuentoPorcentaje.Value / 100, 5);
-                compraItem.SubTotal = compraItem.SubTotalSinDescuento() - compraItem.DescuentoMonto;
+                compraItem.SubTotal = Math.Round(compraItem.SubTotalSinDescuento() - compraItem.DescuentoMonto.Value, 5);
                 compraItem.ImpuestoMonto = Math.Round(compraItem.SubTotal.Value * compraItem.ImpuestoPorcentaje.Value / 100, 5);
                 compraItem.Total = compraItem.SubTotal + compraItem.ImpuestoMonto;
                 compraItem.Item = compraItem.Item ?? (compraItem.IdItem == null ? null : itemLogicaNegocio.Obtener(new Item { IdItem = compraItem.IdItem })) ?? new Item();

@@ -398,12 +398,12 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     string url = "";
                     if (servidor != null && servidor.Valor == "1")
                     {
-                        url = "https://api.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/";
+                        url = Comun.Utilidades.Direccion("https://api.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/");
 
                     }
                     else
                     {
-                        url = "https://api-sandbox.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/";
+                        url = Comun.Utilidades.Direccion("https://api-sandbox.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/");
                     }
                     var task = googleClient.PostAsync(url, new StringContent(Party, Encoding.UTF8, "application/json"));
                     //obtener la respuesta del web service
@@ -550,12 +550,12 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     string url = "";
                     if (servidor != null && servidor.Valor == "1")
                     {
-                        url = "https://api.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/";
+                        url = Comun.Utilidades.Direccion("https://api.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/");
 
                     }
                     else
                     {
-                        url = "https://api-sandbox.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/";
+                        url = Comun.Utilidades.Direccion("https://api-sandbox.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/");
                     }
                     var task = googleClient.PostAsync(url, new StringContent(Party, Encoding.UTF8, "application/json"));
                     //obtener la respuesta del web service

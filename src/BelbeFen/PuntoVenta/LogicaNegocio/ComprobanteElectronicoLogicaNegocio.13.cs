@@ -103,11 +103,11 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     string urlHaciendaConsulta = "";
                     if (parametroProductivo != null && parametroProductivo.Valor == "1")
                     {
-                        urlHaciendaConsulta = "https://api.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/";
+                        urlHaciendaConsulta = Comun.Utilidades.Direccion("https://api.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/");
                     }
                     else
                     {
-                        urlHaciendaConsulta = "https://api-sandbox.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/";
+                        urlHaciendaConsulta = Comun.Utilidades.Direccion("https://api-sandbox.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/");
                     }
 
                     var response = client.PostAsync(urlHaciendaConsulta, new StringContent(cadenaFinal, Encoding.UTF8, "application/json"));

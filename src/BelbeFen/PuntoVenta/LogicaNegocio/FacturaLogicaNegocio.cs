@@ -40,12 +40,12 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 item.ExoneracionPorcentaje = item.ExoneracionPorcentaje ?? 0;
                 item.DescuentoMonto = (item.DescuentoPorcentaje ?? 0) == 0 ? (item.DescuentoMonto ?? 0)
                     : Math.Round(item.SubTotalSinDescuento() * item.DescuentoPorcentaje.Value / 100, 5);
-                item.SubTotal = item.SubTotalSinDescuento() - item.DescuentoMonto;
+                item.SubTotal = Math.Round(item.SubTotalSinDescuento() - item.DescuentoMonto.Value, 5);
                 item.TotalImpuestos = Math.Round(item.SubTotal.Value * item.ImpuestoPorcentaje.Value / 100, 5);
                 // La exoneración va en puntos de la tarifa (100 o más exonera todo el impuesto)
                 item.ExoneracionMonto = item.ExoneracionPorcentaje == 0 ? item.ExoneracionMonto ?? 0 : item.ImpuestoPorcentaje == 0 ? 0
                     : Math.Round(item.TotalImpuestos.Value * Math.Min(item.ExoneracionPorcentaje.Value, item.ImpuestoPorcentaje.Value) / item.ImpuestoPorcentaje.Value, 5);
-                item.Total = item.SubTotal + item.TotalImpuestos - item.ExoneracionMonto;
+                item.Total = Math.Round(item.SubTotal.Value + item.TotalImpuestos.Value - item.ExoneracionMonto.Value, 5);
                 item.Item = item.Item ?? (item.IdItem == null ? null : itemLogicaNegocio.Obtener(new Item { IdItem = item.IdItem })) ?? new Item();
             }
         }
@@ -174,9 +174,11 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 ticket.TextoIzquierda("");
                 ticket.EncabezadoVenta();
                 ticket.lineasPunto();
+                ItemLogicaNegocio itemLogicaNegocio = new ItemLogicaNegocio();
                 foreach (FacturaItem item in lineas)
                 {
-                    string nombre = item.Item != null && !string.IsNullOrEmpty(item.Item.Nombre) ? item.Item.Nombre : item.DescripcionItem ?? item.Comentario;
+                    Item articulo = item.Item ?? (item.IdItem == null ? null : itemLogicaNegocio.Obtener(new Item { IdItem = item.IdItem }));
+                    string nombre = articulo != null && !string.IsNullOrEmpty(articulo.Nombre) ? articulo.Nombre : item.DescripcionItem ?? item.Comentario;
                     ticket.AgregaArticulo(nombre + ((item.TotalImpuestos ?? 0) > 0 ? "*" : ""), item.Cantidad ?? 0, item.PrecioConImpuesto ?? 0, item.Total ?? 0);
                 }
                 ticket.lineasPunto();

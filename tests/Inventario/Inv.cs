@@ -1,0 +1,38 @@
+using System;
+using BelbeFen.PuntoVenta.Entidades;
+using BelbeFen.PuntoVenta.LogicaNegocio;
+using LogicaNegocios;
+
+namespace PuntoVenta.Tests
+{
+    // Ayudas de las pruebas de inventario: ids nuevos, ítems propios y un Parametro cambiado y restaurado.
+    static class Inv
+    {
+        public static int Id(string tabla, string campo)
+        {
+            return new UtilidadesLogicaNegocios().ObtenerValorMaximo(tabla, campo, "1 = 1");
+        }
+
+        public static Item Item(string nombre, decimal? existencias = null, int? idProveedor = null)
+        {
+            var item = new Item { Nombre = nombre, Codigo = "C" + Guid.NewGuid().ToString("N").Substring(0, 10), Costo = 10, ImpuestoPorcentaje = 13, Estado = true, IdProveedor = idProveedor };
+            new ItemLogicaNegocio().RegistrarItem(item, "01", existencias != null, existencias ?? 0);
+            return item;
+        }
+
+        public static decimal Existencias(int? idItem)
+        {
+            var b = new BelbeFen.PuntoVenta.AccesoDatos.BodegaInventarioAccesoDatos().Obtener(new BodegaInventario { IdBodega = 1, IdItem = idItem });
+            return b == null ? 0 : b.Existencias.Value;
+        }
+
+        public static void ConParametro(int id, string valor, Action accion)
+        {
+            var logica = new ParametroLogicaNegocio();
+            var antes = logica.Obtener(new Parametro { IdParametro = id });
+            logica.Modificar(new Parametro { IdParametro = id, Valor = valor });
+            try { accion(); }
+            finally { logica.Modificar(antes); }
+        }
+    }
+}

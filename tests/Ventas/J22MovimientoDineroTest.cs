@@ -1,0 +1,56 @@
+using System;
+using System.Linq;
+using BelbeFen.PuntoVenta.Entidades;
+using BelbeFen.PuntoVenta.LogicaNegocio;
+using Xunit;
+
+namespace PuntoVenta.Tests
+{
+    public class J22MovimientoDineroTest
+    {
+        [Fact]
+        public void RegistrarMovimientoDinero_GuardaYAbreCajonOImprimeSegunParametro15()
+        {
+            var parametros = new ParametroLogicaNegocio();
+            var p15 = parametros.Obtener(new Parametro { IdParametro = 15 });
+            string valor = p15.Valor;
+            bool emisor = AyudaVentas.Emisor();
+            try
+            {
+                var caja = AyudaVentas.Caja();
+                int idFactura = AyudaVentas.Id("Factura", "IdFactura");
+                var ln = new MovimientoDineroLogicaNegocio();
+                DateTime ahora = DateTime.Now;
+
+                p15.Valor = "0";
+                parametros.Modificar(p15);
+                AyudaVentas.LimpiarCola();
+                var entrada = new MovimientoDinero { IdCaja = caja.IdCaja, IdFactura = idFactura, FechaRegistro = ahora, TipoMovimientoDinero = "01", Monto = 5000, Motivo = "Fondo" };
+                ln.RegistrarMovimientoDinero(entrada, "01");
+                string cola = AyudaVentas.Cola();
+                Assert.Contains(AyudaVentas.Cajon, cola);
+                Assert.DoesNotContain("Movimiento #", cola);
+
+                p15.Valor = "2";
+                parametros.Modificar(p15);
+                AyudaVentas.LimpiarCola();
+                var salida = new MovimientoDinero { IdCaja = caja.IdCaja, FechaRegistro = ahora.AddMinutes(1), TipoMovimientoDinero = "02", Monto = 1500, Motivo = "Pago de hielo" };
+                ln.RegistrarMovimientoDinero(salida, "01");
+                cola = AyudaVentas.Cola();
+                Assert.Contains("Movimiento # " + salida.IdMovientoDinero, cola);
+                Assert.Contains("Tipo: Salida", cola);
+                Assert.Contains("Motivo : Pago de hielo", cola);
+                Assert.Contains(AyudaVentas.Cajon, cola);
+
+                Assert.Equal(new[] { entrada.IdMovientoDinero }, ln.ObtenerPorFactura(idFactura).Select(x => x.IdMovientoDinero));
+                Assert.Equal(new[] { salida.IdMovientoDinero, entrada.IdMovientoDinero }, ln.ConsultarConDetalle(new MovimientoDinero { IdCaja = caja.IdCaja }).Select(x => x.IdMovientoDinero));
+            }
+            finally
+            {
+                p15.Valor = valor;
+                parametros.Modificar(p15);
+                AyudaVentas.QuitarEmisor(emisor);
+            }
+        }
+    }
+}

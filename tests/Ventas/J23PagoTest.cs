@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using BelbeFen.PuntoVenta.AccesoDatos;
+using BelbeFen.PuntoVenta.Entidades;
+using BelbeFen.PuntoVenta.LogicaNegocio;
+using Xunit;
+
+namespace PuntoVenta.Tests
+{
+    public class J23PagoTest
+    {
+        [Fact]
+        public void RegistrarPago_RebajaLasCuentasPorPagarQuePaga()
+        {
+            int idProveedor = AyudaVentas.Id("Proveedor", "IdProveedor");
+            int Cuenta(decimal saldo)
+            {
+                var cuenta = new CuentaPorPagar { IdCuentaPorPagar = AyudaVentas.Id("CuentaPorPagar", "IdCuentaPorPagar"), IdProveedor = idProveedor, Saldo = saldo };
+                new CuentaPorPagarAccesoDatos().Insertar(cuenta);
+                return cuenta.IdCuentaPorPagar.Value;
+            }
+            int a = Cuenta(10000), b = Cuenta(4000), sinPago = Cuenta(700);
+            var pago = new Pago
+            {
+                IdProveedor = idProveedor, FechaRegistro = DateTime.Now, Monto = 7000,
+                listaPagoCuentaPorPagar = new List<PagoCuentaPorPagar>
+                {
+                    new PagoCuentaPorPagar { IdCuentaPorPagar = a, MontoPagado = 3000 },
+                    new PagoCuentaPorPagar { IdCuentaPorPagar = b, MontoPagado = 4000 },
+                    new PagoCuentaPorPagar { IdCuentaPorPagar = sinPago, MontoPagado = 0 }
+                }
+            };
+            var ln = new PagoLogicaNegocio();
+
+            int id = ln.RegistrarPago(pago, "01");
+
+            var cuentas = new CuentaPorPagarLogicaNegocio();
+            Assert.Equal(new decimal?[] { 7000, 0, 700 }, new[] { a, b, sinPago }.Select(x => cuentas.Obtener(new CuentaPorPagar { IdCuentaPorPagar = x }).Saldo));
+            var leido = ln.ConsultarConDetalla(new Pago { IdPago = id }).Single();
+            Assert.Equal(7000m, leido.Monto);
+            Assert.Equal(new[] { a, b }, leido.listaPagoCuentaPorPagar.Select(x => x.IdCuentaPorPagar.Value));
+        }
+    }
+}
