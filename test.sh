@@ -47,7 +47,7 @@ FIN
 mkdir -m 777 $tmp/buzon
 dovecot -F -c $tmp/dovecot.conf > tests/bin/imap.log 2>&1 &
 imap=$!
-trap 'kill $hacienda $smtp $imap 2>/dev/null; rm -rf $tmp' EXIT
+trap 'kill $hacienda $smtp $imap 2>/dev/null; wait; rm -rf $tmp' EXIT
 if [ "$1" = "example" ]; then
   dotnet build example -c Release -v q -nologo
   mono example/bin/Release/net48/Ejemplo.exe; exit $?

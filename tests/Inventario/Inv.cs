@@ -5,7 +5,6 @@ using LogicaNegocios;
 
 namespace PuntoVenta.Tests
 {
-    // Ayudas de las pruebas de inventario: ids nuevos, ítems propios y un Parametro cambiado y restaurado.
     static class Inv
     {
         public static int Id(string tabla, string campo)
@@ -13,9 +12,10 @@ namespace PuntoVenta.Tests
             return new UtilidadesLogicaNegocios().ObtenerValorMaximo(tabla, campo, "1 = 1");
         }
 
-        public static Item Item(string nombre, decimal? existencias = null, int? idProveedor = null)
+        public static Item Item(string nombre, decimal? existencias = null, Action<Item> datos = null)
         {
-            var item = new Item { Nombre = nombre, Codigo = "C" + Guid.NewGuid().ToString("N").Substring(0, 10), Costo = 10, ImpuestoPorcentaje = 13, Estado = true, IdProveedor = idProveedor };
+            var item = new Item { Nombre = nombre, Codigo = "C" + Guid.NewGuid().ToString("N").Substring(0, 10), Costo = 10, ImpuestoPorcentaje = 13, Estado = true };
+            datos?.Invoke(item);
             new ItemLogicaNegocio().RegistrarItem(item, "01", existencias != null, existencias ?? 0);
             return item;
         }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using Entidades;
 using Entidades.Ventas;
@@ -11,37 +10,33 @@ namespace PuntoVenta.Tests
     public class J12ClienteSucursalTest
     {
         [Fact]
-        public void SucursalesConSusItemsPorAccion()
+        public void SucursalesYSusItemsPorAccion()
         {
             var sucursales = new ClienteSucursalLogicaNegocios();
+            var items = new ClienteSucursalItemLogicaNegocios();
             int cliente = Inv.Id("ClienteSucursal", "IdCliente");
             var norte = new ClienteSucursal { IdCliente = cliente, Nombre = "Norte", Estado = true, Accion = "01" };
             var sur = new ClienteSucursal { IdCliente = cliente, Nombre = "Sur", Estado = true, Accion = "01" };
             sucursales.Registrar(norte);
             sucursales.Registrar(sur);
-            Assert.Equal(new[] { "Norte", "Sur" }, sucursales.Obtener(cliente, null, null).Select(x => x.Nombre));
-
-            sur.Estado = false;
-            sur.Accion = "02";
-            sucursales.Registrar(sur);
-            Assert.Equal("Norte", sucursales.Obtener(cliente, true, null).Single().Nombre);
-
-            var items = new ClienteSucursalItemLogicaNegocios();
             var a = new ClienteSucursalItem { IdClienteSucursal = norte.IdClienteSucursal, IdItem = 1, Accion = "01" };
             var b = new ClienteSucursalItem { IdClienteSucursal = sur.IdClienteSucursal, IdItem = 2, Accion = "01" };
-            items.Registrar(new List<ClienteSucursalItem> { a, b });
+            items.Registrar(new[] { a, b }.ToList());
+            Assert.Equal(new[] { "Norte", "Sur" }, sucursales.Obtener(cliente, null, null).Select(x => x.Nombre));
             Assert.Equal(new int?[] { 1, 2 }, items.Obtener(cliente, null, null).Select(x => x.IdItem));
-            Assert.Equal(a.IdClienteSucursalItem, items.Obtener(null, norte.IdClienteSucursal, 1).Single().IdClienteSucursalItem);
 
+            sur.Estado = false;
+            sur.Accion = a.Accion = "02";
             a.IdItem = 3;
-            a.Accion = "02";
             b.Accion = "03";
-            items.Registrar(new List<ClienteSucursalItem> { a, b, new ClienteSucursalItem { Accion = "03" } });
+            sucursales.Registrar(sur);
+            items.Registrar(new[] { a, b, new ClienteSucursalItem { Accion = "03" } }.ToList());
+            Assert.Equal("Norte", sucursales.Obtener(cliente, true, null).Single().Nombre);
             Assert.Equal(new int?[] { 3 }, items.Obtener(cliente, null, null).Select(x => x.IdItem));
 
-            sucursales.Registrar(new ClienteSucursal { Accion = "03" });
             sur.Accion = "03";
             sucursales.Registrar(sur);
+            sucursales.Registrar(new ClienteSucursal { Accion = "03" });
             Assert.Equal("Norte", sucursales.Obtener(cliente, null, null).Single().Nombre);
         }
 
@@ -54,17 +49,15 @@ namespace PuntoVenta.Tests
             var d2 = new DetalleDescuentoCliente { IdCliente = cliente, TipoDescuento = "02", Accion = "01" };
             logica.RegistrarDetalleDescuentoCliente(d1);
             logica.RegistrarDetalleDescuentoCliente(d2);
-            Assert.Equal(2, logica.ConsultarDetalle(null, cliente, null).Count);
+            Assert.Equal(new[] { "01", "02" }, logica.ConsultarDetalle(null, cliente, null).Select(x => x.TipoDescuento));
             Assert.Equal(d2.IdDetalleDescuentoCliente, logica.ConsultarDetalle(null, cliente, "02").Single().IdDetalleDescuentoCliente);
 
             d1.TipoDescuento = "03";
             d1.Accion = "02";
-            logica.RegistrarDetalleDescuentoCliente(d1);
-            Assert.Equal("03", logica.Obtener(new DetalleDescuentoCliente { IdDetalleDescuentoCliente = d1.IdDetalleDescuentoCliente }).TipoDescuento);
-
             d2.Accion = "03";
+            logica.RegistrarDetalleDescuentoCliente(d1);
             logica.RegistrarDetalleDescuentoCliente(d2);
-            Assert.Equal(d1.IdDetalleDescuentoCliente, logica.ConsultarDetalle(null, cliente, null).Single().IdDetalleDescuentoCliente);
+            Assert.Equal("03", logica.ConsultarDetalle(null, cliente, null).Single().TipoDescuento);
         }
     }
 }

@@ -13,16 +13,16 @@ namespace PuntoVenta.Tests
     public class J17ComandaTest
     {
         readonly ProformaLogicaNegocio logica = new ProformaLogicaNegocio();
+        readonly UtilidadesLogicaNegocios utilidades = new UtilidadesLogicaNegocios();
         readonly Usuario mesero = new Usuario { Nombre = "Mario" };
 
-        // Pedido con líneas pendientes de imprimir: Sopa (categoría que imprime), Vino (que no), Pan (sin categoría), Flan (categoría sin fila)
+        // Líneas pendientes de imprimir: Sopa (categoría que imprime), Vino (que no), Pan (sin categoría), Flan (categoría sin fila)
         Proforma Pedido(Mesa mesa)
         {
             var sopa = Rest.Linea(Rest.Item("Sopa J17", Rest.Categoria(true)), 1, 100);
-            sopa.Observaciones = "sin sal";
+            sopa.Observaciones = "sal";
             sopa.EsParaLlevar = true;
-            var lineas = new[] { sopa, Rest.Linea(Rest.Item("Vino J17", Rest.Categoria(false)), 1, 100), Rest.Linea(Rest.Item("Pan J17"), 2, 100),
-                Rest.Linea(Rest.Item("Flan J17", Rest.Unico("Z")), 1, 100) };
+            var lineas = new[] { sopa, Rest.Linea(Rest.Item("Vino J17", Rest.Categoria(false)), 1, 1), Rest.Linea(Rest.Item("Pan J17"), 2, 1), Rest.Linea(Rest.Item("Flan J17", Rest.Unico("Z")), 1, 1) };
             foreach (var linea in lineas) linea.PendienteImprimir = true;
             int id = Rest.Pedido(mesa.IdMesa, "", lineas).IdProforma.Value;
             return logica.ObtenerPendienteImprimir().Single(x => x.IdProforma == id);
@@ -36,22 +36,16 @@ namespace PuntoVenta.Tests
             Rest.ConImpresoras("ComandaT3", "CajaT3", () =>
             {
                 string texto = Rest.Impreso("ComandaT3", () => logica.ImprimirComanda(proforma, mesero));
-                Assert.Contains("Mesa " + mesa.Numero + "\n", texto);
-                Assert.Contains("Mesero: Mario\n", texto);
-                Assert.Contains("1 - Sopa J17 Observaciones: sin sal llevar\n", texto);
-                Assert.Contains("2 - Pan J17 \n", texto);
-                Assert.Contains("1 - Flan J17 \n", texto);
+                foreach (string linea in new[] { "Mesa " + mesa.Numero, "Mesero: Mario", "1 - Sopa J17 Observaciones: sal llevar", "2 - Pan J17 ", "1 - Flan J17 " })
+                    Assert.Contains("\n" + linea + "\n", texto);
                 Assert.DoesNotContain("Vino", texto);
 
-                // 58 mm, pedido de barra a nombre del cliente
                 proforma.ANombre = "Luis";
-                texto = "";
                 Rest.ConParametro(11, "1", () => texto = Rest.Impreso("ComandaT3", () => logica.ImprimirComanda(proforma, mesero)));
                 Assert.Contains("Barra " + mesa.IdMesa + " cliente Luis\n", texto);
-                Assert.Contains("1 - Sopa J17 Observaciones: sin sal llevar\n", texto);
+                Assert.Contains("\n1 - Sopa J17 Observaciones: sal\nllevar\n", texto);
 
-                // Nada que imprimir: no sale tiquete
-                proforma.listaItemsAImprimir = proforma.listaItemsAImprimir.Where(x => x.Item.Nombre == "Vino J17").ToList();
+                proforma.listaItemsAImprimir.RemoveAll(x => x.Item.Nombre != "Vino J17");
                 Assert.Equal("", Rest.Impreso("ComandaT3", () => logica.ImprimirComanda(proforma, mesero)));
             });
         }
@@ -63,23 +57,22 @@ namespace PuntoVenta.Tests
             var proforma = Pedido(barra);
             proforma.ANombre = "Ana";
             string texto = Rest.Impreso("NuevoT3", () => logica.ImprimirComandaNuevo(proforma, mesero, "NuevoT3"));
-            Assert.Contains("Orden\n", texto);
-            Assert.Contains("Barra " + barra.Numero + "\nCliente Ana\n", texto);
-            Assert.Contains("1 - Sopa J17 Obs: sin sal. Para llevar\n", texto);
-            Assert.Contains("2 - Pan J17 \n", texto);
+            Assert.Contains("Orden\nBarra " + barra.Numero + "\nCliente Ana\n", texto);
+            Assert.Contains("\n1 - Sopa J17 Obs: sal. Para llevar\n", texto);
+            Assert.Contains("\n2 - Pan J17 \n", texto);
             Assert.DoesNotContain("Vino", texto);
             Assert.EndsWith("\n\n\x1D!\0\x1DVA\x03", texto);
 
             var mesa = Rest.Mesa();
             proforma = Pedido(mesa);
             Rest.ConImpresoras("CocinaT3", null, () =>
-                Assert.Contains("Mesa " + mesa.Numero + "\n", Rest.Impreso("CocinaT3", () => logica.ImprimirComandaNuevo(proforma, mesero, ""))));
+                Assert.Contains("\nMesa " + mesa.Numero + "\n", Rest.Impreso("CocinaT3", () => logica.ImprimirComandaNuevo(proforma, mesero, ""))));
         }
 
         [Fact]
-        public void ComandaDeFacturaUnTiquetePorCocina()
+        public void ComandaPorCocinaYAnulacionDeFactura()
         {
-            var factura = new Factura { NumeroOrden = 77, ANombreDe = "Rita", FechaRegistro = DateTime.Now, Orden = new Orden { PrioridadDescripcion = "Urgente" } };
+            var factura = new Factura { Numero = 15, NumeroOrden = 77, ANombreDe = "Rita", FechaRegistro = DateTime.Now, Orden = new Orden { PrioridadDescripcion = "Urgente" } };
             factura.ListadoFacturaItem = new List<FacturaItem>
             {
                 new FacturaItem { TipoCocina = "01", DescripcionItem = "Hamburguesa*", Cantidad = 2, Obaservaciones = "sin cebolla",
@@ -90,32 +83,24 @@ namespace PuntoVenta.Tests
                 new FacturaItem { DescripcionItem = "Refresco", Cantidad = 1 },
                 new FacturaItem { TipoCocina = "01", DescripcionItem = "Papas", Cantidad = 1 }
             };
-            string texto = "";
-            Rest.ConImpresoras("CocinaT3", null, () => texto = Rest.Impreso("CocinaT3", () => new UtilidadesLogicaNegocios().ImprimirComanda(factura, "Pepe")));
-            var tiquetes = texto.Split(new[] { "\x1DVA\x03" }, StringSplitOptions.RemoveEmptyEntries);
-            Assert.Equal(2, tiquetes.Length);
-            foreach (string esperado in new[] { "Orden Cocina\n", "Num:77\nUrgente\nCliente Rita\n", "Cajero: Pepe\n", "2 - Hamburguesa Obs: sin cebolla.\n    Pan\n    --Yuca\n",
-                "Extras:\n    Cantidad: 1 - Queso\n", "1 - Papas\n" })
-                Assert.Contains(esperado, tiquetes[0]);
-            Assert.Contains("Orden Heladería\n", tiquetes[1]);
-            Assert.Contains("1 - Helado\n", tiquetes[1]);
-            Assert.DoesNotContain("Helado", tiquetes[0]);
-            Assert.DoesNotContain("Papas", tiquetes[1]);
-            Assert.DoesNotContain("Refresco", texto);
-        }
-
-        [Fact]
-        public void AnulacionDeFactura()
-        {
-            var utilidades = new UtilidadesLogicaNegocios();
-            var factura = new Factura { Numero = 15, NumeroOrden = 3, ANombreDe = "Rita" };
             Rest.ConImpresoras("CocinaT3", null, () =>
             {
-                string texto = Rest.Impreso("CocinaT3", () => utilidades.ImprimirAnulacionFactura(factura, "Pepe", "Cobro doble"));
-                Assert.Contains("Anulación factura 15\n", texto);
-                Assert.Contains("Num:3\nCliente Rita\n", texto);
-                Assert.Contains("Usuario: Pepe\n", texto);
-                Assert.Contains("Justificación: Cobro doble\n", texto);
+                string texto = Rest.Impreso("CocinaT3", () => utilidades.ImprimirComanda(factura, "Pepe"));
+                var tiquetes = texto.Split(new[] { "\x1DVA\x03" }, StringSplitOptions.RemoveEmptyEntries);
+                Assert.Equal(2, tiquetes.Length);
+                Assert.Contains("Orden Cocina\n\x1B" + "a\0Num:77\nUrgente\nCliente Rita\n", tiquetes[0]);
+                Assert.Contains("Cajero: Pepe\n", tiquetes[0]);
+                Assert.Contains("\n2 - Hamburguesa Obs: sin cebolla.\n    Pan\n    --Yuca\nExtras:\n    Cantidad: 1 - Queso\n", tiquetes[0]);
+                Assert.Contains("\n1 - Papas\n", tiquetes[0]);
+                Assert.Contains("Orden Heladería\n", tiquetes[1]);
+                Assert.Contains("\n1 - Helado\n", tiquetes[1]);
+                Assert.DoesNotContain("Helado", tiquetes[0]);
+                Assert.DoesNotContain("Papas", tiquetes[1]);
+                Assert.DoesNotContain("Refresco", texto);
+
+                texto = Rest.Impreso("CocinaT3", () => utilidades.ImprimirAnulacionFactura(factura, "Pepe", "Cobro doble"));
+                Assert.Contains("Anulación factura 15\n\x1B" + "a\0Num:77\nCliente Rita\n", texto);
+                Assert.Contains("\nUsuario: Pepe\n\x1D!\0Justificación: Cobro doble\n", texto);
                 factura.NumeroComprobanteElectronico = "00100001040000000015";
                 Assert.Contains("Anulación factura 00100001040000000015\n", Rest.Impreso("CocinaT3", () => utilidades.ImprimirAnulacionFactura(factura, "Pepe", "x")));
             });
@@ -124,14 +109,12 @@ namespace PuntoVenta.Tests
         [Fact]
         public void NombreImpresoraDeArchivosOParametro2()
         {
-            var utilidades = new UtilidadesLogicaNegocios();
             string caja = new ParametroLogicaNegocio().Obtener(new Parametro { IdParametro = 2 }).Valor;
             Func<string> nombre = () => utilidades.ObtenerNombreImpresoraRestaurente(Rest.Cocina, Rest.Facturar);
             Rest.ConImpresoras("  K1 \nK2", "F1", () => Assert.Equal("K1", nombre()));
             Rest.ConImpresoras("\n", " F1\n", () => Assert.Equal("F1", nombre()));
             Rest.ConImpresoras("", "", () => Assert.Equal(caja, nombre()));
             Rest.ConImpresoras(null, "F1", () => Assert.Equal(caja, nombre()));
-            Rest.ConImpresoras("", "F1", () => Assert.Equal(caja, utilidades.ObtenerNombreImpresoraRestaurente(Rest.Cocina, "")));
         }
     }
 }

@@ -10,20 +10,14 @@ using LogicaNegocios.Restaurante;
 
 namespace PuntoVenta.Tests
 {
-    // Ayudas de las pruebas de restaurante: ids y nombres nuevos, ítems, mesas, pedidos, Parametros y archivos de impresora restaurados, cola de impresión.
+    // Ayudas de las pruebas de restaurante: ids, ítems, mesas, pedidos, Parametros y archivos de impresora restaurados, cola de impresión.
     static class Rest
     {
         public const string Cocina = @"C:\MIRILIX_System\ImpresoraCocina.txt", Facturar = @"C:\MIRILIX_System\ImpresoraFacturar.txt";
 
-        public static int Id(string tabla, string campo)
-        {
-            return new UtilidadesLogicaNegocios().ObtenerValorMaximo(tabla, campo, "1 = 1");
-        }
+        public static int Id(string tabla, string campo) => new UtilidadesLogicaNegocios().ObtenerValorMaximo(tabla, campo, "1 = 1");
 
-        public static string Unico(string prefijo)
-        {
-            return prefijo + Guid.NewGuid().ToString("N").Substring(0, 6);
-        }
+        public static string Unico(string prefijo) => prefijo + Guid.NewGuid().ToString("N").Substring(0, 6);
 
         public static Item Item(string nombre, string categoria = null)
         {
@@ -46,11 +40,10 @@ namespace PuntoVenta.Tests
             return categoria.CategoriaMenu;
         }
 
-        // Línea con montos fijos: cantidad x precio sin impuesto, impuesto en %.
         public static ProformaItem Linea(Item item, decimal cantidad, decimal precio, decimal impuesto = 0, bool servicio = false)
         {
             decimal sub = cantidad * precio, imp = sub * impuesto / 100;
-            return new ProformaItem { IdItem = item.IdItem, NumeroLinea = 0, Cantidad = cantidad, PrecioSinImpuesto = precio, PrecioConImpuesto = precio + precio * impuesto / 100,
+            return new ProformaItem { IdItem = item.IdItem, Cantidad = cantidad, PrecioSinImpuesto = precio, PrecioConImpuesto = precio + precio * impuesto / 100,
                 ImpuestoPorcentaje = impuesto, DescuentoMonto = 0, SubTotal = sub, TotalImpuestos = imp, Total = sub + imp, CobrarServicio = servicio, Estado = "01" };
         }
 
@@ -70,29 +63,17 @@ namespace PuntoVenta.Tests
             finally { logica.Modificar(antes); }
         }
 
-        // Pone los archivos de impresora (null = sin archivo), corre la acción y deja los archivos como estaban.
+        // Pone los archivos de impresora (null = sin archivo), corre la acción y los deja como estaban.
         public static void ConImpresoras(string cocina, string facturar, Action accion)
         {
-            string[] rutas = { Cocina, Facturar }, valores = { cocina, facturar };
-            var antes = rutas.Select(r => File.Exists(r) ? File.ReadAllText(r) : null).ToArray();
-            try
-            {
-                for (int i = 0; i < 2; i++) Poner(rutas[i], valores[i]);
-                accion();
-            }
-            finally
-            {
-                for (int i = 0; i < 2; i++) Poner(rutas[i], antes[i]);
-            }
+            string[] rutas = { Cocina, Facturar }, antes = rutas.Select(r => File.Exists(r) ? File.ReadAllText(r) : null).ToArray();
+            Action<string[]> poner = textos => { for (int i = 0; i < 2; i++) if (textos[i] == null) File.Delete(rutas[i]); else File.WriteAllText(rutas[i], textos[i]); };
+            poner(new[] { cocina, facturar });
+            try { accion(); }
+            finally { poner(antes); }
         }
 
-        static void Poner(string ruta, string texto)
-        {
-            if (texto == null) File.Delete(ruta);
-            else File.WriteAllText(ruta, texto);
-        }
-
-        // Vacía la cola de la impresora, corre la acción y devuelve lo que se imprimió en ella.
+        // Vacía la cola de la impresora, corre la acción y devuelve lo que se imprimió.
         public static string Impreso(string impresora, Action accion)
         {
             string ruta = Path.Combine("ColaImpresion", impresora);

@@ -36,9 +36,9 @@ namespace PuntoVenta.Tests
 
         public static Caja Caja(string estado = "01", string login = null)
         {
-            var caja = new Caja { IdCaja = Id("Caja", "IdCaja"), IdTerminal = 1, Login = login ?? Usuario(), Estado = estado };
+            login = login ?? Usuario();
+            var caja = new Caja { IdCaja = Id("Caja", "IdCaja"), IdTerminal = 1, Login = login, Estado = estado, Usuario = new Usuario { Login = login } };
             new CajaAccesoDatos().Insertar(caja);
-            caja.Usuario = new Usuario { Login = caja.Login };
             return caja;
         }
 

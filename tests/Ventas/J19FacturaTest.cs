@@ -10,11 +10,8 @@ namespace PuntoVenta.Tests
 {
     public class J19FacturaTest
     {
-        static FacturaItem Linea(int idItem, decimal cantidad, string descripcion = null) => new FacturaItem
-        {
-            IdItem = idItem, DescripcionItem = descripcion, Cantidad = cantidad, PrecioSinImpuesto = 1000, PrecioConImpuesto = 1000,
-            SubTotal = cantidad * 1000, TotalImpuestos = 0, Total = cantidad * 1000
-        };
+        static FacturaItem Linea(int idItem, decimal cantidad, string descripcion = null) =>
+            new FacturaItem { IdItem = idItem, DescripcionItem = descripcion, Cantidad = cantidad, PrecioConImpuesto = 1000, Total = cantidad * 1000 };
 
         static Factura Venta(string modoPago, params FacturaItem[] lineas)
         {
@@ -38,9 +35,8 @@ namespace PuntoVenta.Tests
             Assert.Equal(3000m, new FacturaLogicaNegocio().Obtener(new Factura { IdFactura = idContado }).Total);
             Assert.Equal(new int?[] { 1, 2 }, new FacturaItemLogicaNegocio().Consultar(new FacturaItem { IdFactura = idContado }).Select(x => x.NumeroLinea));
             Assert.Equal(3000m, new FacturaMedioPagoLogicaNegocio().Consultar(new FacturaMedioPago { IdFactura = idContado }).Single().Monto);
-            var cuentas = new CuentaPorCobrarLogicaNegocio();
-            Assert.Empty(cuentas.ConsultarConDetalle(new CuentaPorCobrar { IdFactura = idContado }));
-            var cuenta = cuentas.ConsultarConDetalle(new CuentaPorCobrar { IdFactura = idCredito }).Single();
+            Assert.Empty(new CuentaPorCobrarLogicaNegocio().ConsultarConDetalle(new CuentaPorCobrar { IdFactura = idContado }));
+            var cuenta = AyudaVentas.Cuenta(credito);
             Assert.Equal(3000m, cuenta.Saldo);
             Assert.Equal("01", cuenta.Estado);
             Assert.Equal(4m, AyudaVentas.Existencias(idItem));
@@ -53,7 +49,7 @@ namespace PuntoVenta.Tests
             Assert.Contains("Articulo " + idItem + "  ", cola);
             Assert.Contains("TIQUETE DE RIFA", cola);
 
-            // Una línea que la base rechaza deshace la factura entera, también el inventario de la línea anterior
+            // Una línea que la base rechaza deshace toda la factura, inventario incluido
             var mala = Venta("01", Linea(idItem, 1), Linea(idItem, 1, new string('x', 300)));
             await Assert.ThrowsAnyAsync<Exception>(() => UtilidadesLogicaNegocios.RegistrarFactura(mala, "01"));
             Assert.Null(new FacturaLogicaNegocio().Obtener(new Factura { IdFactura = mala.IdFactura }));

@@ -38,9 +38,7 @@ namespace PuntoVenta.Tests
 
                 int id = ln.RegistrarCobro(cobro, "01", true);
 
-                Assert.Equal(600m, AyudaVentas.Cuenta(a).Saldo);
-                Assert.Equal(200m, AyudaVentas.Cuenta(b).Saldo);
-                Assert.Equal(300m, AyudaVentas.Cuenta(sinAbono).Saldo);
+                Assert.Equal(new decimal?[] { 600, 200, 300 }, new[] { a, b, sinAbono }.Select(x => AyudaVentas.Cuenta(x).Saldo));
                 var leido = ln.ConsultarConDetalla(new Cobro { IdCobro = id }).Single();
                 Assert.Equal(new[] { 400m, 300m }, leido.listaCobroCuentaPorCobrar.Select(x => x.MontoCobrado.Value));
                 Assert.Equal(new[] { "01", "02" }, leido.listaCobroMedioPago.Select(x => x.IdMedioPago).OrderBy(x => x));
@@ -78,8 +76,7 @@ namespace PuntoVenta.Tests
             Assert.Equal(600m, AyudaVentas.Cuenta(a).Saldo);
 
             ln.RegistrarCobro(new Cobro { IdCobro = id }, "07", false);
-            Assert.Equal(1000m, AyudaVentas.Cuenta(a).Saldo);
-            Assert.Equal(500m, AyudaVentas.Cuenta(b).Saldo);
+            Assert.Equal(new decimal?[] { 1000, 500 }, new[] { a, b }.Select(x => AyudaVentas.Cuenta(x).Saldo));
             Assert.Equal("03", ln.Obtener(new Cobro { IdCobro = id }).Estado);
         }
     }

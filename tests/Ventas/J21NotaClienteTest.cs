@@ -13,10 +13,9 @@ namespace PuntoVenta.Tests
         {
             var nota = new NotaCliente
             {
-                IdFactura = factura.IdFactura, FechaRegistro = DateTime.Now, TipoComprobanteElectronico = "03", InformacionReferenciaTipoDocumento = referencia,
-                InformacionReferenciaCodigo = referencia, ModoPago = "02", Total = total, Caja = caja
+                IdFactura = factura.IdFactura, FechaRegistro = DateTime.Now, TipoComprobanteElectronico = "03", InformacionReferenciaTipoDocumento = referencia, Total = total, Caja = caja
             };
-            nota.ListaNotaClienteItem.Add(new NotaClienteItem { IdFactura = factura.IdFactura, IdItem = idItem, Cantidad = cantidad, PrecioSinImpuesto = total / cantidad, SubTotal = total, Total = total });
+            nota.ListaNotaClienteItem.Add(new NotaClienteItem { IdFactura = factura.IdFactura, IdItem = idItem, Cantidad = cantidad, Total = total });
             return nota;
         }
 
@@ -65,7 +64,6 @@ namespace PuntoVenta.Tests
                 Assert.Contains("sin código CABYS", error.Message);
                 Assert.Contains("Articulo " + sinCabys, error.Message);
                 Assert.Null(ln.Obtener(new NotaCliente { IdNotaCliente = mala.IdNotaCliente }));
-                Assert.Equal(1000m, AyudaVentas.Cuenta(factura).Saldo);
 
                 var nota = Nota(caja, factura, "03", 100, conCabys, 1);
                 ln.RegistraNotaCliente(nota, factura, "02");

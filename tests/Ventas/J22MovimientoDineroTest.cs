@@ -14,6 +14,7 @@ namespace PuntoVenta.Tests
             var parametros = new ParametroLogicaNegocio();
             var p15 = parametros.Obtener(new Parametro { IdParametro = 15 });
             string valor = p15.Valor;
+            void Parametro15(string v) { p15.Valor = v; parametros.Modificar(p15); }
             bool emisor = AyudaVentas.Emisor();
             try
             {
@@ -22,8 +23,7 @@ namespace PuntoVenta.Tests
                 var ln = new MovimientoDineroLogicaNegocio();
                 DateTime ahora = DateTime.Now;
 
-                p15.Valor = "0";
-                parametros.Modificar(p15);
+                Parametro15("0");
                 AyudaVentas.LimpiarCola();
                 var entrada = new MovimientoDinero { IdCaja = caja.IdCaja, IdFactura = idFactura, FechaRegistro = ahora, TipoMovimientoDinero = "01", Monto = 5000, Motivo = "Fondo" };
                 ln.RegistrarMovimientoDinero(entrada, "01");
@@ -31,8 +31,7 @@ namespace PuntoVenta.Tests
                 Assert.Contains(AyudaVentas.Cajon, cola);
                 Assert.DoesNotContain("Movimiento #", cola);
 
-                p15.Valor = "2";
-                parametros.Modificar(p15);
+                Parametro15("2");
                 AyudaVentas.LimpiarCola();
                 var salida = new MovimientoDinero { IdCaja = caja.IdCaja, FechaRegistro = ahora.AddMinutes(1), TipoMovimientoDinero = "02", Monto = 1500, Motivo = "Pago de hielo" };
                 ln.RegistrarMovimientoDinero(salida, "01");
@@ -47,8 +46,7 @@ namespace PuntoVenta.Tests
             }
             finally
             {
-                p15.Valor = valor;
-                parametros.Modificar(p15);
+                Parametro15(valor);
                 AyudaVentas.QuitarEmisor(emisor);
             }
         }

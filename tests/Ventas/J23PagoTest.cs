@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using BelbeFen.PuntoVenta.AccesoDatos;
 using BelbeFen.PuntoVenta.Entidades;
@@ -24,12 +23,7 @@ namespace PuntoVenta.Tests
             var pago = new Pago
             {
                 IdProveedor = idProveedor, FechaRegistro = DateTime.Now, Monto = 7000,
-                listaPagoCuentaPorPagar = new List<PagoCuentaPorPagar>
-                {
-                    new PagoCuentaPorPagar { IdCuentaPorPagar = a, MontoPagado = 3000 },
-                    new PagoCuentaPorPagar { IdCuentaPorPagar = b, MontoPagado = 4000 },
-                    new PagoCuentaPorPagar { IdCuentaPorPagar = sinPago, MontoPagado = 0 }
-                }
+                listaPagoCuentaPorPagar = new[] { (a, 3000m), (b, 4000m), (sinPago, 0m) }.Select(x => new PagoCuentaPorPagar { IdCuentaPorPagar = x.Item1, MontoPagado = x.Item2 }).ToList()
             };
             var ln = new PagoLogicaNegocio();
 

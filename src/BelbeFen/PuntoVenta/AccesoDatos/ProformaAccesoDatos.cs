@@ -9,6 +9,14 @@ namespace BelbeFen.PuntoVenta.AccesoDatos
 {
     public class ProformaAccesoDatos : AccesoDatosBase<Proforma>
     {
+        /// <summary>Borra la proforma con sus líneas y las recetas de ellas (su IdProforma se vuelve a dar a la siguiente).</summary>
+        public new int Eliminar(Proforma proforma)
+        {
+            Sql.Ejecutar("delete from proformaitemreceta where idproformapadre = @p0", proforma.IdProforma);
+            Sql.Ejecutar("delete from proformaitem where idproforma = @p0", proforma.IdProforma);
+            return base.Eliminar(proforma);
+        }
+
         /// <summary>La proforma con sus líneas (cada una con su Item); null si no existe.</summary>
         public Proforma ObtenerDetalle(int idProforma)
         {

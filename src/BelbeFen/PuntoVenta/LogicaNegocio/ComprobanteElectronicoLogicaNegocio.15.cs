@@ -54,9 +54,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             {
                 new XmlSerializer(comprobante.GetType()).Serialize(writer, comprobante);
             }
-            // La factura 01 va en 4.2: su política de firma es la de esa versión
-            documento = comprobanteElectronico.TipoComprobante == "01" ? FirmarDocuemtoFacturaElectronica(documento, comprobanteElectronico)
-                : FirmarDocuemtoFacturaElectronica_V4_4(documento, comprobanteElectronico);
+            documento = FirmarDocuemtoFacturaElectronica_V4_4(documento, comprobanteElectronico);
             comprobanteElectronico.XML = documento.InnerXml;
             ModificarXML(comprobanteElectronico);
 
