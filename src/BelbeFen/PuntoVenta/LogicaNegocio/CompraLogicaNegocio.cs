@@ -35,7 +35,9 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 compraItem.SubTotal = Math.Round(compraItem.SubTotalSinDescuento() - compraItem.DescuentoMonto.Value, 5);
                 compraItem.ImpuestoMonto = Math.Round(compraItem.SubTotal.Value * compraItem.ImpuestoPorcentaje.Value / 100, 5);
                 compraItem.Total = compraItem.SubTotal + compraItem.ImpuestoMonto;
-                compraItem.Item = compraItem.Item ?? (compraItem.IdItem == null ? null : itemLogicaNegocio.Obtener(new Item { IdItem = compraItem.IdItem })) ?? new Item();
+                if (compraItem.Item?.IdItem == null && compraItem.IdItem != null)
+                    compraItem.Item = itemLogicaNegocio.Obtener(new Item { IdItem = compraItem.IdItem });
+                compraItem.Item = compraItem.Item ?? new Item();
             }
             List<CompraItem> lineas = compra.ListadoCompraItem;
             compra.TotalGravada = lineas.Where(x => x.ImpuestoPorcentaje != 0).Sum(x => x.SubTotalSinDescuento());
