@@ -111,6 +111,7 @@ namespace PuntoVenta.Tests
             Assert.Equal(new int?[] { 1, 3 }, lineas.Consultar(new ProformaItem { IdProforma = id }, "'05'").Select(x => x.IdProformaItem));
             Assert.Equal(1, lineas.ObtenerListaComandas("01", null, true, id, "Cocina").Single().IdProformaItem);
             Assert.Equal(2, lineas.ObtenerListaComandas("05", "04", null, id, null).Single().IdProformaItem);
+            Assert.Equal(3, lineas.ProformaItem(id).Tables[0].Rows.Count);
         }
 
         [Fact]

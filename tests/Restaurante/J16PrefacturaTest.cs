@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using BelbeFen.PuntoVenta.Entidades;
 using BelbeFen.PuntoVenta.LogicaNegocio;
@@ -9,40 +10,44 @@ namespace PuntoVenta.Tests
     {
         readonly ProformaLogicaNegocio logica = new ProformaLogicaNegocio();
 
-        string Imprimir(int idProforma, string tiquete58)
-        {
-            string texto = null;
-            Rest.ConParametro(11, tiquete58, () => Rest.ConImpresoras(null, "PrefacturaT3", () =>
-                texto = Rest.Impreso("PrefacturaT3", () => logica.ImprimirPedidoRestaurantePrefactura(logica.ObtenerDetalle(idProforma)))));
-            return texto;
-        }
-
         [Fact]
         public void PrefacturaConLineasYTotalesEn80y58mm()
         {
             var mesa = Rest.Mesa();
-            var proforma = Rest.Pedido(mesa.IdMesa, "Ana", Rest.Linea(Rest.Item("Casado J16"), 2, 1000, 13, true), Rest.Linea(Rest.Item("Fresco J16"), 1, 500));
-            foreach (var ancho in new[] { "0", "1" })
+            int id = Rest.Pedido(mesa.IdMesa, "Ana", Rest.Linea(Rest.Item("Casado J16"), 2, 1000, 13, true), Rest.Linea(Rest.Item("Fresco J16"), 1, 500)).IdProforma.Value;
+            foreach (bool mm58 in new[] { false, true })
             {
-                var filas = Imprimir(proforma.IdProforma.Value, ancho).Split('\n');
+                string texto = null;
+                Rest.ConParametro(11, mm58 ? "1" : "0", () => Rest.ConImpresoras(null, "PrefacturaT3", () =>
+                    texto = Rest.Impreso("PrefacturaT3", () => logica.ImprimirPedidoRestaurantePrefactura(logica.ObtenerDetalle(id)))));
+                var filas = texto.Split('\n');
                 Assert.Contains(filas, x => x.Trim().EndsWith("Informe de Orden"));
-                Assert.Contains(filas, x => x.StartsWith("Casado J16*") && x.EndsWith(ancho == "1" ? " 2   1,130   2,260" : " 2     1,130     2,260"));
-                Assert.Contains(filas, x => x.StartsWith("Fresco J16 ") && x.EndsWith("500"));
+                Assert.Contains(filas, x => x.StartsWith("Casado J16*") && x.EndsWith(mm58 ? " 2   1,130   2,260" : " 2     1,130     2,260"));
+                Assert.Contains(filas, x => x.StartsWith("Fresco J16 ") && x.EndsWith(" 500"));
                 Assert.Contains(filas, x => x.StartsWith("Subtotal......") && x.EndsWith(" 2,760"));
                 Assert.Contains(filas, x => x.StartsWith("Servicio......") && x.EndsWith(" 226"));
                 Assert.Contains(filas, x => x.StartsWith("Total.........") && x.EndsWith(" 2,986"));
-                Assert.Contains(new string('.', ancho == "1" ? 32 : 40), filas);
-                Assert.Equal(ancho == "1", filas.Any(x => x.Trim() == "Mesa " + mesa.IdMesa));
+                Assert.Contains(new string('.', mm58 ? 32 : 40), filas);
+                Assert.Equal(mm58, filas.Any(x => x.Trim() == "Mesa " + mesa.IdMesa));
             }
         }
 
         [Fact]
-        public void NombreImpresoraPrefactura()
+        public void NombresDeImpresoraDeArchivosOParametro2()
         {
             string caja = new ParametroLogicaNegocio().Obtener(new Parametro { IdParametro = 2 }).Valor;
-            Rest.ConImpresoras("CocinaT3", "FacturarT3\n", () => Assert.Equal("FacturarT3", logica.ObtenerNombreImpresoraPrefactura()));
-            Rest.ConImpresoras("CocinaT3", " \nOtra", () => Assert.Equal(caja, logica.ObtenerNombreImpresoraPrefactura()));
-            Rest.ConImpresoras("CocinaT3", null, () => Assert.Equal(caja, logica.ObtenerNombreImpresoraPrefactura()));
+            Func<string> restaurante = () => new LogicaNegocios.UtilidadesLogicaNegocios().ObtenerNombreImpresoraRestaurente(Rest.Cocina, Rest.Facturar);
+            Func<string, string, string[]> nombres = (cocina, facturar) =>
+            {
+                string[] r = null;
+                Rest.ConImpresoras(cocina, facturar, () => r = new[] { restaurante(), logica.ObtenerNombreImpresoraPrefactura() });
+                return r;
+            };
+            Assert.Equal(new[] { "K1", "F1" }, nombres("  K1 \nK2", "F1\n"));
+            Assert.Equal(new[] { "F1", "F1" }, nombres("\n", "F1"));
+            Assert.Equal(new[] { caja, caja }, nombres("\n", " \nF2"));
+            Assert.Equal(new[] { caja, "F1" }, nombres(null, "F1"));
+            Assert.Equal(new[] { caja, caja }, nombres(null, null));
         }
     }
 }

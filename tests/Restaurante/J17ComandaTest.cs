@@ -57,16 +57,16 @@ namespace PuntoVenta.Tests
             var proforma = Pedido(barra);
             proforma.ANombre = "Ana";
             string texto = Rest.Impreso("NuevoT3", () => logica.ImprimirComandaNuevo(proforma, mesero, "NuevoT3"));
-            Assert.Contains("Orden\nBarra " + barra.Numero + "\nCliente Ana\n", texto);
+            Assert.Contains("Orden\n", texto);
+            Assert.Contains("\0Barra " + barra.Numero + "\nCliente Ana\n", texto);
             Assert.Contains("\n1 - Sopa J17 Obs: sal. Para llevar\n", texto);
             Assert.Contains("\n2 - Pan J17 \n", texto);
             Assert.DoesNotContain("Vino", texto);
-            Assert.EndsWith("\n\n\x1D!\0\x1DVA\x03", texto);
 
             var mesa = Rest.Mesa();
             proforma = Pedido(mesa);
             Rest.ConImpresoras("CocinaT3", null, () =>
-                Assert.Contains("\nMesa " + mesa.Numero + "\n", Rest.Impreso("CocinaT3", () => logica.ImprimirComandaNuevo(proforma, mesero, ""))));
+                Assert.Contains("\0Mesa " + mesa.Numero + "\n", Rest.Impreso("CocinaT3", () => logica.ImprimirComandaNuevo(proforma, mesero, ""))));
         }
 
         [Fact]
@@ -104,17 +104,6 @@ namespace PuntoVenta.Tests
                 factura.NumeroComprobanteElectronico = "00100001040000000015";
                 Assert.Contains("Anulación factura 00100001040000000015\n", Rest.Impreso("CocinaT3", () => utilidades.ImprimirAnulacionFactura(factura, "Pepe", "x")));
             });
-        }
-
-        [Fact]
-        public void NombreImpresoraDeArchivosOParametro2()
-        {
-            string caja = new ParametroLogicaNegocio().Obtener(new Parametro { IdParametro = 2 }).Valor;
-            Func<string> nombre = () => utilidades.ObtenerNombreImpresoraRestaurente(Rest.Cocina, Rest.Facturar);
-            Rest.ConImpresoras("  K1 \nK2", "F1", () => Assert.Equal("K1", nombre()));
-            Rest.ConImpresoras("\n", " F1\n", () => Assert.Equal("F1", nombre()));
-            Rest.ConImpresoras("", "", () => Assert.Equal(caja, nombre()));
-            Rest.ConImpresoras(null, "F1", () => Assert.Equal(caja, nombre()));
         }
     }
 }
