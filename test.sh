@@ -49,7 +49,7 @@ dovecot -F -c $tmp/dovecot.conf > tests/bin/imap.log 2>&1 &
 imap=$!
 trap 'kill $hacienda $smtp $imap 2>/dev/null; wait; rm -rf $tmp' EXIT
 if [ "$1" = "example" ]; then
-  dotnet build example -c Release -v q -nologo
+  dotnet build example -c Release -v q -nologo -clp:ErrorsOnly
   mono example/bin/Release/net48/Ejemplo.exe; exit $?
 fi
 dotnet test tests -v q -nologo

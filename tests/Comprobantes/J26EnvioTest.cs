@@ -1,0 +1,92 @@
+using System;
+using System.Linq;
+using System.Xml.Linq;
+using BelbeFen.PuntoVenta.Entidades;
+using BelbeFen.PuntoVenta.LogicaNegocio;
+using LogicaNegocios;
+using Xunit;
+
+namespace PuntoVenta.Tests
+{
+    public class J26EnvioTest
+    {
+        public const string V44 = "https://cdn.comprobanteselectronicos.go.cr/xml-schemas/v4.4/";
+
+        // Aceptado: XML firmado del esquema dado con su clave, y la respuesta de Hacienda guardada
+        public static ComprobanteElectronico Aceptado(int? id, string esquema)
+        {
+            var ce = Ce.Leer(id);
+            Assert.Equal("02", ce.Estado);
+            XElement xml = XElement.Parse(ce.XML), respuesta = XElement.Parse(ce.XMLRespuesta);
+            Assert.Equal(esquema, xml.Name.NamespaceName);
+            Assert.Equal(ce.Clave, xml.Element(XName.Get("Clave", esquema)).Value);
+            Assert.Single(xml.Elements(XName.Get("Signature", "http://www.w3.org/2000/09/xmldsig#")));
+            Assert.Equal(new[] { ce.Clave, "1" }, respuesta.Elements().Where(e => e.Name.LocalName == "Clave" || e.Name.LocalName == "Mensaje").Select(e => e.Value));
+            return ce;
+        }
+
+        [Fact]
+        public void RegistrarComprobanteElectronico_FacturaTiqueteYNota_FirmadosYAceptados()
+        {
+            var u = new UtilidadesLogicaNegocios();
+            var ln = new ComprobanteElectronicoLogicaNegocio();
+            var facturas = new FacturaLogicaNegocio();
+            using (Ce.Emisor())
+            {
+                int idItem = Ce.Item();
+                var factura = Ce.Venta("01", idItem);
+                string numero = u.ConsecutivoCE(1, 1, factura.FechaRegistro.Value);
+                var ce = ln.RegistrarComprobanteElectronico(factura, numero, 1);
+                Aceptado(ce.IdComprobanteElectronico, "https://tribunet.hacienda.go.cr/docs/esquemas/2017/v4.2/facturaElectronica");
+                var leida = facturas.Obtener(new Factura { IdFactura = factura.IdFactura });
+                Assert.Equal(("03", ce.Clave, numero, (bool?)false), (leida.EstadoHacienda, leida.Clave, leida.NumeroComprobanteElectronico, leida.PedienteEnviarHacienda));
+
+                var tiquete = Ce.Venta("04", idItem);
+                ce = ln.RegistrarComprobanteElectronico(tiquete, u.ConsecutivoCE(4, 1, DateTime.Now), 4);
+                var xml = XElement.Parse(Aceptado(ce.IdComprobanteElectronico, V44 + "tiqueteElectronico").XML);
+                Assert.Equal("2260.00000", xml.Descendants().Single(e => e.Name.LocalName == "TotalComprobante").Value);
+
+                tiquete.notaCliente = Ce.Nota("03", tiquete, false);
+                numero = u.ConsecutivoCE(3, 1, DateTime.Now);
+                ce = ln.RegistrarComprobanteElectronico(tiquete, numero, 3);
+                Aceptado(ce.IdComprobanteElectronico, V44 + "notaCreditoElectronica");
+                var nota = new NotaClienteLogicaNegocio().Obtener(new NotaCliente { IdNotaCliente = tiquete.notaCliente.IdNotaCliente });
+                Assert.Equal(("03", ce.Clave, numero), (nota.EstadoHacienda, nota.Clave, nota.NumeroComprobanteElectronico));
+
+                // Sin token (contraseña ATV equivocada) la factura queda pendiente y no hay comprobante
+                var otra = Ce.Venta("01", idItem);
+                using (Ce.Emisor("otra-clave"))
+                {
+                    Assert.Equal("Token invalido", Assert.ThrowsAny<Exception>(() => ln.RegistrarComprobanteElectronico(otra, u.ConsecutivoCE(1, 1, DateTime.Now), 1)).Message);
+                }
+                Assert.Null(ln.ObtenerPorIdEmitio("01", otra.IdFactura.ToString()));
+                leida = facturas.Obtener(new Factura { IdFactura = otra.IdFactura });
+                Assert.Equal(("02", (bool?)true), (leida.EstadoHacienda, leida.PedienteEnviarHacienda));
+            }
+        }
+
+        [Fact]
+        public void EnviarFacturasPendientesHacienda_EnviaCadaTipoPendiente()
+        {
+            var ln = new ComprobanteElectronicoLogicaNegocio();
+            var notas = new NotaClienteLogicaNegocio();
+            using (Ce.Emisor())
+            {
+                var factura = Ce.Venta("01", Ce.Item());
+                var debito = Ce.Nota("02", factura, true);
+                var credito = Ce.Nota("03", factura, true);
+                var compra = Ce.Compra("3101" + Ce.Digitos(6));
+                string proveedor = "3101" + Ce.Digitos(6);
+                var pendientes = new[] { ln.ObtenerPorIdEmitio("02", debito.IdNotaCliente.ToString()), ln.ObtenerPorIdEmitio("03", credito.IdNotaCliente.ToString()), compra }
+                    .Concat(new[] { "1", "2", "3" }.Select(a => Ce.Leer(Ce.Confirmacion(a, proveedor).IdComprobanteElectronico))).ToList();
+                Assert.All(pendientes, x => Assert.Equal("05", x.Estado));
+
+                new UtilidadesLogicaNegocios().EnviarFacturasPendientesHacienda();
+
+                var esquemas = new[] { "notaDebitoElectronica", "notaCreditoElectronica", "facturaElectronicaCompra", "mensajeReceptor", "mensajeReceptor", "mensajeReceptor" };
+                Assert.Equal(new[] { "02", "03", "08", "05", "06", "07" }, pendientes.Select((x, i) => Aceptado(x.IdComprobanteElectronico, V44 + esquemas[i]).TipoComprobante));
+                Assert.All(new[] { debito, credito }, n => Assert.Equal("03", notas.Obtener(n).EstadoHacienda));
+            }
+        }
+    }
+}
