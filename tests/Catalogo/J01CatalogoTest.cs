@@ -11,7 +11,7 @@ namespace PuntoVenta.Tests
         public void RegistrosDeCatalogoSeGuardanModificanConsultanYEliminan()
         {
             var locales = new LocalLogicaNegocio();
-            int id = Cat.Nuevo("Local", "IdLocal");
+            int id = Ayuda.Id("Local", "IdLocal");
             string nombre = Cat.Unico("Local ");
             Assert.Equal(1, locales.Insertar(new Local { IdLocal = id, Nombre = nombre, Direccion = "Heredia", EmiteFacturaElectronica = true, Host = "smtp.local", Puerto = 587, EnableSsl = true }));
             Assert.True(locales.Existe(new Local { IdLocal = id }));
@@ -36,7 +36,7 @@ namespace PuntoVenta.Tests
             Assert.Null(locales.Obtener(new Local { IdLocal = id }));
 
             var parametros = new ParametroLogicaNegocio();
-            int idParametro = Cat.Nuevo("Parametro", "IdParametro");
+            int idParametro = Ayuda.Id("Parametro", "IdParametro");
             string valor = Cat.Unico("v");
             parametros.Insertar(new Parametro { IdParametro = idParametro, Valor = valor });
             Assert.Equal(idParametro, Assert.Single(parametros.Consultar(new Parametro { Valor = valor })).IdParametro);

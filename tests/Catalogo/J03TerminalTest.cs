@@ -12,7 +12,7 @@ namespace PuntoVenta.Tests
             var terminales = new TerminalLogicaNegocio();
             var a = new Terminal { Nombre = Cat.Unico("Caja ") };
             var b = new Terminal { Nombre = Cat.Unico("Caja ") };
-            int esperado = Cat.Nuevo("Terminal", "IdTerminal");
+            int esperado = Ayuda.Id("Terminal", "IdTerminal");
             terminales.RegistrarTerminal(a, "01");
             terminales.RegistrarTerminal(b, "01");
             Assert.Equal((esperado, esperado + 1), (a.IdTerminal.Value, b.IdTerminal.Value));

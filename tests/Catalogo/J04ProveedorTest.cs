@@ -12,7 +12,7 @@ namespace PuntoVenta.Tests
         public void RegistrarProveedorDaIdNuevoModificaYElimina()
         {
             var proveedores = new ProveedorLogicaNegocio();
-            int esperado = Cat.Nuevo("Proveedor", "IdProveedor");
+            int esperado = Ayuda.Id("Proveedor", "IdProveedor");
             var p = new Proveedor { Nombre = "Distribuidora", TipoIdentificacion = "02", Identificacion = Cat.Unico("3101"), CorreoElectronico = "ventas@dist.cr", IdProvincia = 1 };
             proveedores.RegistrarProveedor(p, "01");
             Assert.Equal(esperado, p.IdProveedor);
@@ -48,7 +48,7 @@ namespace PuntoVenta.Tests
         {
             new ConfirmacionComprobanteElectronicoLogicaNegocio().Insertar(new ConfirmacionComprobanteElectronico
             {
-                IdConfirmacionComprobanteElectronico = Cat.Nuevo("ConfirmacionComprobanteElectronico", "IdConfirmacionComprobanteElectronico"),
+                IdConfirmacionComprobanteElectronico = Ayuda.Id("ConfirmacionComprobanteElectronico", "IdConfirmacionComprobanteElectronico"),
                 Clave = Cat.Unico("clave"), TipoComprobante = "01", FechaEmision = DateTime.Today, FechaDeRegistro = DateTime.Now,
                 IdentificacionProveedor = proveedor, NombreProveedor = nombre, ReceptorIdentificacion = receptor, TipoAccion = "05"
             });

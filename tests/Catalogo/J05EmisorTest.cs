@@ -14,7 +14,7 @@ namespace PuntoVenta.Tests
         {
             var emisores = new EmisorFacturaElectronicaLogicaNegocio();
             var actividades = new ActividadLogicaNegocios();
-            int id = Cat.Nuevo("EmisorFacturaElectronica", "IdEmisorFacturaElectronica");
+            int id = Ayuda.Id("EmisorFacturaElectronica", "IdEmisorFacturaElectronica");
             string c1 = Cat.Unico("A"), c2 = Cat.Unico("B");
             var emisor = new EmisorFacturaElectronica
             {
@@ -42,7 +42,7 @@ namespace PuntoVenta.Tests
 
             Assert.Equal("5520.0", emisores.Obtener(new EmisorFacturaElectronica { IdEmisorFacturaElectronica = id }).CodigoActividad);
             Assert.Equal("5520.0", emisores.ObtenerEmisorMobile(id).CodigoActividad);
-            Assert.Null(emisores.Obtener(new EmisorFacturaElectronica { IdEmisorFacturaElectronica = Cat.Nuevo("EmisorFacturaElectronica", "IdEmisorFacturaElectronica") }));
+            Assert.Null(emisores.Obtener(new EmisorFacturaElectronica { IdEmisorFacturaElectronica = Ayuda.Id("EmisorFacturaElectronica", "IdEmisorFacturaElectronica") }));
 
             actividades.Registrar(new List<Actividad> { new Actividad { Codigo = c1, Accion = "03" }, new Actividad { Codigo = c2, Accion = "03" } });
             Assert.Empty(actividades.Consultar(c1));

@@ -24,7 +24,7 @@ namespace PuntoVenta.Tests
 
         static void Probar(Action<List<ActividadCliente>> registrar, Func<int?, string, List<ActividadCliente>> consultar)
         {
-            int cliente = Cat.Nuevo("ActividadCliente", "IdCliente");
+            int cliente = Ayuda.Id("ActividadCliente", "IdCliente");
             registrar(new List<ActividadCliente>
             {
                 new ActividadCliente { IdCliente = cliente, Codigo = "552005", Descripcion = "Restaurantes", Accion = "01" },

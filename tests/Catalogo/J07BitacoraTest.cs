@@ -22,7 +22,7 @@ namespace PuntoVenta.Tests
             Assert.Equal("", fila.Usuario);
             Assert.InRange(fila.Fecha.Value, DateTime.Now.AddMinutes(-5), DateTime.Now.AddMinutes(1));
 
-            int id = Cat.Nuevo("Bitacora", "IdBitacora");
+            int id = Ayuda.Id("Bitacora", "IdBitacora");
             string usuario = Cat.Unico("u");
             Assert.Equal(1, bitacora.Insertar(new Bitacora { IdBitacora = id, Accion = "03", Fecha = DateTime.Now, Usuario = usuario, Objeto = "{}" }));
             Assert.Equal(id, Assert.Single(bitacora.Consultar(new Bitacora { Usuario = usuario })).IdBitacora);

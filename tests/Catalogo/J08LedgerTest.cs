@@ -12,7 +12,7 @@ namespace PuntoVenta.Tests
         [Fact]
         public void DetallesDeConfirmacionSeConsultanReportanYEliminan()
         {
-            int idc = Cat.Nuevo("ConfirmacionComprobanteElectronico", "IdConfirmacionComprobanteElectronico");
+            int idc = Ayuda.Id("ConfirmacionComprobanteElectronico", "IdConfirmacionComprobanteElectronico");
             string proveedor = Cat.Unico("P"), receptor = Cat.Unico("R");
             DateTime hoy = DateTime.Today;
             new ConfirmacionComprobanteElectronicoLogicaNegocio().Insertar(new ConfirmacionComprobanteElectronico

@@ -14,8 +14,6 @@ namespace PuntoVenta.Tests
         static readonly Random azar = new Random();
         readonly EmisorFacturaElectronica previo = new EmisorFacturaElectronicaAccesoDatos().Obtener(new EmisorFacturaElectronica { IdEmisorFacturaElectronica = 1 });
 
-        public static int Id(string tabla, string campo) => new UtilidadesLogicaNegocios().ObtenerValorMaximo(tabla, campo, "1 = 1");
-
         public static string Digitos(int n) => string.Concat(Enumerable.Range(0, n).Select(i => azar.Next(10)));
 
         public static ComprobanteElectronico Leer(int? id) => new ComprobanteElectronicoLogicaNegocio().ConsultarPorId(id.Value);
@@ -42,7 +40,7 @@ namespace PuntoVenta.Tests
 
         public static int Item()
         {
-            int id = Id("Item", "IdItem");
+            int id = Ayuda.Id("Item", "IdItem");
             new ItemAccesoDatos().Insertar(new Item { IdItem = id, Nombre = "Articulo " + id, Cabys = "2233445566778", CodigoBarras = "B" + id, Estado = true });
             return id;
         }
@@ -64,7 +62,7 @@ namespace PuntoVenta.Tests
             string numero = u.ConsecutivoCE(int.Parse(tipo), 1, fecha);
             var ce = new ComprobanteElectronico
             {
-                IdComprobanteElectronico = Id("ComprobanteElectronico", "IdComprobanteElectronico"), TipoComprobante = tipo, IdEmitio = idEmitio.ToString(), Fecha = fecha,
+                IdComprobanteElectronico = Ayuda.Id("ComprobanteElectronico", "IdComprobanteElectronico"), TipoComprobante = tipo, IdEmitio = idEmitio.ToString(), Fecha = fecha,
                 Estado = estado, NumeroConsecutivo = numero, Clave = u.ClaveCE(numero, fecha, "3101123456"), XML = xml
             };
             new ComprobanteElectronicoLogicaNegocio().Insertar(ce);
@@ -112,7 +110,7 @@ namespace PuntoVenta.Tests
         // Compra a un proveedor de régimen simplificado con su factura electrónica de compra (08) pendiente
         public static ComprobanteElectronico Compra(string proveedor)
         {
-            int idProveedor = Id("Proveedor", "IdProveedor"), idCompra = Math.Max(Id("Compra", "IdCompra"), Id("CompraItem", "IdCompra"));
+            int idProveedor = Ayuda.Id("Proveedor", "IdProveedor"), idCompra = Math.Max(Ayuda.Id("Compra", "IdCompra"), Ayuda.Id("CompraItem", "IdCompra"));
             new ProveedorAccesoDatos().Insertar(new Proveedor
             {
                 IdProveedor = idProveedor, Nombre = "Finca", TipoIdentificacion = "01", Identificacion = proveedor, CorreoElectronico = "finca@localhost", IdProvincia = 2, IdCanton = 1, IdDistrito = 1

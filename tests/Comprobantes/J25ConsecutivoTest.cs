@@ -14,7 +14,7 @@ namespace PuntoVenta.Tests
             var u = new UtilidadesLogicaNegocios();
             var parametros = new ParametroLogicaNegocio();
             var semilla = parametros.Obtener(new Parametro { IdParametro = 1 });
-            int t = Ce.Id("ConsecutivoComprobanteElectronico", "IdTerminal");
+            int t = Ayuda.Id("ConsecutivoComprobanteElectronico", "IdTerminal");
             var fecha = new DateTime(2024, 3, 5);
             Func<string, int, string, int, string> numero = (local, terminal, tipo, n) => local + terminal.ToString("00000") + tipo + n.ToString("0000000000");
             using (Ce.Emisor())

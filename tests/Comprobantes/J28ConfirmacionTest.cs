@@ -60,7 +60,7 @@ namespace PuntoVenta.Tests
             // Insertar: una clave nueva se guarda, la misma acción no cambia nada, otra acción la actualiza
             var nueva = new ConfirmacionComprobanteElectronico
             {
-                IdConfirmacionComprobanteElectronico = Ce.Id("ConfirmacionComprobanteElectronico", "IdConfirmacionComprobanteElectronico"), Clave = "506" + Ce.Digitos(47),
+                IdConfirmacionComprobanteElectronico = Ayuda.Id("ConfirmacionComprobanteElectronico", "IdConfirmacionComprobanteElectronico"), Clave = "506" + Ce.Digitos(47),
                 IdentificacionProveedor = proveedor, TipoAccion = "1", PendienteDeRevisar = true, FechaDeRegistro = DateTime.Now
             };
             Assert.Equal(1, confirmaciones.Insertar(nueva));

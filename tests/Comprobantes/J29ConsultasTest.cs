@@ -12,7 +12,7 @@ namespace PuntoVenta.Tests
         {
             var c = new ConfirmacionComprobanteElectronico
             {
-                IdConfirmacionComprobanteElectronico = Ce.Id("ConfirmacionComprobanteElectronico", "IdConfirmacionComprobanteElectronico"), Clave = "506" + Ce.Digitos(47),
+                IdConfirmacionComprobanteElectronico = Ayuda.Id("ConfirmacionComprobanteElectronico", "IdConfirmacionComprobanteElectronico"), Clave = "506" + Ce.Digitos(47),
                 TipoComprobante = tipo, IdentificacionProveedor = proveedor, TotalExento = exento, TotalGravado = gravado, TotalImpuesto = impuesto, TotalImpuesto13 = impuesto,
                 TotalComprobante = total, CodigoMoneda = moneda, TipoCambio = 500, FechaDeRegistro = registro
             };

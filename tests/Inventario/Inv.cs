@@ -7,11 +7,6 @@ namespace PuntoVenta.Tests
 {
     static class Inv
     {
-        public static int Id(string tabla, string campo)
-        {
-            return new UtilidadesLogicaNegocios().ObtenerValorMaximo(tabla, campo, "1 = 1");
-        }
-
         public static Item Item(string nombre, decimal? existencias = null, Action<Item> datos = null)
         {
             var item = new Item { Nombre = nombre, Codigo = "C" + Guid.NewGuid().ToString("N").Substring(0, 10), Costo = 10, ImpuestoPorcentaje = 13, Estado = true };
@@ -26,13 +21,5 @@ namespace PuntoVenta.Tests
             return b == null ? 0 : b.Existencias.Value;
         }
 
-        public static void ConParametro(int id, string valor, Action accion)
-        {
-            var logica = new ParametroLogicaNegocio();
-            var antes = logica.Obtener(new Parametro { IdParametro = id });
-            logica.Modificar(new Parametro { IdParametro = id, Valor = valor });
-            try { accion(); }
-            finally { logica.Modificar(antes); }
-        }
     }
 }

@@ -20,7 +20,7 @@ namespace PuntoVenta.Tests
         [Fact]
         public void RegistrarItemConRecetaSucursalYExistencias()
         {
-            var sucursal = new ClienteSucursal { IdCliente = Inv.Id("ClienteSucursal", "IdCliente"), Accion = "01" };
+            var sucursal = new ClienteSucursal { IdCliente = Ayuda.Id("ClienteSucursal", "IdCliente"), Accion = "01" };
             new ClienteSucursalLogicaNegocios().Registrar(sucursal);
             var item = new Item { Nombre = "Combo J09", ListaItemRecetas = new List<ItemReceta> { new ItemReceta { IdItemHijo = Inv.Item("Hijo 1").IdItem } },
                 ListaClienteSucursalItem = new List<ClienteSucursalItem> { new ClienteSucursalItem { IdClienteSucursal = sucursal.IdClienteSucursal, Accion = "01" } } };
@@ -45,19 +45,19 @@ namespace PuntoVenta.Tests
         [Fact]
         public void ConsultasDatosDeCompraYReportes()
         {
-            int proveedor = Inv.Id("Item", "IdProveedor");
+            int proveedor = Ayuda.Id("Item", "IdProveedor");
             string marca = "Zq" + System.Guid.NewGuid().ToString("N").Substring(0, 8);
             var bajo = Inv.Item("CAFE " + marca.ToUpper(), 2, x => { x.Codigo = "COD-" + marca; x.IdProveedor = proveedor; x.ExistenciaMinima = 5; x.MostrarEnMenu = true; x.CodigoProveedor = "P1"; x.CategoriaMenu = "J09"; });
             var alto = Inv.Item("Sobre minimo", 8, x => { x.IdProveedor = proveedor; x.ExistenciaMinima = 5; x.MostrarEnMenu = false; x.CategoriaMenu = "J09"; });
             System.Func<string, string, bool, bool, List<Item>> buscar = (nombre, codigo, like, todo) =>
                 logica.ConsultarConDetalle(new Item { Nombre = nombre, Codigo = codigo }, "10", like, todo);
-            Inv.ConParametro(57, "0", () =>
+            Ayuda.ConParametro(57, "0", () =>
             {
                 Assert.Empty(buscar("cafe " + marca, null, false, false));
                 Assert.Equal(2, buscar(marca.ToUpper(), null, false, true).Single().Existencias);
                 Assert.Single(buscar(null, marca, true, false));
             });
-            Inv.ConParametro(57, "1", () => Assert.Equal(bajo.IdItem, buscar("cafe " + marca, null, false, false).Single().IdItem));
+            Ayuda.ConParametro(57, "1", () => Assert.Equal(bajo.IdItem, buscar("cafe " + marca, null, false, false).Single().IdItem));
             Assert.Single(logica.ConsultarConDetalle(new Item { Nombre = "CAFE" }, "1", false, false));
             Assert.Contains(bajo.IdItem, logica.ObtenerItems(true, true).Select(x => x.IdItem));
             Assert.DoesNotContain(alto.IdItem, logica.ObtenerItems(true, null).Select(x => x.IdItem));

@@ -14,7 +14,7 @@ namespace PuntoVenta.Tests
         {
             var sucursales = new ClienteSucursalLogicaNegocios();
             var items = new ClienteSucursalItemLogicaNegocios();
-            int cliente = Inv.Id("ClienteSucursal", "IdCliente");
+            int cliente = Ayuda.Id("ClienteSucursal", "IdCliente");
             var norte = new ClienteSucursal { IdCliente = cliente, Nombre = "Norte", Estado = true, Accion = "01" };
             var sur = new ClienteSucursal { IdCliente = cliente, Nombre = "Sur", Estado = true, Accion = "01" };
             sucursales.Registrar(norte);
@@ -44,7 +44,7 @@ namespace PuntoVenta.Tests
         public void DescuentosDelClientePorAccion()
         {
             var logica = new DetalleDescuentoClienteLogicaNegocio();
-            int cliente = Inv.Id("DetalleDescuentoCliente", "IdCliente");
+            int cliente = Ayuda.Id("DetalleDescuentoCliente", "IdCliente");
             var d1 = new DetalleDescuentoCliente { IdCliente = cliente, TipoDescuento = "01", Accion = "01" };
             var d2 = new DetalleDescuentoCliente { IdCliente = cliente, TipoDescuento = "02", Accion = "01" };
             logica.RegistrarDetalleDescuentoCliente(d1);

@@ -31,7 +31,7 @@ namespace PuntoVenta.Tests
         [Fact]
         public void SalidaDeInventarioConProveedor()
         {
-            int proveedor = Inv.Id("Item", "IdProveedor");
+            int proveedor = Ayuda.Id("Item", "IdProveedor");
             Item a = Inv.Item("Mov A", 10), b = Inv.Item("Mov B", 10);
             var salida = Mov("02", proveedor, DateTime.Now, null, a, 3, b, 2);
             logica.RegistrarMovimientoInventario(salida, "01");
@@ -43,7 +43,7 @@ namespace PuntoVenta.Tests
         [Fact]
         public void AjustarInventarioFijaExistenciasYParametro36()
         {
-            int proveedor = Inv.Id("Item", "IdProveedor");
+            int proveedor = Ayuda.Id("Item", "IdProveedor");
             var item = Inv.Item("Ajuste", 10);
             var ajuste = Mov("01", null, DateTime.Now, null, item, 5);
             logica.AjustarInventario(ajuste, new Item { IdItem = item.IdItem, Existencias = 12 }, "01");
@@ -54,7 +54,7 @@ namespace PuntoVenta.Tests
             foreach (string valor in new[] { "0", "1" })
             {
                 var otro = Inv.Item("Ajuste " + valor, 10);
-                Inv.ConParametro(36, valor, () =>
+                Ayuda.ConParametro(36, valor, () =>
                 {
                     using (new TransactionScope())
                         logica.AjustarInventario(Mov("01", proveedor, DateTime.Now, null, otro, 5), new Item { IdItem = otro.IdItem, Existencias = 12 }, "01");
@@ -68,7 +68,7 @@ namespace PuntoVenta.Tests
         [Fact]
         public void ReportesYCantidadSegunFecha()
         {
-            int caja = Inv.Id("MovimientoInventario", "IdCaja") + 100;
+            int caja = Ayuda.Id("MovimientoInventario", "IdCaja") + 100;
             Item hijo = Inv.Item("Rep hijo"), padre = Inv.Item("Rep padre", 0);
             new ItemRecetaLogicaNegocios().Registrar(new[] { new ItemReceta { IdItem = padre.IdItem, IdItemHijo = hijo.IdItem } }.ToList());
             var d = new DateTime(2001, 1, 1);
@@ -80,13 +80,13 @@ namespace PuntoVenta.Tests
             Assert.Equal(new[] { padre.IdItem, hijo.IdItem }, t.Rows.Cast<DataRow>().Select(r => (int?)(int)r["iditem"]));
 
             // el padre se vende (2) en una factura cobrada en la caja y en otra anulada; con receta el hijo cuenta lo que consume el padre
-            int factura = Inv.Id("Factura", "IdFactura");
+            int factura = Ayuda.Id("Factura", "IdFactura");
             foreach (var f in new[] { factura, factura + 1 })
             {
                 Sql.Ejecutar("insert into factura (idfactura, fecharegistro, estado) values (@p0, @p1, @p2)", f, d.AddDays(2), f == factura ? "01" : "03");
                 Sql.Ejecutar("insert into facturaitem (idfactura, numerolinea, iditem, cantidad) values (@p0, 1, @p1, 2)", f, padre.IdItem);
             }
-            Sql.Ejecutar("insert into movimientodinero (idmovientodinero, idcaja, idfactura) values (@p0, @p1, @p2)", Inv.Id("MovimientoDinero", "IdMovientoDinero"), caja, factura);
+            Sql.Ejecutar("insert into movimientodinero (idmovientodinero, idcaja, idfactura) values (@p0, @p1, @p2)", Ayuda.Id("MovimientoDinero", "IdMovientoDinero"), caja, factura);
             Func<DataSet, Item, decimal[]> fila = (ds, item) => ds.Tables[0].Select("iditem = " + item.IdItem)
                 .Select(r => new[] { "cantidadvendida", "cantidadmovimientos", "existencias" }.Select(c => Convert.ToDecimal(r[c])).ToArray()).SingleOrDefault();
             var ds1 = lineas.ReporteMovimientoInventarioGeneral(d, d.AddDays(30), true, true, true);

@@ -21,7 +21,7 @@ namespace PuntoVenta.Tests
             var c = logica.CrearCompraItem(item, null);
             Assert.Equal(new object[] { 1m, 100m, 100m, 113m, 0m, 13m, 150m, 150m, "01", "Compra J24", true }, new object[] { c.Cantidad, c.CostoSinImpuesto,
                 c.NuevoCostoSinImp, c.Total, c.DescuentoPorcentaje, c.ImpuestoPorcentaje, c.PrecioItemActualConImp, c.PrecioItemNuevoConImp, c.Accion, c.Comentario, c.ActualizarDatos });
-            c.IdCompra = Inv.Id("CompraItem", "IdCompra");
+            c.IdCompra = Ayuda.Id("CompraItem", "IdCompra");
             c.NumeroLinea = 1;
             c.DescuentoPorcentaje = 5;
             logica.Insertar(c);

@@ -13,20 +13,20 @@ namespace PuntoVenta.Tests
         {
             var mesas = new MesaLogicaNegocios();
             string tipo = Rest.Unico("T");
-            int siguiente = Rest.Id("Mesa", "IdMesa");
+            int siguiente = Ayuda.Id("Mesa", "IdMesa");
             var mesa = new Mesa { Numero = 7, TipoMesa = tipo };
             mesas.RegistrarMesa(mesa, "01");
             Assert.Equal(siguiente, mesa.IdMesa);
             Assert.Equal(7, mesas.Consultar(new Mesa { IdMesa = siguiente }).Single().Numero);
             Assert.Equal(new int?[] { siguiente, Rest.Mesa(tipo).IdMesa }, mesas.Consultar(new Mesa { TipoMesa = tipo }).Select(x => x.IdMesa));
 
-            int idUbicacion = Rest.Id("UbicacionMesa", "IdUbicacionMesa");
+            int idUbicacion = Ayuda.Id("UbicacionMesa", "IdUbicacionMesa");
             new UbicacionMesaAccesoDatos().Insertar(new UbicacionMesa { IdUbicacionMesa = idUbicacion, Descripcion = "Terraza" });
             Assert.Equal("Terraza", new UbicacionMesaLogicaNegocios().Consultar(new UbicacionMesa { IdUbicacionMesa = idUbicacion }).Single().Descripcion);
 
             // Categorías: "01" da el código de dos cifras siguiente, "02" modifica, "03" borra
             var categorias = new CategoriasMenuLogicaNegocios();
-            string codigo = Rest.Id("CategoriaMenu", "CategoriaMenu").ToString("00");
+            string codigo = Ayuda.Id("CategoriaMenu", "CategoriaMenu").ToString("00");
             var categoria = new CategoriasMenu { ImprimirEnPedido = true };
             categorias.Registrar(categoria, "01");
             Assert.Equal(codigo, categoria.CategoriaMenu);

@@ -19,7 +19,7 @@ namespace PuntoVenta.Tests
         public void RegistrarPedidoConLineasYReceta()
         {
             var casado = Rest.Item("Casado J15");
-            int numero = Rest.Id("Proforma", "Numero");
+            int numero = Ayuda.Id("Proforma", "Numero");
             var conReceta = Rest.Linea(casado, 1, 3000);
             conReceta.ListadoProformaItemReceta.Add(new ProformaItemReceta());
             var proforma = Rest.Pedido(Rest.Mesa().IdMesa, "Ana", conReceta, Rest.Linea(Rest.Item("Fresco J15"), 2, 800));
@@ -37,7 +37,7 @@ namespace PuntoVenta.Tests
         {
             var a = Rest.Item("A J15");
             var proforma = Rest.Pedido(Rest.Mesa().IdMesa, "Beto", Rest.Linea(a, 1, 100), Rest.Linea(a, 1, 200), Rest.Linea(a, 1, 300));
-            recetas.Insertar(new ProformaItemReceta { IdProformaItemReceta = Rest.Id("ProformaItemReceta", "IdProformaItemReceta"), IdProformaPadre = proforma.IdProforma, IdProformaItem = 2 });
+            recetas.Insertar(new ProformaItemReceta { IdProformaItemReceta = Ayuda.Id("ProformaItemReceta", "IdProformaItemReceta"), IdProformaPadre = proforma.IdProforma, IdProformaItem = 2 });
             var l = proforma.ListadoProformaItem;
             l[0].accion = "02";
             l[0].Cantidad = 5;

@@ -18,7 +18,7 @@ namespace PuntoVenta.Tests
             foreach (bool mm58 in new[] { false, true })
             {
                 string texto = null;
-                Rest.ConParametro(11, mm58 ? "1" : "0", () => Rest.ConImpresoras(null, "PrefacturaT3", () =>
+                Ayuda.ConParametro(11, mm58 ? "1" : "0", () => Rest.ConImpresoras(null, "PrefacturaT3", () =>
                     texto = Rest.Impreso("PrefacturaT3", () => logica.ImprimirPedidoRestaurantePrefactura(logica.ObtenerDetalle(id)))));
                 var filas = texto.Split('\n');
                 Assert.Contains(filas, x => x.Trim().EndsWith("Informe de Orden"));

@@ -41,7 +41,7 @@ namespace PuntoVenta.Tests
                 Assert.DoesNotContain("Vino", texto);
 
                 proforma.ANombre = "Luis";
-                Rest.ConParametro(11, "1", () => texto = Rest.Impreso("ComandaT3", () => logica.ImprimirComanda(proforma, mesero)));
+                Ayuda.ConParametro(11, "1", () => texto = Rest.Impreso("ComandaT3", () => logica.ImprimirComanda(proforma, mesero)));
                 Assert.Contains("Barra " + mesa.IdMesa + " cliente Luis\n", texto);
                 Assert.Contains("\n1 - Sopa J17 Observaciones: sal\nllevar\n", texto);
 

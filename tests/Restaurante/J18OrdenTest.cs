@@ -13,7 +13,7 @@ namespace PuntoVenta.Tests
         [Fact]
         public void OrdenDeCocinaConDosLineas()
         {
-            int numeroOrden = Rest.Id("Factura", "NumeroOrden") + 5000;
+            int numeroOrden = Ayuda.Id("Factura", "NumeroOrden") + 5000;
             var factura = new Factura { NumeroOrden = numeroOrden, Estado = "01", ModoPago = "01", ANombreDe = "Rita", ListadoFacturaItem = new List<FacturaItem>
             {
                 new FacturaItem { DescripcionItem = "Gallo pinto", TipoCocina = "01", Cantidad = 1, ListadoFacturaItemHijos = { new FacturaItem() } },
@@ -21,7 +21,7 @@ namespace PuntoVenta.Tests
             } };
             int idFactura = new FacturaLogicaNegocio().RegistrarFactura(factura, "01");
             var ordenes = new OrdenLogicaNegocios();
-            var orden = new Orden { IdOrden = Rest.Id("Orden", "IdOrden"), IdFactura = idFactura, Estado = "01", PrioridadDescripcion = "Alta" };
+            var orden = new Orden { IdOrden = Ayuda.Id("Orden", "IdOrden"), IdFactura = idFactura, Estado = "01", PrioridadDescripcion = "Alta" };
             ordenes.Insertar(orden);
             foreach (var linea in factura.ListadoFacturaItem)
                 new OrdenItemLogicaNegocios().Insertar(new OrdenItem { IdOrden = orden.IdOrden, IdFactura = idFactura, NumeroLinea = linea.NumeroLinea });

@@ -15,8 +15,6 @@ namespace PuntoVenta.Tests
     {
         public const string Cocina = @"C:\MIRILIX_System\ImpresoraCocina.txt", Facturar = @"C:\MIRILIX_System\ImpresoraFacturar.txt";
 
-        public static int Id(string tabla, string campo) => new UtilidadesLogicaNegocios().ObtenerValorMaximo(tabla, campo, "1 = 1");
-
         public static string Unico(string prefijo) => prefijo + Guid.NewGuid().ToString("N").Substring(0, 6);
 
         public static Item Item(string nombre, string categoria = null)
@@ -54,14 +52,6 @@ namespace PuntoVenta.Tests
             return new ProformaLogicaNegocio().RegistrarProforma(proforma, "01");
         }
 
-        public static void ConParametro(int id, string valor, Action accion)
-        {
-            var logica = new ParametroLogicaNegocio();
-            var antes = logica.Obtener(new Parametro { IdParametro = id });
-            logica.Modificar(new Parametro { IdParametro = id, Valor = valor });
-            try { accion(); }
-            finally { logica.Modificar(antes); }
-        }
 
         // Pone los archivos de impresora (null = sin archivo), corre la acción y los deja como estaban.
         public static void ConImpresoras(string cocina, string facturar, Action accion)

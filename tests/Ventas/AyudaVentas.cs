@@ -14,11 +14,9 @@ namespace PuntoVenta.Tests
     // Filas propias con ids nuevos y la cola de impresión
     static class AyudaVentas
     {
-        public static int Id(string tabla, string campo) => new UtilidadesLogicaNegocios().ObtenerValorMaximo(tabla, campo, "1 = 1");
-
         public static int Item(decimal existencias, string cabys = "2233445566778")
         {
-            int id = Id("Item", "IdItem");
+            int id = Ayuda.Id("Item", "IdItem");
             new ItemLogicaNegocio().Insertar(new Item { IdItem = id, Nombre = "Articulo " + id, Cabys = cabys, Estado = true });
             new BodegaInventarioLogicaNegocio().RegistrarBodegaInventario(new BodegaInventario { IdBodega = 1, IdItem = id }, existencias, true);
             return id;
@@ -37,7 +35,7 @@ namespace PuntoVenta.Tests
         public static Caja Caja(string estado = "01", string login = null)
         {
             login = login ?? Usuario();
-            var caja = new Caja { IdCaja = Id("Caja", "IdCaja"), IdTerminal = 1, Login = login, Estado = estado, Usuario = new Usuario { Login = login } };
+            var caja = new Caja { IdCaja = Ayuda.Id("Caja", "IdCaja"), IdTerminal = 1, Login = login, Estado = estado, Usuario = new Usuario { Login = login } };
             new CajaAccesoDatos().Insertar(caja);
             return caja;
         }
@@ -45,10 +43,10 @@ namespace PuntoVenta.Tests
         // Factura a crédito de una línea con su cuenta por cobrar (no toca inventario)
         public static Factura FacturaCredito(int? idItem, decimal cantidad, decimal total)
         {
-            var factura = new Factura { IdFactura = Id("Factura", "IdFactura"), Numero = Id("Factura", "Numero"), ModoPago = "02", Estado = "01", Total = total, FechaRegistro = DateTime.Now };
+            var factura = new Factura { IdFactura = Ayuda.Id("Factura", "IdFactura"), Numero = Ayuda.Id("Factura", "Numero"), ModoPago = "02", Estado = "01", Total = total, FechaRegistro = DateTime.Now };
             new FacturaAccesoDatos().Insertar(factura);
             new FacturaItemAccesoDatos().Insertar(new FacturaItem { IdFactura = factura.IdFactura, NumeroLinea = 1, IdItem = idItem, Cantidad = cantidad, Total = total });
-            new CuentaPorCobrarAccesoDatos().Insertar(new CuentaPorCobrar { IdCuentaPorCobrar = Id("CuentaPorCobrar", "IdCuentaPorCobrar"), IdFactura = factura.IdFactura, Saldo = total, Estado = "01" });
+            new CuentaPorCobrarAccesoDatos().Insertar(new CuentaPorCobrar { IdCuentaPorCobrar = Ayuda.Id("CuentaPorCobrar", "IdCuentaPorCobrar"), IdFactura = factura.IdFactura, Saldo = total, Estado = "01" });
             return factura;
         }
 

@@ -19,7 +19,7 @@ namespace PuntoVenta.Tests
             try
             {
                 var caja = AyudaVentas.Caja();
-                int idFactura = AyudaVentas.Id("Factura", "IdFactura");
+                int idFactura = Ayuda.Id("Factura", "IdFactura");
                 var ln = new MovimientoDineroLogicaNegocio();
                 DateTime ahora = DateTime.Now;
 

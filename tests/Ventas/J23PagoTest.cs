@@ -12,10 +12,10 @@ namespace PuntoVenta.Tests
         [Fact]
         public void RegistrarPago_RebajaLasCuentasPorPagarQuePaga()
         {
-            int idProveedor = AyudaVentas.Id("Proveedor", "IdProveedor");
+            int idProveedor = Ayuda.Id("Proveedor", "IdProveedor");
             int Cuenta(decimal saldo)
             {
-                var cuenta = new CuentaPorPagar { IdCuentaPorPagar = AyudaVentas.Id("CuentaPorPagar", "IdCuentaPorPagar"), IdProveedor = idProveedor, Saldo = saldo };
+                var cuenta = new CuentaPorPagar { IdCuentaPorPagar = Ayuda.Id("CuentaPorPagar", "IdCuentaPorPagar"), IdProveedor = idProveedor, Saldo = saldo };
                 new CuentaPorPagarAccesoDatos().Insertar(cuenta);
                 return cuenta.IdCuentaPorPagar.Value;
             }

@@ -164,8 +164,9 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
         public void HaciendaCRI_Desconectar(string accessToken)
         {
-            bool produccion = HaciendaProduccion();
-            Dictionary<string, string> datos = new Dictionary<string, string> { { "client_id", produccion ? "api-prod" : "api-stag" } };
+            string clienteId;
+            string direccion = TokenHacienda.DireccionIdP("logout", out clienteId);
+            Dictionary<string, string> datos = new Dictionary<string, string> { { "client_id", clienteId } };
             string refresco = TokenHacienda.ObtenerRefreshToken(accessToken);
             if (refresco != null)
             {
@@ -174,8 +175,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             try
             {
                 using (HttpClient cliente = ClienteHacienda(accessToken))
-                using (cliente.PostAsync("https://idp.comprobanteselectronicos.go.cr/auth/realms/" + (produccion ? "rut" : "rut-stag")
-                    + "/protocol/openid-connect/logout", new FormUrlEncodedContent(datos)).Result)
+                using (cliente.PostAsync(direccion, new FormUrlEncodedContent(datos)).Result)
                 {
                 }
             }
@@ -209,15 +209,9 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             }
         }
 
-        private static bool HaciendaProduccion()
-        {
-            Parametro servidor = new ParametroLogicaNegocio().Obtener(new Parametro() { IdParametro = 3 });
-            return servidor != null && servidor.Valor == "1";
-        }
-
         private static string DireccionRecepcion()
         {
-            return HaciendaProduccion() ? "https://api.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/"
+            return TokenHacienda.Produccion() ? "https://api.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/"
                 : "https://api-sandbox.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/";
         }
 

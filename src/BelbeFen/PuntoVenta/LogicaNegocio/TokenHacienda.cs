@@ -26,23 +26,41 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             return accessToken != null && refrescos.TryRemove(accessToken, out refresco) ? refresco : null;
         }
 
+        /// <summary>
+        /// Ambiente de producción de Hacienda si el Parametro 3 es "1"
+        /// </summary>
+        internal static bool Produccion()
+        {
+            Parametro servidor = new ParametroLogicaNegocio().Obtener(new Parametro { IdParametro = 3 });
+            return servidor != null && servidor.Valor == "1";
+        }
+
+        /// <summary>
+        /// Dirección del IdP para la acción (token, logout) y client_id del ambiente
+        /// </summary>
+        internal static string DireccionIdP(string accion, out string clienteId)
+        {
+            bool produccion = Produccion();
+            clienteId = produccion ? "api-prod" : "api-stag";
+            return "https://idp.comprobanteselectronicos.go.cr/auth/realms/" + (produccion ? "rut" : "rut-stag") + "/protocol/openid-connect/" + accion;
+        }
+
         public void GetTokenHacienda(string usuario, string contrasenna)
         {
             accessToken = null;
-            Parametro servidor = new ParametroLogicaNegocio().Obtener(new Parametro { IdParametro = 3 });
-            bool produccion = servidor != null && servidor.Valor == "1";
+            string clienteId;
+            string direccion = DireccionIdP("token", out clienteId);
             FormUrlEncodedContent datos = new FormUrlEncodedContent(new Dictionary<string, string>
             {
                 { "grant_type", "password" },
-                { "client_id", produccion ? "api-prod" : "api-stag" },
+                { "client_id", clienteId },
                 { "username", usuario },
                 { "password", contrasenna }
             });
             try
             {
                 using (HttpClient cliente = Comun.Utilidades.ObtenerHttpClient())
-                using (HttpResponseMessage respuesta = cliente.PostAsync("https://idp.comprobanteselectronicos.go.cr/auth/realms/"
-                    + (produccion ? "rut" : "rut-stag") + "/protocol/openid-connect/token", datos).Result)
+                using (HttpResponseMessage respuesta = cliente.PostAsync(direccion, datos).Result)
                 {
                     if (respuesta.IsSuccessStatusCode)
                     {
