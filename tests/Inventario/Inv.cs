@@ -20,6 +20,5 @@ namespace PuntoVenta.Tests
             var b = new BelbeFen.PuntoVenta.AccesoDatos.BodegaInventarioAccesoDatos().Obtener(new BodegaInventario { IdBodega = 1, IdItem = idItem });
             return b == null ? 0 : b.Existencias.Value;
         }
-
     }
 }
