@@ -173,7 +173,7 @@ namespace LogicaNegocios
                             ingredientesExtra = "";
                             foreach (var extra2 in itemOrden.ListadoFacturaItemExtras)
                             {
-                                ingredientesExtra += extra2.DescripcionItem;
+                                ingredientesExtra = extra2.DescripcionItem;
                                 printer.Append("    Cantidad: " + extra2.Cantidad + " - " + ingredientesExtra);
                             }
                             #endregion

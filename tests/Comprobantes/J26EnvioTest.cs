@@ -46,9 +46,12 @@ namespace PuntoVenta.Tests
                 var xml = XElement.Parse(Aceptado(ce.IdComprobanteElectronico, V44 + "tiqueteElectronico").XML);
                 Assert.Equal("2260.00000", xml.Descendants().Single(e => e.Name.LocalName == "TotalComprobante").Value);
 
+                // La nota de hoy sobre un tiquete de hace tres días lleva la fecha de hoy en la clave
                 tiquete.notaCliente = Ce.Nota("03", tiquete, false);
+                tiquete.FechaRegistro = DateTime.Now.AddDays(-3);
                 numero = u.ConsecutivoCE(3, 1, DateTime.Now);
                 ce = ln.RegistrarComprobanteElectronico(tiquete, numero, 3);
+                Assert.Equal(DateTime.Now.ToString("ddMMyy"), ce.Clave.Substring(3, 6));
                 Aceptado(ce.IdComprobanteElectronico, V44 + "notaCreditoElectronica");
                 var nota = new NotaClienteLogicaNegocio().Obtener(new NotaCliente { IdNotaCliente = tiquete.notaCliente.IdNotaCliente });
                 Assert.Equal(("03", ce.Clave, numero), (nota.EstadoHacienda, nota.Clave, nota.NumeroComprobanteElectronico));

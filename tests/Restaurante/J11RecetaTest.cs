@@ -31,7 +31,17 @@ namespace PuntoVenta.Tests
             var nueva = recetas.Consultar(new ItemReceta { IdItem = combo }).Single();
             Assert.Equal(papas, nueva.IdItemHijo);
             Assert.Equal("Ensalada J11", nueva.ListaItemRecetaIntercambiable.Single().NombreItem);
-            Assert.Empty(new ItemRecetaIntercambiableLogicaNegocios().Consultar(new ItemRecetaIntercambiable { IdItemIntercambiable = yuca }));
+            var intercambiables = new ItemRecetaIntercambiableLogicaNegocios();
+            Assert.Empty(intercambiables.Consultar(new ItemRecetaIntercambiable { IdItemIntercambiable = yuca }));
+
+            // Intercambiables guardados aparte, cada uno con su id; y se borran uno a uno, como la línea de receta
+            intercambiables.Registrar(new List<ItemRecetaIntercambiable> { new ItemRecetaIntercambiable { IdItemReceta = nueva.IdItemReceta, IdItemIntercambiable = yuca } });
+            var otros = intercambiables.Consultar(new ItemRecetaIntercambiable { IdItemReceta = nueva.IdItemReceta });
+            Assert.Equal(new[] { "Ensalada J11", "Yuca J11" }, otros.Select(x => x.NombreItem));
+            intercambiables.Eliminar(otros[1]);
+            recetas.Eliminar(nueva);
+            Assert.Empty(recetas.Consultar(new ItemReceta { IdItem = combo }));
+            Assert.Equal("Ensalada J11", intercambiables.Consultar(new ItemRecetaIntercambiable { IdItemReceta = nueva.IdItemReceta }).Single().NombreItem);
         }
     }
 }

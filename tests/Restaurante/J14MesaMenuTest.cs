@@ -19,6 +19,8 @@ namespace PuntoVenta.Tests
             Assert.Equal(siguiente, mesa.IdMesa);
             Assert.Equal(7, mesas.Consultar(new Mesa { IdMesa = siguiente }).Single().Numero);
             Assert.Equal(new int?[] { siguiente, Rest.Mesa(tipo).IdMesa }, mesas.Consultar(new Mesa { TipoMesa = tipo }).Select(x => x.IdMesa));
+            mesas.Eliminar(mesa);
+            Assert.Empty(mesas.Consultar(new Mesa { IdMesa = siguiente }));
 
             int idUbicacion = Ayuda.Id("UbicacionMesa", "IdUbicacionMesa");
             new UbicacionMesaAccesoDatos().Insertar(new UbicacionMesa { IdUbicacionMesa = idUbicacion, Descripcion = "Terraza" });
@@ -31,7 +33,10 @@ namespace PuntoVenta.Tests
             categorias.Registrar(categoria, "01");
             Assert.Equal(codigo, categoria.CategoriaMenu);
             Assert.True(categorias.Obtener(categoria).ImprimirEnPedido);
-            Assert.Equal((int.Parse(codigo) + 1).ToString("00"), Rest.Categoria(null));
+            string otra = (int.Parse(codigo) + 1).ToString("00");
+            Assert.Equal(otra, Rest.Categoria(null));
+            categorias.Eliminar(new CategoriasMenu { CategoriaMenu = otra });
+            Assert.Null(categorias.Obtener(new CategoriasMenu { CategoriaMenu = otra }));
             categoria.ImprimirEnPedido = false;
             categorias.Registrar(categoria, "02");
             Assert.Contains(categorias.Consultar(new CategoriasMenu { ImprimirEnPedido = false }), x => x.CategoriaMenu == codigo);

@@ -58,11 +58,13 @@ namespace PuntoVenta.Tests
             Assert.Equal(new[] { "01|", "05|Se cayo", "01|" }, leidas.Select(x => x.Estado + "|" + x.RazonAnulacion));
             Assert.Equal(4, recetas.Consultar(new ProformaItemReceta { IdProformaPadre = proforma.IdProforma }).Single().IdProformaItem);
 
-            // Si viene de otra proforma: borra todas las líneas y vuelve a insertar las dadas
+            // Si viene de otra proforma: borra todas las líneas con sus recetas y vuelve a insertar las dadas
             proforma.VieneDeProforma = true;
             proforma.ListadoProformaItem = new List<ProformaItem> { Rest.Linea(a, 9, 10) };
+            proforma.ListadoProformaItem[0].ListadoProformaItemReceta.Add(new ProformaItemReceta());
             logica.RegistrarProforma(proforma, "02");
             Assert.Equal(9, lineas.Consultar(new ProformaItem { IdProforma = proforma.IdProforma }, null).Single().Cantidad);
+            Assert.Equal(1, recetas.Consultar(new ProformaItemReceta { IdProformaPadre = proforma.IdProforma }).Single().IdProformaItem);
         }
 
         [Fact]

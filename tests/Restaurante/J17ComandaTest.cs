@@ -78,7 +78,7 @@ namespace PuntoVenta.Tests
                 new FacturaItem { TipoCocina = "01", DescripcionItem = "Hamburguesa*", Cantidad = 2, Obaservaciones = "sin cebolla",
                     ListadoFacturaItemHijos = { new FacturaItem { DescripcionItem = "Pan" },
                         new FacturaItem { DescripcionItem = "Yuca", ItemReceta = new ItemReceta { ItemRecetaIntercambiable = new ItemRecetaIntercambiable() } } },
-                    ListadoFacturaItemExtras = { new FacturaItem { DescripcionItem = "Queso", Cantidad = 1 } } },
+                    ListadoFacturaItemExtras = { new FacturaItem { DescripcionItem = "Queso", Cantidad = 1 }, new FacturaItem { DescripcionItem = "Natilla", Cantidad = 2 } } },
                 new FacturaItem { TipoCocina = "02", Item = new Item { Nombre = "Helado*" }, DescripcionItem = "x", Cantidad = 1 },
                 new FacturaItem { DescripcionItem = "Refresco", Cantidad = 1 },
                 new FacturaItem { TipoCocina = "01", DescripcionItem = "Papas", Cantidad = 1 }
@@ -90,7 +90,7 @@ namespace PuntoVenta.Tests
                 Assert.Equal(2, tiquetes.Length);
                 Assert.Contains("Orden Cocina\n\x1B" + "a\0Num:77\nUrgente\nCliente Rita\n", tiquetes[0]);
                 Assert.Contains("Cajero: Pepe\n", tiquetes[0]);
-                Assert.Contains("\n2 - Hamburguesa Obs: sin cebolla.\n    Pan\n    --Yuca\nExtras:\n    Cantidad: 1 - Queso\n", tiquetes[0]);
+                Assert.Contains("\n2 - Hamburguesa Obs: sin cebolla.\n    Pan\n    --Yuca\nExtras:\n    Cantidad: 1 - Queso\n    Cantidad: 2 - Natilla\n", tiquetes[0]);
                 Assert.Contains("\n1 - Papas\n", tiquetes[0]);
                 Assert.Contains("Orden Heladería\n", tiquetes[1]);
                 Assert.Contains("\n1 - Helado\n", tiquetes[1]);

@@ -10,8 +10,7 @@ namespace LogicaNegocios.Restaurante {
             return new CategoriasMenuAccesoDatos().Modificar(categoriasMenu);
         }
         public int Eliminar(CategoriasMenu categoriasMenu) {
-            new CategoriasMenuAccesoDatos();
-            return 1;
+            return new CategoriasMenuAccesoDatos().Eliminar(categoriasMenu);
         }
         public List<CategoriasMenu> Consultar(CategoriasMenu categoriasMenu) {
             return new CategoriasMenuAccesoDatos().Consultar(categoriasMenu);

@@ -15,8 +15,7 @@ namespace LogicaNegocios.Restaurante {
             return new ItemRecetaAccesoDatos().Modificar(itemReceta);
         }
         public int Eliminar(ItemReceta itemReceta) {
-            new ItemRecetaAccesoDatos();
-            return 1;
+            return new ItemRecetaAccesoDatos().Eliminar(itemReceta);
         }
         public int EliminarPorItem(int idItem) {
             return new ItemRecetaAccesoDatos().EliminarPorItem(idItem);

@@ -12,8 +12,7 @@ namespace LogicaNegocios.Restaurante {
             return new MesaAccesoDatos().Modificar(mesa);
         }
         public int Eliminar(Mesa mesa) {
-            new MesaAccesoDatos();
-            return 1;
+            return new MesaAccesoDatos().Eliminar(mesa);
         }
         public List<Mesa> Consultar(Mesa mesa) {
             return new MesaAccesoDatos().Consultar(mesa);

@@ -20,7 +20,7 @@ namespace LogicaNegocios.Ventas
         public int Eliminar(Entidades.Ventas.ItemRecetaIntercambiable itemRecetaIntercambiable)
         {
             ItemRecetaIntercambiableAccesoDatos itemRecetaIntercambiableAccesoDatos = new ItemRecetaIntercambiableAccesoDatos();
-            return 1;
+            return itemRecetaIntercambiableAccesoDatos.Eliminar(itemRecetaIntercambiable);
         }
 
         public int EliminarPorItemReceta(int idItem)
@@ -47,6 +47,15 @@ namespace LogicaNegocios.Ventas
         {
             ItemRecetaIntercambiableAccesoDatos itemRecetaIntercambiableAccesoDatos = new ItemRecetaIntercambiableAccesoDatos();
             UtilidadesLogicaNegocios utilidadesLogicaNegocios = new UtilidadesLogicaNegocios();
+            using (TransactionScope transactionScope = new TransactionScope())
+            {
+                foreach (ItemRecetaIntercambiable item in listaItemRecetaIntercambiable)
+                {
+                    item.IdItemRecetaIntercambiable = utilidadesLogicaNegocios.ObtenerValorMaximo("ItemRecetaIntercambiable", "IdItemRecetaIntercambiable", "1 = 1");
+                    itemRecetaIntercambiableAccesoDatos.Insertar(item);
+                }
+                transactionScope.Complete();
+            }
         }
 
         public void ElimarPorItemReceta(List<Entidades.Restaurante.ItemReceta> listaItemReceta)

@@ -10,6 +10,7 @@ namespace BelbeFen.PuntoVenta.AccesoDatos
     {
         public int EliminarPorIdProforma(int idProforma)
         {
+            Sql.Ejecutar("delete from proformaitemreceta where idproformapadre = @p0", idProforma);
             return Sql.Ejecutar("delete from proformaitem where idproforma = @p0", idProforma);
         }
 

@@ -129,7 +129,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 ce.Fecha = factura.notaCliente.FechaRegistro;
             }
             ce.Estado = "01";
-            ce.Clave = utilidadesLogicaNegocios.ClaveCE(numeroConsecutivo, factura.FechaRegistro.Value, emisorFacturaElectronica.Identificacion);
+            ce.Clave = utilidadesLogicaNegocios.ClaveCE(numeroConsecutivo, ce.Fecha.Value, emisorFacturaElectronica.Identificacion);
             ce.NumeroConsecutivo = numeroConsecutivo;
 
             TokenHacienda token = new TokenHacienda();
