@@ -6,7 +6,8 @@ cd "$(dirname "$0")"
 pg_lsclusters -h | grep -q online || pg_ctlcluster "$(pg_lsclusters -h | awk 'NR==1{print $1}')" main start
 psql_su() { su postgres -c "psql -q -v ON_ERROR_STOP=1 $*"; }
 psql_su "-c \"do \\\$\\\$ begin if not exists (select from pg_roles where rolname = 'puntoventa') then create role puntoventa login createdb password 'puntoventa'; end if; end \\\$\\\$\"" >/dev/null
-BASE=${BASE:-puntoventa}; PUERTO=${PUERTO:-8089}; SMTP_PUERTO=${SMTP_PUERTO:-2525}; IMAP_PUERTO=${IMAP_PUERTO:-1143}
+# Los mismos que tests/App.config y example/App.config
+BASE=puntoventa; PUERTO=8089; SMTP_PUERTO=2525; IMAP_PUERTO=1143
 for base in $BASE ${BASE}_nube; do
   psql_su "-c 'drop database if exists $base' -c 'create database $base owner puntoventa'" 2>/dev/null
   for f in db/*.sql; do PGPASSWORD=puntoventa psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U puntoventa -d $base -f "$f" >/dev/null; done

@@ -12,7 +12,7 @@ namespace Comun
         /// <summary>
         /// Cambia la dirección real por la configurada: cada appSetting cuya clave empieza con "http" es una dirección base real y su valor la que la sustituye
         /// </summary>
-        public static string Direccion(string url)
+        private static string Direccion(string url)
         {
             if (string.IsNullOrEmpty(url))
             {

@@ -47,11 +47,11 @@ namespace LogicaNegocios
             {
                 Entidades.RootCedulaGOMETA rootGometa = null;
                 // Buscar en API GOMETA
-                HttpClient client = new HttpClient();
+                HttpClient client = Comun.Utilidades.ObtenerHttpClient();
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                 try
                 {
-                    Task<HttpResponseMessage> response = client.GetAsync(Comun.Utilidades.Direccion("http://apis.gometa.org/cedulas/") + cedula);
+                    Task<HttpResponseMessage> response = client.GetAsync("http://apis.gometa.org/cedulas/" + cedula);
                     if (response.Result.IsSuccessStatusCode)
                     {
                         var resultado = response.Result.Content.ReadAsStringAsync().Result;

@@ -1,4 +1,4 @@
-// Sustituto de FirmaXadesNet.Signature.SignatureDocument (FirmaXadesNet no está en NuGet), puesto en el espacio
+// Sustituto de FirmaXadesNet.Signature.SignatureDocument (FirmaXadesNet no se sirve en NuGet), puesto en el espacio
 // FirmaXadesNet porque el código lo nombra sin importar FirmaXadesNet.Signature.
 using System.Xml;
 

@@ -1,4 +1,4 @@
-// Sustituto de FirmaXadesNet.XadesService (FirmaXadesNet no está en NuGet): firma XAdES envolvente real con
+// Sustituto de FirmaXadesNet.XadesService (FirmaXadesNet no se sirve en NuGet): firma XAdES envolvente real con
 // SignedXml (RSA del certificado, referencia "" al documento y otra a las SignedProperties de XAdES).
 using System;
 using System.Globalization;

@@ -432,7 +432,7 @@ namespace HaciendaServidor
             };
             if (datos["hacienda"]?[cedula] is JObject contribuyente)
             {
-                foreach (var campo in new[] { "nombre", "tipoIdentificacion", "regimen", "situacion", "actividades" })
+                foreach (var campo in new[] { "nombre", "tipoIdentificacion", "actividades" })
                 {
                     respuesta[campo] = contribuyente[campo];
                 }

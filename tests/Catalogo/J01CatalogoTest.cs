@@ -12,7 +12,7 @@ namespace PuntoVenta.Tests
         {
             var locales = new LocalLogicaNegocio();
             int id = Ayuda.Id("Local", "IdLocal");
-            string nombre = Cat.Unico("Local ");
+            string nombre = Ayuda.Unico("Local ");
             Assert.Equal(1, locales.Insertar(new Local { IdLocal = id, Nombre = nombre, Direccion = "Heredia", EmiteFacturaElectronica = true, Host = "smtp.local", Puerto = 587, EnableSsl = true }));
             Assert.True(locales.Existe(new Local { IdLocal = id }));
             Local leido = locales.Obtener(new Local { IdLocal = id });
@@ -25,7 +25,7 @@ namespace PuntoVenta.Tests
             Assert.Contains(locales.ObtenerTodos(), l => l.IdLocal == id && l.Nombre == nombre + "b");
 
             var usuariosLocal = new UsuarioLocalLogicaNegocio();
-            string login = Cat.Unico("u");
+            string login = Ayuda.Unico("u");
             usuariosLocal.Insertar(new UsuarioLocal { Login = login, IdLocal = id });
             Assert.Equal(login, Assert.Single(usuariosLocal.Consultar(new UsuarioLocal { IdLocal = id })).Login);
             Assert.Contains(usuariosLocal.ObtenerTodos(), u => u.Login == login && u.IdLocal == id);
@@ -37,7 +37,7 @@ namespace PuntoVenta.Tests
 
             var parametros = new ParametroLogicaNegocio();
             int idParametro = Ayuda.Id("Parametro", "IdParametro");
-            string valor = Cat.Unico("v");
+            string valor = Ayuda.Unico("v");
             parametros.Insertar(new Parametro { IdParametro = idParametro, Valor = valor });
             Assert.Equal(idParametro, Assert.Single(parametros.Consultar(new Parametro { Valor = valor })).IdParametro);
             parametros.Modificar(new Parametro { IdParametro = idParametro, Valor = "1" });

@@ -23,7 +23,7 @@ namespace PuntoVenta.Tests
         public void RegistrarUsuarioGuardaSusPerfilesYLosReemplaza()
         {
             var usuarios = new UsuarioLogicaNegocio();
-            string login = Cat.Unico("o'"), otro = Cat.Unico("u");
+            string login = Ayuda.Unico("o'"), otro = Ayuda.Unico("u");
             usuarios.RegistrarUsuario(new Usuario { Login = login, Nombre = "Ana", ListaUsuarioPerfil = Perfiles(login, 1, 2) }, "01");
             usuarios.RegistrarUsuario(new Usuario { Login = otro, Nombre = "Luis", ListaUsuarioPerfil = Perfiles(otro, 2) }, "01");
             Assert.Equal("Ana", usuarios.Obtener(new Usuario { Login = login }).Nombre);
@@ -43,7 +43,7 @@ namespace PuntoVenta.Tests
         public void RegistrarUsuarioNoGuardaNadaSiFallaUnPerfil()
         {
             var usuarios = new UsuarioLogicaNegocio();
-            string login = Cat.Unico("u");
+            string login = Ayuda.Unico("u");
             var lista = Perfiles(login, 1);
             lista.Add(new UsuarioPerfil { Login = login, Permiso = true });
             Assert.ThrowsAny<Exception>(() => usuarios.RegistrarUsuario(new Usuario { Login = login, Nombre = "X", ListaUsuarioPerfil = lista }, "01"));

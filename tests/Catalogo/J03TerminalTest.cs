@@ -10,8 +10,8 @@ namespace PuntoVenta.Tests
         public void RegistrarTerminalDaIdNuevoModificaYElimina()
         {
             var terminales = new TerminalLogicaNegocio();
-            var a = new Terminal { Nombre = Cat.Unico("Caja ") };
-            var b = new Terminal { Nombre = Cat.Unico("Caja ") };
+            var a = new Terminal { Nombre = Ayuda.Unico("Caja ") };
+            var b = new Terminal { Nombre = Ayuda.Unico("Caja ") };
             int esperado = Ayuda.Id("Terminal", "IdTerminal");
             terminales.RegistrarTerminal(a, "01");
             terminales.RegistrarTerminal(b, "01");

@@ -13,7 +13,7 @@ namespace PuntoVenta.Tests
         {
             var proveedores = new ProveedorLogicaNegocio();
             int esperado = Ayuda.Id("Proveedor", "IdProveedor");
-            var p = new Proveedor { Nombre = "Distribuidora", TipoIdentificacion = "02", Identificacion = Cat.Unico("3101"), CorreoElectronico = "ventas@dist.cr", IdProvincia = 1 };
+            var p = new Proveedor { Nombre = "Distribuidora", TipoIdentificacion = "02", Identificacion = Ayuda.Unico("3101"), CorreoElectronico = "ventas@dist.cr", IdProvincia = 1 };
             proveedores.RegistrarProveedor(p, "01");
             Assert.Equal(esperado, p.IdProveedor);
             Proveedor leido = proveedores.Obtener(new Proveedor { IdProveedor = esperado });
@@ -30,7 +30,7 @@ namespace PuntoVenta.Tests
         public void ProveedoresYReceptoresSalenDeLasConfirmaciones()
         {
             var proveedores = new ProveedorLogicaNegocio();
-            string registrado = Cat.Unico("A"), sinRegistrar = Cat.Unico("B"), receptorA = Cat.Unico("RA"), receptorB = Cat.Unico("RB");
+            string registrado = Ayuda.Unico("A"), sinRegistrar = Ayuda.Unico("B"), receptorA = Ayuda.Unico("RA"), receptorB = Ayuda.Unico("RB");
             proveedores.RegistrarProveedor(new Proveedor { Nombre = "Registrado SA", Identificacion = registrado }, "01");
             Confirmar(registrado, "Nombre en el XML", receptorA);
             Confirmar(registrado, "Nombre en el XML", receptorA);
@@ -49,7 +49,7 @@ namespace PuntoVenta.Tests
             new ConfirmacionComprobanteElectronicoLogicaNegocio().Insertar(new ConfirmacionComprobanteElectronico
             {
                 IdConfirmacionComprobanteElectronico = Ayuda.Id("ConfirmacionComprobanteElectronico", "IdConfirmacionComprobanteElectronico"),
-                Clave = Cat.Unico("clave"), TipoComprobante = "01", FechaEmision = DateTime.Today, FechaDeRegistro = DateTime.Now,
+                Clave = Ayuda.Unico("clave"), TipoComprobante = "01", FechaEmision = DateTime.Today, FechaDeRegistro = DateTime.Now,
                 IdentificacionProveedor = proveedor, NombreProveedor = nombre, ReceptorIdentificacion = receptor, TipoAccion = "05"
             });
         }

@@ -15,7 +15,7 @@ namespace PuntoVenta.Tests
             var emisores = new EmisorFacturaElectronicaLogicaNegocio();
             var actividades = new ActividadLogicaNegocios();
             int id = Ayuda.Id("EmisorFacturaElectronica", "IdEmisorFacturaElectronica");
-            string c1 = Cat.Unico("A"), c2 = Cat.Unico("B");
+            string c1 = Ayuda.Unico("A"), c2 = Ayuda.Unico("B");
             var emisor = new EmisorFacturaElectronica
             {
                 IdEmisorFacturaElectronica = id, TipoIdentificacion = "02", Identificacion = "3101123456", NombreComercial = "Soda",

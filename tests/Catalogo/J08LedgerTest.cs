@@ -13,11 +13,11 @@ namespace PuntoVenta.Tests
         public void DetallesDeConfirmacionSeConsultanReportanYEliminan()
         {
             int idc = Ayuda.Id("ConfirmacionComprobanteElectronico", "IdConfirmacionComprobanteElectronico");
-            string proveedor = Cat.Unico("P"), receptor = Cat.Unico("R");
+            string proveedor = Ayuda.Unico("P"), receptor = Ayuda.Unico("R");
             DateTime hoy = DateTime.Today;
             new ConfirmacionComprobanteElectronicoLogicaNegocio().Insertar(new ConfirmacionComprobanteElectronico
             {
-                IdConfirmacionComprobanteElectronico = idc, Clave = Cat.Unico("clave"), TipoComprobante = "01", FechaEmision = hoy.AddDays(-2),
+                IdConfirmacionComprobanteElectronico = idc, Clave = Ayuda.Unico("clave"), TipoComprobante = "01", FechaEmision = hoy.AddDays(-2),
                 FechaDeRegistro = hoy.AddHours(10), IdentificacionProveedor = proveedor, ReceptorIdentificacion = receptor,
                 TipoAccion = "05", TipoConfirmacionComprobanteElectronico = "05", TotalComprobante = 1130m
             });

@@ -14,11 +14,5 @@ namespace PuntoVenta.Tests
             new ItemLogicaNegocio().RegistrarItem(item, "01", existencias != null, existencias ?? 0);
             return item;
         }
-
-        public static decimal Existencias(int? idItem)
-        {
-            var b = new BelbeFen.PuntoVenta.AccesoDatos.BodegaInventarioAccesoDatos().Obtener(new BodegaInventario { IdBodega = 1, IdItem = idItem });
-            return b == null ? 0 : b.Existencias.Value;
-        }
     }
 }

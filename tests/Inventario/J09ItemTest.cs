@@ -27,7 +27,7 @@ namespace PuntoVenta.Tests
             logica.RegistrarItem(item, "01", true, 7);
             Assert.Equal(item.ListaItemRecetas[0].IdItemHijo, Hijo(item));
             Assert.Equal(sucursal.IdClienteSucursal, new ClienteSucursalItemLogicaNegocios().Obtener(null, null, item.IdItem).Single().IdClienteSucursal);
-            Assert.Equal(7, Inv.Existencias(item.IdItem));
+            Assert.Equal(7, Ayuda.Existencias(item.IdItem));
 
             // "02" modifica, cambia la receta y fija (no suma) las existencias; "03" elimina sin tocarlas
             item.Nombre = "Combo J09 b";
@@ -36,10 +36,10 @@ namespace PuntoVenta.Tests
             logica.RegistrarItem(item, "02", true, 3);
             Assert.Equal("Combo J09 b", logica.Obtener(new Item { IdItem = item.IdItem }).Nombre);
             Assert.Equal(item.ListaItemRecetas[0].IdItemHijo, Hijo(item));
-            Assert.Equal(3, Inv.Existencias(item.IdItem));
+            Assert.Equal(3, Ayuda.Existencias(item.IdItem));
             logica.RegistrarItem(item, "03", true, 99);
             Assert.Null(logica.Obtener(new Item { IdItem = item.IdItem }));
-            Assert.Equal(3, Inv.Existencias(item.IdItem));
+            Assert.Equal(3, Ayuda.Existencias(item.IdItem));
         }
 
         [Fact]

@@ -36,7 +36,7 @@ namespace PuntoVenta.Tests
             var salida = Mov("02", proveedor, DateTime.Now, null, a, 3, b, 2);
             logica.RegistrarMovimientoInventario(salida, "01");
             Assert.Equal(new decimal?[] { -3, -2 }, Cantidades(salida));
-            Assert.Equal(new[] { 7m, 8m }, new[] { Inv.Existencias(a.IdItem), Inv.Existencias(b.IdItem) });
+            Assert.Equal(new[] { 7m, 8m }, new[] { Ayuda.Existencias(a.IdItem), Ayuda.Existencias(b.IdItem) });
             Assert.All(new[] { a, b }, x => Assert.Equal(proveedor, new ItemLogicaNegocio().Obtener(x).IdProveedor));
         }
 
@@ -47,7 +47,7 @@ namespace PuntoVenta.Tests
             var item = Inv.Item("Ajuste", 10);
             var ajuste = Mov("01", null, DateTime.Now, null, item, 5);
             logica.AjustarInventario(ajuste, new Item { IdItem = item.IdItem, Existencias = 12 }, "01");
-            Assert.Equal(12, Inv.Existencias(item.IdItem));
+            Assert.Equal(12, Ayuda.Existencias(item.IdItem));
             Assert.Equal(new decimal?[] { 5 }, Cantidades(ajuste));
 
             // en una transacción que no se completa: con "0" todo vuelve atrás; con "1" quedan el inventario y el proveedor
@@ -60,7 +60,7 @@ namespace PuntoVenta.Tests
                         logica.AjustarInventario(Mov("01", proveedor, DateTime.Now, null, otro, 5), new Item { IdItem = otro.IdItem, Existencias = 12 }, "01");
                 });
                 Assert.Empty(lineas.Consultar(new MovimientoInventarioItem { IdItem = otro.IdItem }));
-                Assert.Equal(valor == "1" ? 12 : 10, Inv.Existencias(otro.IdItem));
+                Assert.Equal(valor == "1" ? 12 : 10, Ayuda.Existencias(otro.IdItem));
                 Assert.Equal(valor == "1" ? proveedor : (int?)null, new ItemLogicaNegocio().Obtener(otro).IdProveedor);
             }
         }

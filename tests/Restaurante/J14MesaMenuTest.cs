@@ -12,7 +12,7 @@ namespace PuntoVenta.Tests
         public void RegistrarMesaUbicacionYCategorias()
         {
             var mesas = new MesaLogicaNegocios();
-            string tipo = Rest.Unico("T");
+            string tipo = Ayuda.Unico("T");
             int siguiente = Ayuda.Id("Mesa", "IdMesa");
             var mesa = new Mesa { Numero = 7, TipoMesa = tipo };
             mesas.RegistrarMesa(mesa, "01");

@@ -90,7 +90,7 @@ namespace PuntoVenta.Tests
         public void ConsultasDePedidosYLineas()
         {
             var a = Rest.Item("Consulta J15");
-            string tipo = Rest.Unico("M"), nombre = Rest.Unico("Cliente ");
+            string tipo = Ayuda.Unico("M"), nombre = Ayuda.Unico("Cliente ");
             var mesa = Rest.Mesa(tipo);
             var pendiente = Rest.Linea(a, 1, 100);
             var anulada = Rest.Linea(a, 2, 100);

@@ -22,7 +22,7 @@ namespace PuntoVenta.Tests
             var sopa = Rest.Linea(Rest.Item("Sopa J17", Rest.Categoria(true)), 1, 100);
             sopa.Observaciones = "sal";
             sopa.EsParaLlevar = true;
-            var lineas = new[] { sopa, Rest.Linea(Rest.Item("Vino J17", Rest.Categoria(false)), 1, 1), Rest.Linea(Rest.Item("Pan J17"), 2, 1), Rest.Linea(Rest.Item("Flan J17", Rest.Unico("Z")), 1, 1) };
+            var lineas = new[] { sopa, Rest.Linea(Rest.Item("Vino J17", Rest.Categoria(false)), 1, 1), Rest.Linea(Rest.Item("Pan J17"), 2, 1), Rest.Linea(Rest.Item("Flan J17", Ayuda.Unico("Z")), 1, 1) };
             foreach (var linea in lineas) linea.PendienteImprimir = true;
             int id = Rest.Pedido(mesa.IdMesa, "", lineas).IdProforma.Value;
             return logica.ObtenerPendienteImprimir().Single(x => x.IdProforma == id);

@@ -15,8 +15,6 @@ namespace PuntoVenta.Tests
     {
         public const string Cocina = @"C:\MIRILIX_System\ImpresoraCocina.txt", Facturar = @"C:\MIRILIX_System\ImpresoraFacturar.txt";
 
-        public static string Unico(string prefijo) => prefijo + Guid.NewGuid().ToString("N").Substring(0, 6);
-
         public static Item Item(string nombre, string categoria = null)
         {
             var item = new Item { Nombre = nombre, CategoriaMenu = categoria, Estado = true };

@@ -22,9 +22,6 @@ namespace PuntoVenta.Tests
             return id;
         }
 
-        public static decimal? Existencias(int idItem) =>
-            new BodegaInventarioAccesoDatos().Obtener(new BodegaInventario { IdBodega = 1, IdItem = idItem }).Existencias;
-
         public static string Usuario()
         {
             string login = "u" + Guid.NewGuid().ToString("N").Substring(0, 12);

@@ -39,7 +39,7 @@ namespace PuntoVenta.Tests
             var cuenta = AyudaVentas.Cuenta(credito);
             Assert.Equal(3000m, cuenta.Saldo);
             Assert.Equal("01", cuenta.Estado);
-            Assert.Equal(4m, AyudaVentas.Existencias(idItem));
+            Assert.Equal(4m, Ayuda.Existencias(idItem));
 
             AyudaVentas.LimpiarCola();
             Assert.Equal(2, await UtilidadesLogicaNegocios.ImprimirAsinc(credito));
@@ -53,7 +53,7 @@ namespace PuntoVenta.Tests
             var mala = Venta("01", Linea(idItem, 1), Linea(idItem, 1, new string('x', 300)));
             await Assert.ThrowsAnyAsync<Exception>(() => UtilidadesLogicaNegocios.RegistrarFactura(mala, "01"));
             Assert.Null(new FacturaLogicaNegocio().Obtener(new Factura { IdFactura = mala.IdFactura }));
-            Assert.Equal(4m, AyudaVentas.Existencias(idItem));
+            Assert.Equal(4m, Ayuda.Existencias(idItem));
         }
 
         [Fact]

@@ -31,7 +31,7 @@ namespace PuntoVenta.Tests
             ln.RegistraNotaCliente(nota, entera, "02");
             Assert.Equal("03", new FacturaLogicaNegocio().Obtener(new Factura { IdFactura = entera.IdFactura }).Estado);
             Assert.Equal("03", AyudaVentas.Cuenta(entera).Estado);
-            Assert.Equal(12m, AyudaVentas.Existencias(idItem));
+            Assert.Equal(12m, Ayuda.Existencias(idItem));
             var leida = ln.ConsultarConDetalle(new NotaCliente { IdNotaCliente = nota.IdNotaCliente }).Single();
             Assert.Equal(new[] { "02", "01" }, new[] { leida.Estado, leida.EstadoHacienda });
             Assert.Equal(1, leida.ListaNotaClienteItem.Single(x => x.IdBodega == 1).NumeroLinea);
@@ -40,7 +40,7 @@ namespace PuntoVenta.Tests
             ln.RegistraNotaCliente(Nota(caja, parcial, "03", 1000, idItem, 1), parcial, "02");
             Assert.Equal(2000m, AyudaVentas.Cuenta(parcial).Saldo);
             Assert.Equal("01", new FacturaLogicaNegocio().Obtener(new Factura { IdFactura = parcial.IdFactura }).Estado);
-            Assert.Equal(13m, AyudaVentas.Existencias(idItem));
+            Assert.Equal(13m, Ayuda.Existencias(idItem));
         }
 
         [Fact]

@@ -6,7 +6,6 @@ namespace Entidades.Ventas
     {
         public int? IdOrden { get; set; }
         public int? IdFactura { get; set; }
-        public string TipoCocina { get; set; }
         public string Estado { get; set; }
         public string PrioridadDescripcion { get; set; }
         public List<BelbeFen.PuntoVenta.Entidades.FacturaItem> ListadoFacturaItem { get; set; }

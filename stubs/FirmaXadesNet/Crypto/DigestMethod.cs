@@ -1,4 +1,4 @@
-// Sustituto de FirmaXadesNet.Crypto.DigestMethod (FirmaXadesNet no está en NuGet): algoritmo de resumen y su URI.
+// Sustituto de FirmaXadesNet.Crypto.DigestMethod (FirmaXadesNet no se sirve en NuGet): algoritmo de resumen y su URI.
 using System.Security.Cryptography;
 
 namespace FirmaXadesNet.Crypto
@@ -18,7 +18,7 @@ namespace FirmaXadesNet.Crypto
 
         public string URI { get; }
 
-        public byte[] Calcular(byte[] datos)
+        internal byte[] Calcular(byte[] datos)
         {
             using (HashAlgorithm algoritmo = HashAlgorithm.Create(nombre))
             {

@@ -1,4 +1,4 @@
-// Sustituto de FirmaXadesNet.Crypto.SignatureMethod (FirmaXadesNet no está en NuGet): algoritmo de firma y su URI.
+// Sustituto de FirmaXadesNet.Crypto.SignatureMethod (FirmaXadesNet no se sirve en NuGet): algoritmo de firma y su URI.
 namespace FirmaXadesNet.Crypto
 {
     public class SignatureMethod

@@ -1,4 +1,4 @@
-// Sustituto de FirmaXadesNet.Crypto.Signer (FirmaXadesNet no está en NuGet): el certificado y su llave privada RSA.
+// Sustituto de FirmaXadesNet.Crypto.Signer (FirmaXadesNet no se sirve en NuGet): el certificado y su llave privada RSA.
 using System;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
@@ -13,9 +13,9 @@ namespace FirmaXadesNet.Crypto
             SigningKey = certificate.GetRSAPrivateKey() ?? throw new ArgumentException("El certificado no tiene llave privada RSA.");
         }
 
-        public X509Certificate2 Certificate { get; }
+        internal X509Certificate2 Certificate { get; }
 
-        public RSA SigningKey { get; }
+        internal RSA SigningKey { get; }
 
         public void Dispose() => SigningKey.Dispose();
     }

@@ -1,4 +1,4 @@
-// Sustituto de HtmlRenderer.PdfSharp (TheArtOfDev, no está en NuGet): no dibuja el HTML; quita las etiquetas,
+// Sustituto de HtmlRenderer.PdfSharp (TheArtOfDev, no se sirve en NuGet): no dibuja el HTML; quita las etiquetas,
 // decodifica las entidades y pone el texto en líneas sobre páginas del tamaño y margen dados.
 using System;
 using System.Collections.Generic;

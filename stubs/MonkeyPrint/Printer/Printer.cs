@@ -14,7 +14,7 @@ namespace MonkeyPrint.Printer
         public Printer(string printerName, string codePage)
         {
             nombreImpresora = printerName;
-            codificacion = int.TryParse(codePage, out int numero) ? Encoding.GetEncoding(numero) : Encoding.GetEncoding(codePage);
+            codificacion = Encoding.GetEncoding(codePage);
             Comando(0x1B, 0x40);
             int tabla = TablaEscPos(codificacion.CodePage);
             if (tabla >= 0)

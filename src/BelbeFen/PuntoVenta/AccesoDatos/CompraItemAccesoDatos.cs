@@ -9,10 +9,8 @@ namespace BelbeFen.PuntoVenta.AccesoDatos
         /// <summary>Líneas de la compra (todas si idCompra es null) con el código y nombre del ítem.</summary>
         public DataSet CompraItem(int? idCompra)
         {
-            var sql = "select ci.*, i.codigo, i.nombre from compraitem ci left join item i on i.iditem = ci.iditem";
-            if (idCompra == null)
-                return Sql.DataSet(sql + " order by ci.idcompra, ci.numerolinea");
-            return Sql.DataSet(sql + " where ci.idcompra = @p0 order by ci.numerolinea", idCompra);
+            return Sql.DataSet("select ci.*, i.codigo, i.nombre from compraitem ci left join item i on i.iditem = ci.iditem"
+                + " where @p0::integer is null or ci.idcompra = @p0 order by ci.idcompra, ci.numerolinea", idCompra);
         }
     }
 }

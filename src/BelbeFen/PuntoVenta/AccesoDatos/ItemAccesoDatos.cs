@@ -9,11 +9,11 @@ namespace BelbeFen.PuntoVenta.AccesoDatos
 {
     public class ItemAccesoDatos : AccesoDatosBase<Item>
     {
-        const string Existencias = "coalesce((select sum(b.existencias) from bodegainventario b where b.iditem = i.iditem), 0)";
+        internal const string Existencias = "coalesce((select sum(b.existencias) from bodegainventario b where b.iditem = i.iditem), 0)";
 
         public int ObtenerValorMaximo()
         {
-            return Convert.ToInt32(Sql.Escalar("select coalesce(max(iditem), 0) + 1 from item"));
+            return new UtilidadesAccesoDatos().ObtenerValorMaximo("item", "iditem", "1 = 1");
         }
 
         public int ActualizarCABYS(Item item)

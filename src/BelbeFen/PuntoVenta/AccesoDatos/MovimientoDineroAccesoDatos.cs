@@ -9,7 +9,7 @@ namespace BelbeFen.PuntoVenta.AccesoDatos
     {
         public List<MovimientoDinero> ObtenerPorFactura(int idFactura)
         {
-            return Sql.Lista<MovimientoDinero>("select * from movimientodinero where idfactura = @p0 order by idmovientodinero", idFactura);
+            return Consultar(new MovimientoDinero { IdFactura = idFactura });
         }
 
         /// <summary>Los movimientos que cumplen el filtro, los más recientes primero.</summary>

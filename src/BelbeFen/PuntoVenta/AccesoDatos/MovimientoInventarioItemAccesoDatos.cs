@@ -61,7 +61,7 @@ namespace BelbeFen.PuntoVenta.AccesoDatos
             var movido = conMovimientos ? "(select coalesce(sum(mi.cantidad), 0) from movimientoinventarioitem mi join movimientoinventario m"
                 + " on m.idmovimientoinventario = mi.idmovimientoinventario where mi.iditem = i.iditem and " + filtroMovimiento + ")" : "0";
             var sql = "select * from (select i.iditem, i.codigo, i.nombre, (" + vendido + ") as cantidadvendida, " + movido + " as cantidadmovimientos,"
-                + " coalesce((select sum(b.existencias) from bodegainventario b where b.iditem = i.iditem), 0) as existencias from item i"
+                + " " + ItemAccesoDatos.Existencias + " as existencias from item i"
                 + (soloActivos == true ? " where coalesce(i.estado, false)" : "") + ") t where t.cantidadvendida <> 0 or t.cantidadmovimientos <> 0 order by t.nombre";
             return Sql.DataSet(sql, valores);
         }

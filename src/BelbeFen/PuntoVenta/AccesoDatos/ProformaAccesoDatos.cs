@@ -12,8 +12,7 @@ namespace BelbeFen.PuntoVenta.AccesoDatos
         /// <summary>Borra la proforma con sus líneas y las recetas de ellas (su IdProforma se vuelve a dar a la siguiente).</summary>
         public new int Eliminar(Proforma proforma)
         {
-            Sql.Ejecutar("delete from proformaitemreceta where idproformapadre = @p0", proforma.IdProforma);
-            Sql.Ejecutar("delete from proformaitem where idproforma = @p0", proforma.IdProforma);
+            new ProformaItemAccesoDatos().EliminarPorIdProforma(proforma.IdProforma.Value);
             return base.Eliminar(proforma);
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using BelbeFen.PuntoVenta.AccesoDatos;
 using BelbeFen.PuntoVenta.Entidades;
 
@@ -19,7 +18,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
         }
 
         /// <summary>
-        /// Calcula los montos de cada línea (descuento, subtotal, impuesto, total), le carga su Item y totaliza la compra
+        /// Calcula los montos de cada línea (descuento, subtotal, impuesto, total) y le carga su Item
         /// </summary>
         public void CarcularMontosCompraEnviarHacienda(Compra compra)
         {
@@ -39,16 +38,6 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     compraItem.Item = itemLogicaNegocio.Obtener(new Item { IdItem = compraItem.IdItem });
                 compraItem.Item = compraItem.Item ?? new Item();
             }
-            List<CompraItem> lineas = compra.ListadoCompraItem;
-            compra.TotalGravada = lineas.Where(x => x.ImpuestoPorcentaje != 0).Sum(x => x.SubTotalSinDescuento());
-            compra.TotalExento = lineas.Where(x => x.ImpuestoPorcentaje == 0).Sum(x => x.SubTotalSinDescuento());
-            compra.Descuento = lineas.Sum(x => x.DescuentoMonto);
-            compra.Impuestos = lineas.Sum(x => x.ImpuestoMonto);
-            compra.TotalImpuesto1 = lineas.Where(x => x.ImpuestoPorcentaje == 1).Sum(x => x.ImpuestoMonto);
-            compra.TotalImpuesto2 = lineas.Where(x => x.ImpuestoPorcentaje == 2).Sum(x => x.ImpuestoMonto);
-            compra.TotalImpuesto4 = lineas.Where(x => x.ImpuestoPorcentaje == 4).Sum(x => x.ImpuestoMonto);
-            compra.TotalImpuesto13 = lineas.Where(x => x.ImpuestoPorcentaje == 13).Sum(x => x.ImpuestoMonto);
-            compra.Total = lineas.Sum(x => x.Total);
         }
     }
 }

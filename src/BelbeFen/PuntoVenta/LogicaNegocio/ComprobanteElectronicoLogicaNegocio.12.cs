@@ -381,7 +381,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     //se vuelve a guardar el xml firmado
                     this.ModificarXML(comprobanteElectronico);
 
-                    HttpClient googleClient = new HttpClient();
+                    HttpClient googleClient = Comun.Utilidades.ObtenerHttpClient();
                     System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
                     //se limpian los headers de las peticiones que se van a realizar
                     googleClient.DefaultRequestHeaders.Accept.Clear();
@@ -398,12 +398,12 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     string url = "";
                     if (servidor != null && servidor.Valor == "1")
                     {
-                        url = Comun.Utilidades.Direccion("https://api.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/");
+                        url = "https://api.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/";
 
                     }
                     else
                     {
-                        url = Comun.Utilidades.Direccion("https://api-sandbox.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/");
+                        url = "https://api-sandbox.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/";
                     }
                     var task = googleClient.PostAsync(url, new StringContent(Party, Encoding.UTF8, "application/json"));
                     //obtener la respuesta del web service
@@ -528,7 +528,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     //se vuelve a guardar el xml firmado
                     this.ModificarXML(comprobanteElectronico);
 
-                    HttpClient googleClient = new HttpClient();
+                    HttpClient googleClient = Comun.Utilidades.ObtenerHttpClient();
 
                     System.Net.ServicePointManager.SecurityProtocol =
                     System.Net.SecurityProtocolType.Tls |
@@ -550,12 +550,12 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     string url = "";
                     if (servidor != null && servidor.Valor == "1")
                     {
-                        url = Comun.Utilidades.Direccion("https://api.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/");
+                        url = "https://api.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/";
 
                     }
                     else
                     {
-                        url = Comun.Utilidades.Direccion("https://api-sandbox.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/");
+                        url = "https://api-sandbox.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/";
                     }
                     var task = googleClient.PostAsync(url, new StringContent(Party, Encoding.UTF8, "application/json"));
                     //obtener la respuesta del web service

@@ -87,7 +87,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     ModificarXML(comprobanteElectronico);
 
                     //Crear el cliente HTTP
-                    var client = new HttpClient();
+                    var client = Comun.Utilidades.ObtenerHttpClient();
 
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
@@ -103,11 +103,11 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     string urlHaciendaConsulta = "";
                     if (parametroProductivo != null && parametroProductivo.Valor == "1")
                     {
-                        urlHaciendaConsulta = Comun.Utilidades.Direccion("https://api.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/");
+                        urlHaciendaConsulta = "https://api.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/";
                     }
                     else
                     {
-                        urlHaciendaConsulta = Comun.Utilidades.Direccion("https://api-sandbox.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/");
+                        urlHaciendaConsulta = "https://api-sandbox.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/";
                     }
 
                     var response = client.PostAsync(urlHaciendaConsulta, new StringContent(cadenaFinal, Encoding.UTF8, "application/json"));

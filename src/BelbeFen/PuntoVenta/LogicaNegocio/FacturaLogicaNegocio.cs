@@ -23,7 +23,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
         /// </summary>
         public Factura ObtenerFacturaConDetalle(Factura factura)
         {
-            return new FacturaAccesoDatos().Obtener(factura);
+            return Obtener(factura);
         }
 
         /// <summary>
@@ -92,15 +92,13 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                         }
                         if (item.IdItem != null)
                         {
-                            using (TransactionScope suprimir = inventarioFueraTransaccion ? new TransactionScope(TransactionScopeOption.Suppress) : null)
+                            using (inventarioFueraTransaccion ? new TransactionScope(TransactionScopeOption.Suppress) : null)
                             {
                                 bodegaInventarioLogicaNegocio.RegistrarBodegaInventario(new BodegaInventario { IdBodega = 1, IdItem = item.IdItem }, -(item.Cantidad ?? 0), false);
-                                suprimir?.Complete();
                             }
                         }
                     }
 
-                    factura.ListadoFacturaMedioPago.ForEach(x => x.IdFactura = factura.IdFactura);
                     foreach (var medio in factura.ListadoFacturaMedioPago.GroupBy(x => x.IdMedioPago))
                     {
                         facturaMedioPagoAccesoDatos.Insertar(new FacturaMedioPago { IdFactura = factura.IdFactura, IdMedioPago = medio.Key, Monto = medio.Sum(x => x.Monto) });
@@ -195,7 +193,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 ticket.AgregarTotales("Vuelto........", factura.Vuelto ?? 0, conDecimales);
                 ticket.TextoIzquierda("* Articulo gravado");
                 ticket.TextoCentro("Gracias por su compra");
-                LineasFinales(ticket, parametroLogicaNegocio);
+                LineasFinales(ticket);
                 ticket.CortaTicket();
                 if (!reimpresion && factura.ModoPago == "01")
                 {
@@ -218,7 +216,6 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
         {
             try
             {
-                ParametroLogicaNegocio parametroLogicaNegocio = new ParametroLogicaNegocio();
                 Comun.CrearTicket ticket = NuevoTicket();
                 Local local = new LocalLogicaNegocio().Obtener(new Local { IdLocal = 1 }) ?? new Local();
 
@@ -232,7 +229,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 ticket.TextoIzquierda("Nombre: ______________________");
                 ticket.TextoIzquierda("");
                 ticket.TextoIzquierda("Telefono: ____________________");
-                LineasFinales(ticket, parametroLogicaNegocio);
+                LineasFinales(ticket);
                 ticket.CortaTicket();
                 ticket.ImprimirTicket(ObtenerImpresora());
                 return 1;
@@ -261,9 +258,9 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
         }
 
         // Líneas en blanco al final del tiquete según el Parametro 5 (se imprimen n+1)
-        private static void LineasFinales(Comun.CrearTicket ticket, ParametroLogicaNegocio parametroLogicaNegocio)
+        private static void LineasFinales(Comun.CrearTicket ticket)
         {
-            Parametro parametro = parametroLogicaNegocio.Obtener(new Parametro { IdParametro = 5 });
+            Parametro parametro = new ParametroLogicaNegocio().Obtener(new Parametro { IdParametro = 5 });
             int lineas;
             if (parametro != null && int.TryParse(parametro.Valor, out lineas))
             {

@@ -1,4 +1,4 @@
-// Sustituto del cliente IMAP de ActiveUp (MailSystem.NET, no está en NuGet), pasado a ImapClient de MailKit.
+// Sustituto del cliente IMAP de ActiveUp (MailSystem.NET, no se sirve en NuGet), pasado a ImapClient de MailKit.
 // Acepta cualquier certificado del servidor (servidores locales): el código no tiene un ajuste para ello.
 using MailKit.Net.Imap;
 using MailKit.Security;

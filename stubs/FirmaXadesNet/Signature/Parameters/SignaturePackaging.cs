@@ -1,4 +1,4 @@
-// Sustituto de FirmaXadesNet.Signature.Parameters.SignaturePackaging (FirmaXadesNet no está en NuGet).
+// Sustituto de FirmaXadesNet.Signature.Parameters.SignaturePackaging (FirmaXadesNet no se sirve en NuGet).
 namespace FirmaXadesNet.Signature.Parameters
 {
     public enum SignaturePackaging

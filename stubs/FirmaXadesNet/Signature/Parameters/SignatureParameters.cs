@@ -1,4 +1,4 @@
-// Sustituto de FirmaXadesNet.Signature.Parameters.SignatureParameters (FirmaXadesNet no está en NuGet).
+// Sustituto de FirmaXadesNet.Signature.Parameters.SignatureParameters (FirmaXadesNet no se sirve en NuGet).
 using FirmaXadesNet.Crypto;
 
 namespace FirmaXadesNet.Signature.Parameters

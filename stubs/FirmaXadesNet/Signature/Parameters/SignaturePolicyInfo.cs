@@ -1,4 +1,4 @@
-// Sustituto de FirmaXadesNet.Signature.Parameters.SignaturePolicyInfo (FirmaXadesNet no está en NuGet): la política de firma.
+// Sustituto de FirmaXadesNet.Signature.Parameters.SignaturePolicyInfo (FirmaXadesNet no se sirve en NuGet): la política de firma.
 using FirmaXadesNet.Crypto;
 
 namespace FirmaXadesNet.Signature.Parameters
