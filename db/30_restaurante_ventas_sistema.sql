@@ -74,7 +74,9 @@ create table facturaitemreceta (
     idfacturaitemreceta integer primary key,
     idfactura integer,
     numerolineapadre integer,
-    iditempadre integer
+    iditempadre integer,
+    iditemhijo integer,
+    cantidad numeric(18,5)
 );
 
 create table proformaitemreceta (

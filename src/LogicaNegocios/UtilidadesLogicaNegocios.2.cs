@@ -85,7 +85,7 @@ namespace LogicaNegocios
                     smtpClient.EnableSsl = true;
                 }
                 objMenssage = new MailMessage();
-                string[] correosDestino = destinatario.Split(';');
+                string[] correosDestino = destinatario.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (var item in listaAttachment)
                 {
                     objMenssage.Attachments.Add(item);

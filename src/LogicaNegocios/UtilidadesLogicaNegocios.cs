@@ -171,7 +171,7 @@ namespace LogicaNegocios
                             extra = itemOrden.ListadoFacturaItemExtras != null && itemOrden.ListadoFacturaItemExtras.Count > 0 ? "Extras:" : "";
                             printer.Append(extra);
                             ingredientesExtra = "";
-                            foreach (var extra2 in itemOrden.ListadoFacturaItemExtras)
+                            foreach (var extra2 in itemOrden.ListadoFacturaItemExtras ?? new List<FacturaItem>())
                             {
                                 ingredientesExtra = extra2.DescripcionItem;
                                 printer.Append("    Cantidad: " + extra2.Cantidad + " - " + ingredientesExtra);
@@ -297,7 +297,7 @@ namespace LogicaNegocios
             try
             {
                 //Intenta obtener el nombre de la impresora desde el txt
-                lector = new StreamReader(impresora1);
+                lector = File.Exists(impresora1) ? new StreamReader(impresora1) : new StreamReader(Stream.Null);
                 string linea;
                 while ((linea = lector.ReadLine()) != null)
                 {

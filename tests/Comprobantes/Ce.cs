@@ -38,19 +38,22 @@ namespace PuntoVenta.Tests
             if (previo == null) datos.Eliminar(new EmisorFacturaElectronica { IdEmisorFacturaElectronica = 1 }); else datos.Modificar(previo);
         }
 
-        public static int Item()
+        public static int Item(string nombre = null, bool servicioDeSalud = false)
         {
             int id = Ayuda.Id("Item", "IdItem");
-            new ItemAccesoDatos().Insertar(new Item { IdItem = id, Nombre = "Articulo " + id, Cabys = "2233445566778", CodigoBarras = "B" + id, Estado = true });
+            new ItemAccesoDatos().Insertar(new Item { IdItem = id, Nombre = nombre ?? "Articulo " + id, Cabys = "2233445566778", CodigoBarras = "B" + id, Estado = true, EsServicioDeSalud = servicioDeSalud });
             return id;
         }
 
         // Venta de contado de 2 x 1000 + 13 % guardada como la guarda la caja
-        public static Factura Venta(string tipo, int idItem)
+        public static Factura Venta(string tipo, int idItem) =>
+            Venta(tipo, "01", new FacturaItem { IdItem = idItem, Cantidad = 2, PrecioSinImpuesto = 1000, PrecioConImpuesto = 1130, ImpuestoPorcentaje = 13, Total = 2260 });
+
+        public static Factura Venta(string tipo, string medioPago, params FacturaItem[] lineas)
         {
-            var factura = new Factura { ModoPago = "01", Estado = "01", Vuelto = 0, Total = 2260, TipoComprobanteElectronico = tipo };
-            factura.ListadoFacturaItem.Add(new FacturaItem { IdItem = idItem, Cantidad = 2, PrecioSinImpuesto = 1000, PrecioConImpuesto = 1130, ImpuestoPorcentaje = 13, Total = 2260 });
-            factura.ListadoFacturaMedioPago.Add(new FacturaMedioPago { IdMedioPago = "01", Monto = 2260 });
+            var factura = new Factura { ModoPago = "01", Estado = "01", Vuelto = 0, Total = lineas.Sum(x => x.Total), TipoComprobanteElectronico = tipo };
+            factura.ListadoFacturaItem.AddRange(lineas);
+            factura.ListadoFacturaMedioPago.Add(new FacturaMedioPago { IdMedioPago = medioPago, Monto = factura.Total });
             UtilidadesLogicaNegocios.RegistrarFactura(factura, "01").Wait();
             return factura;
         }
@@ -118,7 +121,7 @@ namespace PuntoVenta.Tests
             var ce = Nuevo("08", idCompra, DateTime.Now, "05");
             new CompraAccesoDatos().Insertar(new Compra
             {
-                IdCompra = idCompra, IdProveedor = idProveedor, FechaRegistro = ce.Fecha, ModoPago = "01", Clave = ce.Clave, TotalGravada = 1000, Impuestos = 130, TotalImpuesto13 = 130, Total = 1130
+                IdCompra = idCompra, IdProveedor = idProveedor, FechaRegistro = ce.Fecha, ModoPago = "01", Clave = ce.Clave, CodigoActividad = "561001", TotalGravada = 1000, Impuestos = 130, TotalImpuesto13 = 130, Total = 1130
             });
             new CompraItemAccesoDatos().Insertar(new CompraItem { IdCompra = idCompra, NumeroLinea = 1, IdItem = Item(), Cabys = "0112233445566", Cantidad = 1, CostoSinImpuesto = 1000, ImpuestoPorcentaje = 13 });
             return ce;

@@ -18,10 +18,11 @@ namespace PuntoVenta.Tests
             var l = new ItemLogicaNegocio();
             var i = l.CalcularUtilidad(new Item { Costo = 80, ImpuestoPorcentaje = 13, PrecioConImpuesto = 100 });
             Eq(new decimal?[] { 88.50m, 10.62m, 100 }, i.PrecioSinImpuesto, i.Utilidad, l.CalcularMonton(new Item { Costo = 80, Utilidad = 25 }).PrecioSinImpuesto);
-            // la utilidad se anula: sin precio sin impuesto sale del costo; con él, se le suma el impuesto
+            // la utilidad se suma una vez al costo (o al precio sin impuesto dado) y luego el impuesto
             i = l.CalcularPrecioConImpuesto(new Item { Costo = 100, Utilidad = 50, ImpuestoPorcentaje = 13 });
-            Eq(new decimal?[] { 100, 113, 101.7m }, i.PrecioSinImpuesto, i.PrecioConImpuesto,
-                l.CalcularPrecioConImpuesto(new Item { Costo = 100, PrecioSinImpuesto = 90, ImpuestoPorcentaje = 13 }).PrecioConImpuesto);
+            Eq(new decimal?[] { 150, 169.5m, 101.7m, 150, 150 }, i.PrecioSinImpuesto, i.PrecioConImpuesto,
+                l.CalcularPrecioConImpuesto(new Item { Costo = 100, PrecioSinImpuesto = 90, ImpuestoPorcentaje = 13 }).PrecioConImpuesto,
+                l.CalcularPrecioConImpuesto(new Item { Costo = 100, Utilidad = 50 }).PrecioConImpuesto, l.CalcularPrecioSinImpuesto(new Item { Costo = 100, Utilidad = 50 }).PrecioSinImpuesto);
             i = l.CalcularMontosSegunDescuentoCliente(new Item { PrecioSinImpuesto = 100, ImpuestoPorcentaje = 13 }, 10);
             Eq(new decimal?[] { 90, 101.7m }, i.PrecioSinImpuesto, i.PrecioConImpuesto);
             Eq(new decimal?[] { 100, 80, 25, 113, 100 }, l.ObtenerPrecioSinImpuesto(80, 25), l.ObtenerPrecioSinImpuesto(80, 0),
@@ -55,6 +56,8 @@ namespace PuntoVenta.Tests
             var l = new CompraItemLogicaNegocio();
             var c = Con(new CompraItem { Total = 339, Cantidad = 3, ImpuestoPorcentaje = 13, DescuentoPorcentaje = 5, PrecioItemNuevoConImp = 120 }, l.CalcularMontosItemCompraSegunTotal);
             Eq(new decimal?[] { 0, 100, 300, 100, 39 }, c.DescuentoMonto, c.CostoSinImpuesto, c.SubTotal, c.NuevoCostoSinImp, c.ImpuestoMonto);
+            // sin precio nuevo con impuesto también calcula
+            Assert.Equal(100m, Con(new CompraItem { Total = 339, Cantidad = 3, ImpuestoPorcentaje = 13 }, l.CalcularMontosItemCompraSegunTotal).CostoSinImpuesto);
 
             // 50 x 4 con descuento: costo nuevo 45; precio = 45 * (1 + utilidad) * (1 + impuesto)
             Func<decimal, decimal, decimal, bool, CompraItem> compra = (desc, imp, util, recalcular) => Con(new CompraItem { CostoSinImpuesto = 50, Cantidad = 4,

@@ -46,7 +46,7 @@ namespace PuntoVenta.Tests
             Assert.Equal(new[] { "K1", "F1" }, nombres("  K1 \nK2", "F1\n"));
             Assert.Equal(new[] { "F1", "F1" }, nombres("\n", "F1"));
             Assert.Equal(new[] { caja, caja }, nombres("\n", " \nF2"));
-            Assert.Equal(new[] { caja, "F1" }, nombres(null, "F1"));
+            Assert.Equal(new[] { "F1", "F1" }, nombres(null, "F1"));
             Assert.Equal(new[] { caja, caja }, nombres(null, null));
         }
     }

@@ -81,7 +81,7 @@ namespace PuntoVenta.Tests
                     ListadoFacturaItemExtras = { new FacturaItem { DescripcionItem = "Queso", Cantidad = 1 }, new FacturaItem { DescripcionItem = "Natilla", Cantidad = 2 } } },
                 new FacturaItem { TipoCocina = "02", Item = new Item { Nombre = "Helado*" }, DescripcionItem = "x", Cantidad = 1 },
                 new FacturaItem { DescripcionItem = "Refresco", Cantidad = 1 },
-                new FacturaItem { TipoCocina = "01", DescripcionItem = "Papas", Cantidad = 1 }
+                new FacturaItem { TipoCocina = "01", DescripcionItem = "Papas", Cantidad = 1, ListadoFacturaItemExtras = null }
             };
             Rest.ConImpresoras("CocinaT3", null, () =>
             {

@@ -16,7 +16,7 @@ namespace PuntoVenta.Tests
             int numeroOrden = Ayuda.Id("Factura", "NumeroOrden") + 5000;
             var factura = new Factura { NumeroOrden = numeroOrden, Estado = "01", ModoPago = "01", ANombreDe = "Rita", ListadoFacturaItem = new List<FacturaItem>
             {
-                new FacturaItem { DescripcionItem = "Gallo pinto", TipoCocina = "01", Cantidad = 1, ListadoFacturaItemHijos = { new FacturaItem() } },
+                new FacturaItem { DescripcionItem = "Gallo pinto", TipoCocina = "01", Cantidad = 1, ListadoFacturaItemHijos = { new FacturaItem { IdItem = 7, Cantidad = 2 } } },
                 new FacturaItem { DescripcionItem = "Helado", TipoCocina = "02", Cantidad = 2 }
             } };
             int idFactura = new FacturaLogicaNegocio().RegistrarFactura(factura, "01");
@@ -41,8 +41,9 @@ namespace PuntoVenta.Tests
             Assert.Contains(ordenes.Consultar(null, "'02'"), x => x.IdOrden == orden.IdOrden);
             Assert.Equal("02", ordenes.ConsultarConDetalle(idFactura).Estado);
             Assert.Equal(new[] { "01", "02" }, new OrdenItemLogicaNegocios().ListaFacturaItem(orden.IdOrden.Value).Select(x => x.TipoCocina));
-            // La línea con receta dejó su fila de receta de factura
-            Assert.Equal(1, new FacturaItemRecetaLogicaNegocios().Consultar(new FacturaItemReceta { IdFactura = idFactura }).Single().NumeroLineaPadre);
+            // La línea con receta dejó su fila de receta de factura, con el ingrediente y su cantidad
+            var receta = new FacturaItemRecetaLogicaNegocios().Consultar(new FacturaItemReceta { IdFactura = idFactura }).Single();
+            Assert.Equal((1, 7, 2m), (receta.NumeroLineaPadre.Value, receta.IdItemHijo.Value, receta.Cantidad.Value));
         }
     }
 }

@@ -41,6 +41,11 @@ namespace PuntoVenta.Tests
             Assert.Equal(2000m, AyudaVentas.Cuenta(parcial).Saldo);
             Assert.Equal("01", new FacturaLogicaNegocio().Obtener(new Factura { IdFactura = parcial.IdFactura }).Estado);
             Assert.Equal(13m, Ayuda.Existencias(idItem));
+
+            // Sin rebajar inventario: el saldo baja con sus decimales y las existencias no cambian
+            ln.RegistraNotaCliente(Nota(caja, parcial, "03", 0.5m, idItem, 1), parcial, "02", false);
+            Assert.Equal(1999.5m, AyudaVentas.Cuenta(parcial).Saldo);
+            Assert.Equal(13m, Ayuda.Existencias(idItem));
         }
 
         [Fact]

@@ -6,5 +6,7 @@ namespace Entidades.Ventas
         public int? IdFactura { get; set; }
         public int? NumeroLineaPadre { get; set; }
         public int? IdItemPadre { get; set; }
+        public int? IdItemHijo { get; set; }
+        public decimal? Cantidad { get; set; }
     }
 }

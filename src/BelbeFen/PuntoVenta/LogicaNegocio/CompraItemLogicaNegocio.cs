@@ -78,7 +78,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
             compraItem.ImpuestoMonto = (compraItem.ImpuestoPorcentaje == 0) ? 0 : Math.Round((decimal)(compraItem.SubTotal * (compraItem.ImpuestoPorcentaje / c)), 5);
 
-            decimal precioItemNuevoConImp = (decimal)(compraItem.PrecioItemNuevoConImp / (n + compraItem.ImpuestoPorcentaje / c));
+            decimal? precioItemNuevoConImp = compraItem.PrecioItemNuevoConImp / (n + compraItem.ImpuestoPorcentaje / c);
         }
 
         public void CalcularMontosItemCompra(CompraItem compraItem, bool recalcularPrecioVenta)

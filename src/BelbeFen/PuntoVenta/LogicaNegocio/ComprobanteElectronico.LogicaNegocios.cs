@@ -86,21 +86,21 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             bl.CarcularMontosFacturaEnviarHacienda(factura);
 
 
-            decimal dTotalGravadosNetos = decimal.Round(factura.ListadoFacturaItem.ToList().Where(x => x.Item.TipoArticulo == "03").Where(x => x.ImpuestoPorcentaje != 0 || x.ExoneracionPorcentaje > 0).Sum(y => y.SubTotalSinDescuento() * ((y.ImpuestoPorcentaje - y.ExoneracionPorcentaje) / y.ImpuestoPorcentaje)).Value, 5);
+            decimal dTotalGravadosNetos = decimal.Round(factura.ListadoFacturaItem.ToList().Where(x => x.Item.TipoArticulo == "03").Where(x => x.ImpuestoPorcentaje != 0 || x.ExoneracionPorcentaje > 0).Sum(y => y.SubTotalSinDescuento() * (y.ImpuestoPorcentaje == 0 ? 0 : (y.ImpuestoPorcentaje - y.ExoneracionPorcentaje) / y.ImpuestoPorcentaje)).Value, 5);
 
             decimal dTotalExentosNetos = decimal.Round(factura.ListadoFacturaItem.ToList().Where(x => x.Item.TipoArticulo == "03").Where(x => x.ImpuestoPorcentaje == 0 && x.ExoneracionPorcentaje == 0).Sum(y => y.SubTotalSinDescuento()), 5);
 
 
-            decimal dTotalExoneradosNetos = decimal.Round(factura.ListadoFacturaItem.ToList().Where(x => x.Item.TipoArticulo == "03").Where(x => x.ExoneracionPorcentaje > 0).Sum(y => y.SubTotalSinDescuento() * (y.ExoneracionPorcentaje / y.ImpuestoPorcentaje)).Value, 5);
+            decimal dTotalExoneradosNetos = decimal.Round(factura.ListadoFacturaItem.ToList().Where(x => x.Item.TipoArticulo == "03").Where(x => x.ExoneracionPorcentaje > 0).Sum(y => y.SubTotalSinDescuento() * (y.ImpuestoPorcentaje == 0 ? 1 : y.ExoneracionPorcentaje / y.ImpuestoPorcentaje)).Value, 5);
 
 
-            decimal dTotalGravadosNetos2 = decimal.Round(factura.ListadoFacturaItem.ToList().Where(x => x.Item.TipoArticulo == "01" || string.IsNullOrEmpty(x.Item.TipoArticulo)).Where(x => x.ImpuestoPorcentaje != 0 || x.ExoneracionPorcentaje > 0).Sum(y => y.SubTotalSinDescuento() * ((y.ImpuestoPorcentaje - y.ExoneracionPorcentaje) / y.ImpuestoPorcentaje)).Value, 5);
+            decimal dTotalGravadosNetos2 = decimal.Round(factura.ListadoFacturaItem.ToList().Where(x => x.Item.TipoArticulo == "01" || string.IsNullOrEmpty(x.Item.TipoArticulo)).Where(x => x.ImpuestoPorcentaje != 0 || x.ExoneracionPorcentaje > 0).Sum(y => y.SubTotalSinDescuento() * (y.ImpuestoPorcentaje == 0 ? 0 : (y.ImpuestoPorcentaje - y.ExoneracionPorcentaje) / y.ImpuestoPorcentaje)).Value, 5);
 
 
             decimal dTotalExentosNetos2 = decimal.Round(factura.ListadoFacturaItem.ToList().Where(x => x.Item.TipoArticulo == "01" || string.IsNullOrEmpty(x.Item.TipoArticulo)).Where(x => x.ImpuestoPorcentaje == 0 && x.ExoneracionPorcentaje == 0).Sum(y => y.SubTotalSinDescuento()), 5);
 
 
-            decimal dTotalExoneradosNetos2 = decimal.Round(factura.ListadoFacturaItem.ToList().Where(x => x.Item.TipoArticulo == "01" || string.IsNullOrEmpty(x.Item.TipoArticulo)).Where(x => x.ExoneracionPorcentaje > 0).Sum(y => y.SubTotalSinDescuento() * (y.ExoneracionPorcentaje / y.ImpuestoPorcentaje)).Value, 5);
+            decimal dTotalExoneradosNetos2 = decimal.Round(factura.ListadoFacturaItem.ToList().Where(x => x.Item.TipoArticulo == "01" || string.IsNullOrEmpty(x.Item.TipoArticulo)).Where(x => x.ExoneracionPorcentaje > 0).Sum(y => y.SubTotalSinDescuento() * (y.ImpuestoPorcentaje == 0 ? 1 : y.ExoneracionPorcentaje / y.ImpuestoPorcentaje)).Value, 5);
 
 
 
@@ -181,6 +181,8 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     }
                 }
             }
+            exm.ResumenFactura.TotalIVADevueltoSpecified = exm.ResumenFactura.TotalIVADevuelto != 0;
+            exm.ResumenFactura.TotalComprobante -= exm.ResumenFactura.TotalIVADevuelto;
 
             #endregion
 

@@ -274,21 +274,21 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
             //Calculamos el total base imponibles, o mayor a 0
             decimal totalGravadosServicios = fnd.Where(x => x.ImpuestoPorcentaje != 0 || (x.ExoneracionPorcentaje > 0 && (x.TarifaImpuesto == "02" || x.TarifaImpuesto == "03" || x.TarifaImpuesto == "04" || x.TarifaImpuesto == "06" || x.TarifaImpuesto == "07" || x.TarifaImpuesto == "08" || x.TarifaImpuesto == "09")))
-                                                    .Sum(y => y.SubTotalSinDescuento() * ((y.ImpuestoPorcentaje - y.ExoneracionPorcentaje) / y.ImpuestoPorcentaje)).Value;
+                                                    .Sum(y => y.SubTotalSinDescuento() * (y.ImpuestoPorcentaje == 0 ? 0 : (y.ImpuestoPorcentaje - y.ExoneracionPorcentaje) / y.ImpuestoPorcentaje)).Value;
 
             decimal totalExentosServicios = fnd.Where(x => x.ImpuestoPorcentaje == 0 && x.ExoneracionPorcentaje == 0 && (x.TarifaImpuesto == "05" || x.TarifaImpuesto == "10"))
                 .Sum(y => y.SubTotalSinDescuento());
 
-            decimal totalExoneradoServicios = fnd.Where(x => x.ExoneracionPorcentaje > 0).Sum(y => y.SubTotalSinDescuento() * (y.ExoneracionPorcentaje / y.ImpuestoPorcentaje)).Value;
+            decimal totalExoneradoServicios = fnd.Where(x => x.ExoneracionPorcentaje > 0).Sum(y => y.SubTotalSinDescuento() * (y.ImpuestoPorcentaje == 0 ? 1 : y.ExoneracionPorcentaje / y.ImpuestoPorcentaje)).Value;
 
 
             List<BelbeFen.PuntoVenta.Entidades.FacturaItem> mc = fc.ListadoFacturaItem.Where(x => x.TipoArticulo == "01" || string.IsNullOrEmpty(x.Item.TipoArticulo)).ToList();
 
-            decimal totalGravadosBienes = mc.Where(x => x.ImpuestoPorcentaje != 0 || (x.ExoneracionPorcentaje > 0 && (x.TarifaImpuesto == "02" || x.TarifaImpuesto == "03" || x.TarifaImpuesto == "04" || x.TarifaImpuesto == "06" || x.TarifaImpuesto == "07" || x.TarifaImpuesto == "08" || x.TarifaImpuesto == "09"))).Sum(y => y.SubTotalSinDescuento() * ((y.ImpuestoPorcentaje - y.ExoneracionPorcentaje) / y.ImpuestoPorcentaje)).Value;
+            decimal totalGravadosBienes = mc.Where(x => x.ImpuestoPorcentaje != 0 || (x.ExoneracionPorcentaje > 0 && (x.TarifaImpuesto == "02" || x.TarifaImpuesto == "03" || x.TarifaImpuesto == "04" || x.TarifaImpuesto == "06" || x.TarifaImpuesto == "07" || x.TarifaImpuesto == "08" || x.TarifaImpuesto == "09"))).Sum(y => y.SubTotalSinDescuento() * (y.ImpuestoPorcentaje == 0 ? 0 : (y.ImpuestoPorcentaje - y.ExoneracionPorcentaje) / y.ImpuestoPorcentaje)).Value;
 
             decimal totalExentosBienes = mc.Where(x => x.ImpuestoPorcentaje == 0 && x.ExoneracionPorcentaje == 0 && (x.TarifaImpuesto == "05" || x.TarifaImpuesto == "10")).Sum(y => y.SubTotalSinDescuento());
 
-            decimal totalExoneradoBienes = mc.Where(x => x.ExoneracionPorcentaje > 0).Sum(y => y.SubTotalSinDescuento() * (y.ExoneracionPorcentaje / y.ImpuestoPorcentaje)).Value;
+            decimal totalExoneradoBienes = mc.Where(x => x.ExoneracionPorcentaje > 0).Sum(y => y.SubTotalSinDescuento() * (y.ImpuestoPorcentaje == 0 ? 1 : y.ExoneracionPorcentaje / y.ImpuestoPorcentaje)).Value;
 
             decimal totalServiciosNoSujetos = fnd.Where(x => x.ImpuestoPorcentaje == 0 && x.ExoneracionPorcentaje == 0 && (x.TarifaImpuesto == "01" || x.TarifaImpuesto == "11")).Sum(y => y.SubTotalSinDescuento());
 
@@ -398,6 +398,8 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     nt.ResumenFactura.TotalIVADevuelto = fc.ListadoFacturaItem.Where(x => x.Item.TipoArticulo == "03" && (x.Item.EsServicioDeSalud == true)).Sum(y => y.TotalImpuestos.Value) * porProporcional;
                 }
             }
+            nt.ResumenFactura.TotalIVADevueltoSpecified = nt.ResumenFactura.TotalIVADevuelto != 0;
+            nt.ResumenFactura.TotalComprobante -= nt.ResumenFactura.TotalIVADevuelto;
 
 
 
@@ -521,7 +523,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     {
                         TipoDocIR = (FacturaElectronicaV_4_4.TipoDocReferenciaTypeNC)Enum.Parse(typeof(FacturaElectronicaV_4_4.TipoDocReferenciaTypeNC), "Item" + informeReferenciaDoc),
                         Numero = fc.Clave,
-                        FechaEmisionIR = nt.FechaEmision,
+                        FechaEmisionIR = fc.FechaRegistro.Value,
                         Codigo = (FacturaElectronicaV_4_4.CodigoReferenciaTypeNC)Enum.Parse(typeof(FacturaElectronicaV_4_4.CodigoReferenciaTypeNC),"Item"+notaCliente.InformacionReferenciaTipoDocumento),
                         CodigoSpecified=true,
                         Razon=string.IsNullOrEmpty(observaciones) ? "Devolución." : observaciones,

@@ -62,7 +62,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 string UnidadMedida = string.IsNullOrEmpty(facturaItem.UnidadMedida) ? "Unid" : facturaItem.Item.TipoArticulo == "03" ? "Sp" : facturaItem.UnidadMedida;
 
                 string Detalle = string.IsNullOrEmpty(facturaItem.Item.Nombre) ? facturaItem.Comentario : facturaItem.Item.Nombre.Length < 160 ? facturaItem.Item.Nombre : facturaItem.Item.Nombre.Substring(0, 160);
-                string regex = @"[^\x09\x0A\x0D\x20-\xD7FF\xE000-\xFFFD\x10000-x10FFFF]";
+                string regex = @"[^\x09\x0A\x0D\x20-\uD7FF\uE000-\uFFFD\uD800-\uDFFF]";
                 Detalle = Regex.Replace(Detalle ?? "", regex, "");
 
 

@@ -74,8 +74,6 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 CorreoElectronico = emisorFacturaElectronica.CorreoElectronico
             };
 
-            facturaElectronica.CodigoActividadReceptor = emisorFacturaElectronica.CodigoActividad;
-
             facturaElectronica.ProveedorSistemas = Utilidades.ObtenerIdentificacionProveedorSistemas();
             facturaElectronica.CondicionVenta = (FacturaElectronicaCompraCondicionVenta)Enum.Parse(typeof(FacturaElectronicaCompraCondicionVenta), "Item" + compra.ModoPago);
             facturaElectronica.PlazoCredito = compra.ModoPago == "01" ? "0" : "30";

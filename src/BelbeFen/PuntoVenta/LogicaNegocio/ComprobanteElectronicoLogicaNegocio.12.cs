@@ -80,8 +80,8 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
                 //Detalle del bien o servicio según filosofía del contribuyente
                 string Detalle = string.IsNullOrEmpty(compraItem.Item.Nombre) ? compraItem.Comentario : (compraItem.Item.Nombre.Length < 160 ? compraItem.Item.Nombre : compraItem.Item.Nombre.Substring(0, 160));
-                string pattern = @"[^\x09\x0A\x0D\x20-\xD7FF\xE000-\xFFFD\x10000-x10FFFF]";
-                Detalle = Regex.Replace(Detalle, pattern, "");
+                string pattern = @"[^\x09\x0A\x0D\x20-\uD7FF\uE000-\uFFFD\uD800-\uDFFF]";
+                Detalle = Regex.Replace(Detalle ?? "", pattern, "");
                 linealDetalleFacturaCompra.Detalle = Detalle;
 
                 //grupo{0-1}, únicamente para medicamentos. 

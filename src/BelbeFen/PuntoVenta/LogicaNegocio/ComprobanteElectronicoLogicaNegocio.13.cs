@@ -73,7 +73,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
                     #region Firmar XML
 
-                    documentoEnviar = FirmarDocuemtoFacturaElectronica(documentoEnviar, comprobanteElectronico);
+                    documentoEnviar = FirmarDocuemtoFacturaElectronica_V4_4(documentoEnviar, comprobanteElectronico);
 
                     comprobanteElectronico.XML = documentoEnviar.InnerXml;
 

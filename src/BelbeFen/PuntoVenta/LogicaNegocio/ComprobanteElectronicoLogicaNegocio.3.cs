@@ -43,7 +43,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     : facturaItem.Item.Nombre.Length < 160 ? facturaItem.Item.Nombre : facturaItem.Item.Nombre.Substring(0, 160);
 
                 string caracteresInvalidos = "[^\\x09\\x0A\\x0D\\x20-\\uD7FF\\uE000-\\uFFFD\\uD800-\\uDFFF]";
-                detalle = Regex.Replace(detalle, caracteresInvalidos, "");
+                detalle = Regex.Replace(detalle ?? "", caracteresInvalidos, "");
 
                 lineaDetalle.Cantidad = facturaItem.Cantidad.Value.ToString("#.000", CultureInfo.InvariantCulture);
                 lineaDetalle.UnidadMedida = (UnidadMedidaType)Enum.Parse(typeof(UnidadMedidaType), unidadMedida);

@@ -48,10 +48,10 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 var detalle = string.IsNullOrEmpty(x.Item.Nombre) ? x.Comentario : x.Item.Nombre.Length < 160 ? x.Item.Nombre : x.Item.Nombre.Substring(0, 160);
 
                 // Define the regex to match characters not allowed in the XML encoding
-                string invalidCharsLogicaPattern = @"[^\x09\x0A\x0D\x20-\xD7FF\xE000-\xFFFD\x10000-x10FFFF]";
+                string invalidCharsLogicaPattern = @"[^\x09\x0A\x0D\x20-\uD7FF\uE000-\uFFFD\uD800-\uDFFF]";
 
                 // Replace the invalid characters with an empty string
-                detalle = System.Text.RegularExpressions.Regex.Replace(detalle, invalidCharsLogicaPattern, "");
+                detalle = System.Text.RegularExpressions.Regex.Replace(detalle ?? "", invalidCharsLogicaPattern, "");
 
                 linea.Cantidad = x.Cantidad.Value;
                 linea.UnidadMedida = (UnidadMedidaType) Enum.Parse(typeof(UnidadMedidaType), UnidadMedidaComercial); ;

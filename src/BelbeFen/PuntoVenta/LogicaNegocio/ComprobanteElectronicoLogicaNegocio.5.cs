@@ -166,16 +166,16 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             }
             var listaServicios = factura.ListadoFacturaItem.Where(x => x.TipoArticulo == "03").ToList();
 
-            var VentaGravada = (listaServicios.Where(x => x.ImpuestoPorcentaje != 0 || ((x.ExoneracionPorcentaje ?? 0) > 0 && (x.TarifaImpuesto == "02" || x.TarifaImpuesto == "03" || x.TarifaImpuesto == "04" || x.TarifaImpuesto == "06" || x.TarifaImpuesto == "07" || x.TarifaImpuesto == "08" || x.TarifaImpuesto == "09"))).Select(y => y.SubTotalSinDescuento() * ((y.ImpuestoPorcentaje - y.ExoneracionPorcentaje) / y.ImpuestoPorcentaje))).Sum();
+            var VentaGravada = (listaServicios.Where(x => x.ImpuestoPorcentaje != 0 || ((x.ExoneracionPorcentaje ?? 0) > 0 && (x.TarifaImpuesto == "02" || x.TarifaImpuesto == "03" || x.TarifaImpuesto == "04" || x.TarifaImpuesto == "06" || x.TarifaImpuesto == "07" || x.TarifaImpuesto == "08" || x.TarifaImpuesto == "09"))).Select(y => y.SubTotalSinDescuento() * (y.ImpuestoPorcentaje == 0 ? 0 : (y.ImpuestoPorcentaje - y.ExoneracionPorcentaje) / y.ImpuestoPorcentaje))).Sum();
             decimal? VentaExenta = (listaServicios.Where(x => x.ImpuestoPorcentaje == 0 && x.ExoneracionPorcentaje == 0 && (x.TarifaImpuesto == "05" || x.TarifaImpuesto == "10")).Select(y => y.SubTotalSinDescuento())).Sum();
-            var VentaExonerada = (listaServicios.Where(x => (x.ExoneracionPorcentaje ?? 0) > 0).Select(y => y.SubTotalSinDescuento() * (y.ExoneracionPorcentaje / y.ImpuestoPorcentaje))).Sum();
+            var VentaExonerada = (listaServicios.Where(x => (x.ExoneracionPorcentaje ?? 0) > 0).Select(y => y.SubTotalSinDescuento() * (y.ImpuestoPorcentaje == 0 ? 1 : y.ExoneracionPorcentaje / y.ImpuestoPorcentaje))).Sum();
             decimal? VentaNoSujeta = (listaServicios.Where(x => x.ImpuestoPorcentaje == 0 && x.ExoneracionPorcentaje == 0 && (x.TarifaImpuesto == "01" || x.TarifaImpuesto == "11")).Select(y => y.SubTotalSinDescuento())).Sum();
 
             var listaProductos = factura.ListadoFacturaItem.Where(x => x.TipoArticulo == "01" || string.IsNullOrEmpty(x.Item.TipoArticulo)).ToList();
 
-            var TotalMercanciaGravada = listaProductos.Where(x => x.ImpuestoPorcentaje != 0 || ((x.ExoneracionPorcentaje ?? 0) > 0 && (x.TarifaImpuesto == "02" || x.TarifaImpuesto == "03" || x.TarifaImpuesto == "04" || x.TarifaImpuesto == "06" || x.TarifaImpuesto == "07" || x.TarifaImpuesto == "08" || x.TarifaImpuesto == "09"))).Select(y => y.SubTotalSinDescuento() * ((y.ImpuestoPorcentaje - y.ExoneracionPorcentaje) / y.ImpuestoPorcentaje)).Sum();
+            var TotalMercanciaGravada = listaProductos.Where(x => x.ImpuestoPorcentaje != 0 || ((x.ExoneracionPorcentaje ?? 0) > 0 && (x.TarifaImpuesto == "02" || x.TarifaImpuesto == "03" || x.TarifaImpuesto == "04" || x.TarifaImpuesto == "06" || x.TarifaImpuesto == "07" || x.TarifaImpuesto == "08" || x.TarifaImpuesto == "09"))).Select(y => y.SubTotalSinDescuento() * (y.ImpuestoPorcentaje == 0 ? 0 : (y.ImpuestoPorcentaje - y.ExoneracionPorcentaje) / y.ImpuestoPorcentaje)).Sum();
             decimal? TotalMercanciaExenta = listaProductos.Where(x => x.ImpuestoPorcentaje == 0 && x.ExoneracionPorcentaje == 0 && (x.TarifaImpuesto == "05" || x.TarifaImpuesto == "10")).Select(y => y.SubTotalSinDescuento()).Sum();
-            var TotalMercanciaExonerada = listaProductos.Where(x => (x.ExoneracionPorcentaje ?? 0) > 0).Select(y => y.SubTotalSinDescuento() * (y.ExoneracionPorcentaje / y.ImpuestoPorcentaje)).Sum();
+            var TotalMercanciaExonerada = listaProductos.Where(x => (x.ExoneracionPorcentaje ?? 0) > 0).Select(y => y.SubTotalSinDescuento() * (y.ImpuestoPorcentaje == 0 ? 1 : y.ExoneracionPorcentaje / y.ImpuestoPorcentaje)).Sum();
             decimal? TotalMercanciaNoSujeta = listaProductos.Where(x => x.ImpuestoPorcentaje == 0 && x.ExoneracionPorcentaje == 0 && (x.TarifaImpuesto == "01" || x.TarifaImpuesto == "11")).Select(y => y.SubTotalSinDescuento()).Sum();
 
             VentaGravada = Math.Round((VentaGravada ?? 0), 5);
@@ -279,6 +279,8 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                         Sum(y => y.TotalImpuestos.Value) * Prorrateo;
                 }
             }
+            ctTiqueteElectronico.ResumenFactura.TotalIVADevueltoSpecified = ctTiqueteElectronico.ResumenFactura.TotalIVADevuelto != 0;
+            ctTiqueteElectronico.ResumenFactura.TotalComprobante -= ctTiqueteElectronico.ResumenFactura.TotalIVADevuelto;
             //Desglose de impuesto 
             var listaImpuestos = new List<FacturaElectronicaV_4_4.TiqueteElectronicoResumenFacturaTotalDesgloseImpuesto>();
             foreach (var linea in ctTiqueteElectronico.DetalleServicio)

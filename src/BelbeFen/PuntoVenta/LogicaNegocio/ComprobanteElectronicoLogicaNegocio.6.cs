@@ -57,7 +57,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
                 string detalleItem = (string.IsNullOrEmpty(facturaItem.Item.Nombre) ? facturaItem.Comentario : (facturaItem.Item.Nombre.Length < 160) ? facturaItem.Item.Nombre : facturaItem.Item.Nombre.Substring(0, 160));
                 string regex = @"[^\x09\x0A\x0D\x20-\uD7FF\uE000-\uFFFD]";
-                detalleItem = Regex.Replace(detalleItem, regex, "");
+                detalleItem = Regex.Replace(detalleItem ?? "", regex, "");
                 detalle.Cantidad = (decimal)facturaItem.Cantidad;
                 detalle.UnidadMedida = (UnidadMedidaType)Enum.Parse(typeof(UnidadMedidaType), unidadMedida);
                 detalle.UnidadMedidaComercial = unidadMedida;

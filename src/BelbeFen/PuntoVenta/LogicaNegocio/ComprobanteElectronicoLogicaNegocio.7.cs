@@ -72,7 +72,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 #endregion
                 #region Remover Caracteres
 
-                string patron = @"[^\x09\x0A\x0D\x20-\xD7FF\xE000-\xFFFD\x10000-x10FFFF]";
+                string patron = @"[^\x09\x0A\x0D\x20-\uD7FF\uE000-\uFFFD\uD800-\uDFFF]";
                 itemNombre = Regex.Replace(itemNombre ?? "", patron, "");
                 #endregion
 

@@ -49,11 +49,11 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 #endregion
 
                 decimal totalMerca = Math.Round((decimal)item.Cantidad * (decimal)item.PrecioSinImpuesto, 5);
-                decimal totalVentaNeta = Math.Round(totalMerca, 5) - Math.Round((decimal)item.DescuentoMonto, 5);
+                decimal totalVentaNeta = Math.Round(totalMerca, 5) - Math.Round(item.DescuentoMonto ?? 0, 5);
 
                 var unidadMedida = string.IsNullOrEmpty(item.UnidadMedida) ? "Unid" : (item.Item.TipoArticulo == "03" ? "Sp" : item.UnidadMedida);
                 var detalleString = string.IsNullOrEmpty(item.Item.Nombre) ? item.Comentario : (item.Item.Nombre.Length < 160 ? item.Item.Nombre : item.Item.Nombre.Substring(0, 160));
-                string regexClean = @"[^\x09\x0A\x0D\x20-\xD7FF\xE000-\xFFFD\x10000-x10FFFF]";
+                string regexClean = @"[^\x09\x0A\x0D\x20-\uD7FF\uE000-\uFFFD\uD800-\uDFFF]";
                 detalleString = Regex.Replace(detalleString ?? "", regexClean, "");
 
                 detalle.Cantidad = (decimal)item.Cantidad;

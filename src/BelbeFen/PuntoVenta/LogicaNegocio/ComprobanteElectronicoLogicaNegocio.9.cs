@@ -44,7 +44,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 #endregion
 
                 var subTotal = (decimal)(facturaItem.Cantidad * facturaItem.PrecioSinImpuesto);
-                var subTotalLinea = Math.Round((decimal)(subTotal), 5) - Math.Round((decimal)(facturaItem.DescuentoMonto), 5);
+                var subTotalLinea = Math.Round((decimal)(subTotal), 5) - Math.Round(facturaItem.DescuentoMonto ?? 0, 5);
                 var montoTotalLinea = subTotalLinea + Math.Round((decimal)(facturaItem.TotalImpuestos), 5);
                 var montoExento = Math.Round((decimal)(facturaItem.ExoneracionMonto), 5);
                 decimal montoImpuestoNeto = montoTotalLinea - montoExento;
@@ -59,8 +59,8 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                         ? facturaItem.Item.Nombre
                         : facturaItem.Item.Nombre.Substring(0, 160));
 
-                string pattern = @"[^\x09\x0A\x0D\x20-\xD7FF\xE000-\xFFFD\x10000-x10FFFF]";
-                detalle = Regex.Replace(detalle, pattern, "");
+                string pattern = @"[^\x09\x0A\x0D\x20-\uD7FF\uE000-\uFFFD\uD800-\uDFFF]";
+                detalle = Regex.Replace(detalle ?? "", pattern, "");
 
                 facturaDetalle.Cantidad = ((decimal)(facturaItem.Cantidad)).ToString("#.000",
                     System.Globalization.CultureInfo.InvariantCulture);

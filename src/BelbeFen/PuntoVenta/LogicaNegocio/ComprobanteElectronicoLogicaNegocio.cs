@@ -165,8 +165,10 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             }
             else
             {
-
-                utilidadesLogicaNegocios.ActualizarCampo("Factura", "EstadoHacienda = '02', PedienteEnviarHacienda= 1", "IdFactura = " + factura.IdFactura.ToString());
+                if (ce.TipoComprobante == "03")
+                    utilidadesLogicaNegocios.ActualizarCampo("NotaCliente", "EstadoHacienda = '02', PedienteEnviarHacienda= 1", "IdNotaCliente = " + factura.notaCliente.IdNotaCliente.ToString());
+                else
+                    utilidadesLogicaNegocios.ActualizarCampo("Factura", "EstadoHacienda = '02', PedienteEnviarHacienda= 1", "IdFactura = " + factura.IdFactura.ToString());
                 throw new Exception("Token invalido");
             }
 
@@ -326,8 +328,8 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 decimal montoTotalLinea = subTotal + item.TotalImpuestos.Value;
                 string unidadMedida = string.IsNullOrEmpty(item.Item.UnidadMedida) ? "Unid" : item.Item.UnidadMedida;
                 string detalle = string.IsNullOrEmpty(item.Item.Nombre) ? item.Comentario : item.Item.Nombre.Length < 160 ? item.Item.Nombre : item.Item.Nombre.Substring(0, 160);
-                string pattern = "[^\\x09\\x0A\\x0D\\x20-\\xD7FF\\xE000-\\xFFFD\\x10000-x10FFFF]";
-                detalle = System.Text.RegularExpressions.Regex.Replace(detalle, pattern, "");
+                string pattern = "[^\\x09\\x0A\\x0D\\x20-\\uD7FF\\uE000-\\uFFFD\\uD800-\\uDFFF]";
+                detalle = System.Text.RegularExpressions.Regex.Replace(detalle ?? "", pattern, "");
                 linea.Cantidad = item.Cantidad.Value.ToString("#.000", CultureInfo.InvariantCulture);
                 linea.UnidadMedida = (UnidadMedidaType)Enum.Parse(typeof(UnidadMedidaType), unidadMedida);
                 linea.UnidadMedidaComercial = unidadMedida;

@@ -87,7 +87,9 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                                 IdFacturaItemReceta = utilidades.ObtenerValorMaximo("FacturaItemReceta", "IdFacturaItemReceta", "1 = 1"),
                                 IdFactura = factura.IdFactura,
                                 NumeroLineaPadre = item.NumeroLinea,
-                                IdItemPadre = item.IdItem
+                                IdItemPadre = item.IdItem,
+                                IdItemHijo = hijo.IdItem,
+                                Cantidad = hijo.Cantidad
                             });
                         }
                         if (item.IdItem != null)

@@ -202,15 +202,15 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             }
 
             var lisDet = factura.ListadoFacturaItem.Where(x => x.TipoArticulo == "03").ToList();
-            decimal servGravados = lisDet.Where(x => x.ImpuestoPorcentaje != 0 || (x.ExoneracionPorcentaje > 0 && (x.TarifaImpuesto == "02" || x.TarifaImpuesto == "03" || x.TarifaImpuesto == "04" || x.TarifaImpuesto == "06" || x.TarifaImpuesto == "07" || x.TarifaImpuesto == "08" || x.TarifaImpuesto == "09"))).Sum(y => y.SubTotalSinDescuento() * (((y.ImpuestoPorcentaje - y.ExoneracionPorcentaje) / y.ImpuestoPorcentaje))).Value;
+            decimal servGravados = lisDet.Where(x => x.ImpuestoPorcentaje != 0 || (x.ExoneracionPorcentaje > 0 && (x.TarifaImpuesto == "02" || x.TarifaImpuesto == "03" || x.TarifaImpuesto == "04" || x.TarifaImpuesto == "06" || x.TarifaImpuesto == "07" || x.TarifaImpuesto == "08" || x.TarifaImpuesto == "09"))).Sum(y => y.SubTotalSinDescuento() * ((y.ImpuestoPorcentaje == 0 ? 0 : (y.ImpuestoPorcentaje - y.ExoneracionPorcentaje) / y.ImpuestoPorcentaje))).Value;
             decimal servExentos = lisDet.Where(x => x.ImpuestoPorcentaje == 0 && x.ExoneracionPorcentaje == 0 && (x.TarifaImpuesto == "05" || x.TarifaImpuesto == "10")).Sum(y => y.SubTotalSinDescuento());
-            decimal servExonerado = lisDet.Where(x => x.ExoneracionPorcentaje > 0).Sum(y => y.SubTotalSinDescuento() * (((y.ExoneracionPorcentaje) / y.ImpuestoPorcentaje))).Value;
+            decimal servExonerado = lisDet.Where(x => x.ExoneracionPorcentaje > 0).Sum(y => y.SubTotalSinDescuento() * ((y.ImpuestoPorcentaje == 0 ? 1 : y.ExoneracionPorcentaje / y.ImpuestoPorcentaje))).Value;
             decimal servNoSujeto = lisDet.Where(x => x.ImpuestoPorcentaje == 0 && x.ExoneracionPorcentaje == 0 && (x.TarifaImpuesto == "01" || x.TarifaImpuesto == "11")).Sum(y => y.SubTotalSinDescuento());
 
             lisDet = factura.ListadoFacturaItem.Where(x => x.TipoArticulo == "01" || string.IsNullOrEmpty(x.Item.TipoArticulo)).ToList();
-            decimal mercanciasGravadas = lisDet.Where(x => x.ImpuestoPorcentaje != 0 || (x.ExoneracionPorcentaje > 0 && (x.TarifaImpuesto == "02" || x.TarifaImpuesto == "03" || x.TarifaImpuesto == "04" || x.TarifaImpuesto == "06" || x.TarifaImpuesto == "07" || x.TarifaImpuesto == "08" || x.TarifaImpuesto == "09"))).Sum(y => y.SubTotalSinDescuento() * (((y.ImpuestoPorcentaje - y.ExoneracionPorcentaje) / y.ImpuestoPorcentaje))).Value;
+            decimal mercanciasGravadas = lisDet.Where(x => x.ImpuestoPorcentaje != 0 || (x.ExoneracionPorcentaje > 0 && (x.TarifaImpuesto == "02" || x.TarifaImpuesto == "03" || x.TarifaImpuesto == "04" || x.TarifaImpuesto == "06" || x.TarifaImpuesto == "07" || x.TarifaImpuesto == "08" || x.TarifaImpuesto == "09"))).Sum(y => y.SubTotalSinDescuento() * ((y.ImpuestoPorcentaje == 0 ? 0 : (y.ImpuestoPorcentaje - y.ExoneracionPorcentaje) / y.ImpuestoPorcentaje))).Value;
             decimal mercanciasExentas = lisDet.Where(x => x.ImpuestoPorcentaje == 0 && x.ExoneracionPorcentaje == 0 && (x.TarifaImpuesto == "05" || x.TarifaImpuesto == "10")).Sum(y => y.SubTotalSinDescuento());
-            decimal mercanciasExoneradas = lisDet.Where(x => x.ExoneracionPorcentaje > 0).Sum(y => y.SubTotalSinDescuento() * (((y.ExoneracionPorcentaje) / y.ImpuestoPorcentaje))).Value;
+            decimal mercanciasExoneradas = lisDet.Where(x => x.ExoneracionPorcentaje > 0).Sum(y => y.SubTotalSinDescuento() * ((y.ImpuestoPorcentaje == 0 ? 1 : y.ExoneracionPorcentaje / y.ImpuestoPorcentaje))).Value;
             decimal mercanciasNoSujetas = lisDet.Where(x => x.ImpuestoPorcentaje == 0 && x.ExoneracionPorcentaje == 0 && (x.TarifaImpuesto == "01" || x.TarifaImpuesto == "11")).Sum(y => y.SubTotalSinDescuento());
 
 
@@ -308,6 +308,8 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     }
                 }
             }
+            ND.ResumenFactura.TotalIVADevueltoSpecified = ND.ResumenFactura.TotalIVADevuelto != 0;
+            ND.ResumenFactura.TotalComprobante -= ND.ResumenFactura.TotalIVADevuelto;
 
             List<FacturaElectronicaV_4_4.NotaDebitoElectronicaResumenFacturaTotalDesgloseImpuesto> desgloseImpuesto = new List<FacturaElectronicaV_4_4.NotaDebitoElectronicaResumenFacturaTotalDesgloseImpuesto>();
             foreach (FacturaElectronicaV_4_4.NotaDebitoElectronicaLineaDetalle item in ND.DetalleServicio)
@@ -414,7 +416,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     {
                         TipoDocIR = (FacturaElectronicaV_4_4.TipoDocReferenciaTypeND)Enum.Parse(typeof(FacturaElectronicaV_4_4.TipoDocReferenciaTypeND), "Item" + tipoDocumento),//01 fe, 04 te
                         Numero = factura.Clave,
-                        FechaEmisionIR = ND.FechaEmision,
+                        FechaEmisionIR = factura.FechaRegistro.Value,
                         Codigo = (FacturaElectronicaV_4_4.CodigoReferenciaTypeND)Enum.Parse(typeof(FacturaElectronicaV_4_4.CodigoReferenciaTypeND), "Item" + facturaEnvio.InformacionReferenciaTipoDocumento),
                         CodigoSpecified = true,
                         Razon = string.IsNullOrEmpty(razon) ? "Devolución." : razon

@@ -122,7 +122,6 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
         public Item CalcularPrecioSinImpuesto(Item item)
         {
-            item.Utilidad = null;
             decimal utilidad = item.Utilidad == null ? 0 : (decimal)item.Utilidad;
             if(utilidad == 0)
             {
@@ -142,7 +141,6 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             {
                 item = new Item();
             }
-            item.Utilidad = null;
             decimal utilidad = item.Utilidad == null ? 0 : (decimal)item.Utilidad;
             decimal impuesto = item.ImpuestoPorcentaje == null ? 0 : (decimal)item.ImpuestoPorcentaje;
 
@@ -154,7 +152,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
             if (item.PrecioSinImpuesto == null)
             {
-                CalcularPrecioSinImpuesto(item);
+                item.PrecioSinImpuesto = item.Costo;
             }
 
             item.PrecioSinImpuesto = item.PrecioSinImpuesto ?? 0;
@@ -214,7 +212,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             int Cien = 100;
             decimal montoDescuento = porcentajeDecuento == 0 ? 0 : Math.Round((decimal)((item.PrecioSinImpuesto * Uno) * (porcentajeDecuento / Cien)), 5);
             item.PrecioSinImpuesto = item.PrecioSinImpuesto - montoDescuento;
-            item.PrecioConImpuesto = item.PrecioSinImpuesto + (item.ImpuestoPorcentaje == 0 ? 0 : Math.Round((decimal)((decimal)item.PrecioSinImpuesto * ((decimal)item.ImpuestoPorcentaje / Cien)), 5));
+            item.PrecioConImpuesto = item.PrecioSinImpuesto + ((item.ImpuestoPorcentaje ?? 0) == 0 ? 0 : Math.Round((decimal)((decimal)item.PrecioSinImpuesto * ((decimal)item.ImpuestoPorcentaje / Cien)), 5));
             return item;
         }
 

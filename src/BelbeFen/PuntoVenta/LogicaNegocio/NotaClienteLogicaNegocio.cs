@@ -207,8 +207,8 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                         CuentaPorCobrar cuentaPorCobrar = cuentasPorCobrar.First();
                         cuentaPorCobrar.Saldo = cuentaPorCobrar.Saldo - notaCliente.Total;
 
-                        int saldo = cuentaPorCobrar.Saldo == null ? 0 : Convert.ToInt32(cuentaPorCobrar.Saldo);
-                        utilidadesLogicaNegocios.ActualizarCampo("CuentaPorCobrar", "Saldo = " + saldo.ToString(), " IdCuentaPorCobrar = " + cuentaPorCobrar.IdCuentaPorCobrar.ToString());
+                        decimal saldo = cuentaPorCobrar.Saldo == null ? 0 : (decimal)cuentaPorCobrar.Saldo;
+                        utilidadesLogicaNegocios.ActualizarCampo("CuentaPorCobrar", "Saldo = " + saldo.ToString(System.Globalization.CultureInfo.InvariantCulture), " IdCuentaPorCobrar = " + cuentaPorCobrar.IdCuentaPorCobrar.ToString());
                     }
 
                     BodegaInventarioLogicaNegocio bodegaInventarioAccesoDatos = new BodegaInventarioLogicaNegocio();
@@ -218,7 +218,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     foreach (NotaClienteItem nci in notaCliente.ListaNotaClienteItem)
                     {
 
-                        if (nci.IdItem != null)
+                        if (nci.IdItem != null && rebajarInventario)
                         {
                             parametro = parametroLogicaNegocio.Obtener(new Parametro() { IdParametro = 36 });
                             if (parametro != null && parametro.Valor == "1")
@@ -245,7 +245,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     foreach (NotaClienteItem nci in notaCliente.ListaNotaClienteItem)
                     {
 
-                        if (nci.IdItem != null)
+                        if (nci.IdItem != null && rebajarInventario)
                         {
                             parametro = parametroLogicaNegocio.Obtener(new Parametro() { IdParametro = 36 });
                             if (parametro != null && parametro.Valor == "1")

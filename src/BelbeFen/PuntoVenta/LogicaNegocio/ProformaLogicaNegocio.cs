@@ -655,7 +655,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     PrintDocument pd = new PrintDocument();
                     PaperSize ticketWidth = new PaperSize("", 475, 550);
                     UtilidadesLogicaNegocios objUtilidadesLogicaNegocios = new UtilidadesLogicaNegocios();
-                    string impresora = objUtilidadesLogicaNegocios.ObtenerNombreImpresoraRestaurente(@"C:\MIRILIX_System\ImpresoraCocina.txt", @"C:\MIRILIX_System\ImpresoraFacturar.txt");
+                    string impresora = String.IsNullOrEmpty(nombreImpresora) ? objUtilidadesLogicaNegocios.ObtenerNombreImpresoraRestaurente(@"C:\MIRILIX_System\ImpresoraCocina.txt", @"C:\MIRILIX_System\ImpresoraFacturar.txt") : nombreImpresora;
                     pd.PrinterSettings.PrinterName = impresora;
                     pd.PrintPage += new PrintPageEventHandler(pd_PrintPage);
                     pd.PrintController = new StandardPrintController();
@@ -818,7 +818,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 g.DrawString("Fecha: " + DateTime.Now.ToString(), printFont, drawBrush, 10, topMargin + 30);
 				g.DrawString("Mesero: " + UsuarioImprimir.Nombre, printFont, drawBrush, 10, topMargin + 60);
 
-				g.DrawString("-------------------------------", cuerpo, drawBrush, 10, 90);
+				g.DrawString("-------------------------------", cuerpo, drawBrush, 10, topMargin = 90);
 
 				string fila = "";
 				List<ProformaItem> listadoProformaItem =
@@ -829,7 +829,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
 				foreach (ProformaItem item in listadoProformaItem)
 				{
-					topMargin = 30;
+					topMargin = topMargin + 35;
 					string categoriaModificador = "";
 					if (item.EsParaLlevar)
 						categoriaModificador = "llevar";
@@ -840,7 +840,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 						fila = item.Item.Nombre;
 
 					g.DrawString("" + Math.Round(item.Cantidad.Value, 0) + " - " + fila + " " + categoriaModificador,
-							modificadorFont, drawBrush, 10, topMargin + topMargin);
+							modificadorFont, drawBrush, 10, topMargin);
 				}                                
 
 				g.DrawString("-------UL-----", cuerpo, drawBrush, 10, topMargin = topMargin + 30);
@@ -849,6 +849,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 			}
 			catch (Exception ex)
 			{
+				throw;
 			}
 		}
 
@@ -861,7 +862,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
             try
             {
-                fileLeer = new StreamReader(impresora1); //para cocina, en algunos casos en este caso la cocina es una impresora jp
+                fileLeer = File.Exists(impresora1) ? new StreamReader(impresora1) : new StreamReader(Stream.Null); //para cocina, en algunos casos en este caso la cocina es una impresora jp
                 string strFinal;
                 while ((strFinal = fileLeer.ReadLine()) != null)
                 {
