@@ -49,7 +49,7 @@ namespace PuntoVenta.Tests
                 var tiquete = Ce.Venta("04", idItem);
                 ce = ln.RegistrarComprobanteElectronico(tiquete, u.ConsecutivoCE(4, 1, DateTime.Now), 4);
                 xml = XElement.Parse(Aceptado(ce.IdComprobanteElectronico, V44 + "tiqueteElectronico").XML);
-                Assert.Equal("2260.00000", xml.Descendants().Single(e => e.Name.LocalName == "TotalComprobante").Value);
+                Assert.Equal("2260.00000", Valores(xml, "TotalComprobante").Single());
 
                 // La nota de hoy sobre un tiquete de hace tres días lleva la fecha de hoy en la clave
                 tiquete.notaCliente = Ce.Nota("03", tiquete, false);
