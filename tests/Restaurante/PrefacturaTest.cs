@@ -1,0 +1,53 @@
+using System;
+using System.Linq;
+using BelbeFen.PuntoVenta.Entidades;
+using BelbeFen.PuntoVenta.LogicaNegocio;
+using Xunit;
+
+namespace PuntoVenta.Tests
+{
+    public class PrefacturaTest
+    {
+        readonly ProformaLogicaNegocio logica = new ProformaLogicaNegocio();
+
+        [Fact]
+        public void PrefacturaConLineasYTotalesEn80y58mm()
+        {
+            var mesa = Rest.Mesa();
+            int id = Rest.Pedido(mesa.IdMesa, "Ana", Rest.Linea(Rest.Item("Casado J16"), 2, 1000, 13, true), Rest.Linea(Rest.Item("Fresco J16"), 1, 500)).IdProforma.Value;
+            foreach (bool mm58 in new[] { false, true })
+            {
+                string texto = null;
+                Ayuda.ConParametro(11, mm58 ? "1" : "0", () => Rest.ConImpresoras(null, "PrefacturaT3", () =>
+                    texto = Rest.Impreso("PrefacturaT3", () => logica.ImprimirPedidoRestaurantePrefactura(logica.ObtenerDetalle(id)))));
+                var filas = texto.Split('\n');
+                Assert.Contains(filas, x => x.Trim().EndsWith("Informe de Orden"));
+                Assert.Contains(filas, x => x.StartsWith("Casado J16*") && x.EndsWith(mm58 ? " 2   1,130   2,260" : " 2     1,130     2,260"));
+                Assert.Contains(filas, x => x.StartsWith("Fresco J16 ") && x.EndsWith(" 500"));
+                Assert.Contains(filas, x => x.StartsWith("Subtotal......") && x.EndsWith(" 2,760"));
+                Assert.Contains(filas, x => x.StartsWith("Servicio......") && x.EndsWith(" 226"));
+                Assert.Contains(filas, x => x.StartsWith("Total.........") && x.EndsWith(" 2,986"));
+                Assert.Contains(new string('.', mm58 ? 32 : 40), filas);
+                Assert.Equal(mm58, filas.Any(x => x.Trim() == "Mesa " + mesa.IdMesa));
+            }
+        }
+
+        [Fact]
+        public void NombresDeImpresoraDeArchivosOParametro2()
+        {
+            string caja = new ParametroLogicaNegocio().Obtener(new Parametro { IdParametro = 2 }).Valor;
+            Func<string> restaurante = () => new LogicaNegocios.UtilidadesLogicaNegocios().ObtenerNombreImpresoraRestaurente(Rest.Cocina, Rest.Facturar);
+            Func<string, string, string[]> nombres = (cocina, facturar) =>
+            {
+                string[] r = null;
+                Rest.ConImpresoras(cocina, facturar, () => r = new[] { restaurante(), logica.ObtenerNombreImpresoraPrefactura() });
+                return r;
+            };
+            Assert.Equal(new[] { "K1", "F1" }, nombres("  K1 \nK2", "F1\n"));
+            Assert.Equal(new[] { "F1", "F1" }, nombres("\n", "F1"));
+            Assert.Equal(new[] { caja, caja }, nombres("\n", " \nF2"));
+            Assert.Equal(new[] { "F1", "F1" }, nombres(null, "F1"));
+            Assert.Equal(new[] { caja, caja }, nombres(null, null));
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using System.Collections.Generic;
+using System.Linq;
+using Entidades.Restaurante;
+using Entidades.Ventas;
+using LogicaNegocios.Restaurante;
+using LogicaNegocios.Ventas;
+using Xunit;
+
+namespace PuntoVenta.Tests
+{
+    public class RecetaTest
+    {
+        [Fact]
+        public void RegistrarRecetaYReemplazarla()
+        {
+            var recetas = new ItemRecetaLogicaNegocios();
+            int? combo = Rest.Item("Combo J11").IdItem, papas = Rest.Item("Papas J11").IdItem, yuca = Rest.Item("Yuca J11").IdItem;
+            recetas.Registrar(new List<ItemReceta>
+            {
+                new ItemReceta { IdItem = combo, IdItemHijo = papas, ListaItemRecetaIntercambiable = { new ItemRecetaIntercambiable { IdItemIntercambiable = yuca } } },
+                new ItemReceta { IdItem = combo, IdItemHijo = Rest.Item("Refresco J11").IdItem }
+            });
+            var leida = recetas.Consultar(new ItemReceta { IdItem = combo });
+            Assert.Equal(new[] { "Papas J11", "Refresco J11" }, leida.Select(x => x.NombreItem));
+            Assert.Equal("Yuca J11", leida[0].ListaItemRecetaIntercambiable.Single().NombreItem);
+            Assert.Empty(leida[1].ListaItemRecetaIntercambiable);
+
+            // La segunda llamada, con la receta leída y editada, la reemplaza entera con sus intercambiables
+            leida[0].ListaItemRecetaIntercambiable = new List<ItemRecetaIntercambiable> { new ItemRecetaIntercambiable { IdItemIntercambiable = Rest.Item("Ensalada J11").IdItem } };
+            recetas.Registrar(new List<ItemReceta> { leida[0] });
+            var nueva = recetas.Consultar(new ItemReceta { IdItem = combo }).Single();
+            Assert.Equal(papas, nueva.IdItemHijo);
+            Assert.Equal("Ensalada J11", nueva.ListaItemRecetaIntercambiable.Single().NombreItem);
+            var intercambiables = new ItemRecetaIntercambiableLogicaNegocios();
+            Assert.Empty(intercambiables.Consultar(new ItemRecetaIntercambiable { IdItemIntercambiable = yuca }));
+
+            // Intercambiables guardados aparte, cada uno con su id; y se borran uno a uno, como la línea de receta
+            intercambiables.Registrar(new List<ItemRecetaIntercambiable> { new ItemRecetaIntercambiable { IdItemReceta = nueva.IdItemReceta, IdItemIntercambiable = yuca } });
+            var otros = intercambiables.Consultar(new ItemRecetaIntercambiable { IdItemReceta = nueva.IdItemReceta });
+            Assert.Equal(new[] { "Ensalada J11", "Yuca J11" }, otros.Select(x => x.NombreItem));
+            intercambiables.Eliminar(otros[1]);
+            recetas.Eliminar(nueva);
+            Assert.Empty(recetas.Consultar(new ItemReceta { IdItem = combo }));
+            Assert.Equal("Ensalada J11", intercambiables.Consultar(new ItemRecetaIntercambiable { IdItemReceta = nueva.IdItemReceta }).Single().NombreItem);
+        }
+    }
+}
