@@ -13,14 +13,14 @@ namespace PuntoVenta.Tests
         [Fact]
         public void RegistraConfirmacionComprobante_DejaElMensajePendiente_YCadaVersionLoEnviaFirmado()
         {
-            string proveedor = "3101" + Ce.Digitos(6);
+            string proveedor = "3101" + AyudaComprobantes.Digitos(6);
             var ln = new ComprobanteElectronicoLogicaNegocio();
             var confirmaciones = new ConfirmacionComprobanteElectronicoLogicaNegocio();
             Func<ConfirmacionComprobanteElectronico, ConfirmacionComprobanteElectronico> leer = confirmaciones.Obtener;
-            using (Ce.Emisor())
+            using (AyudaComprobantes.Emisor())
             {
-                var registradas = new[] { "1", "2", "3" }.Select(a => Ce.Confirmacion(a, proveedor)).ToList();
-                var mensajes = registradas.Select(c => Ce.Leer(c.IdComprobanteElectronico)).ToList();
+                var registradas = new[] { "1", "2", "3" }.Select(a => AyudaComprobantes.Confirmacion(a, proveedor)).ToList();
+                var mensajes = registradas.Select(c => AyudaComprobantes.Leer(c.IdComprobanteElectronico)).ToList();
                 Assert.Equal(registradas.Select((c, i) => ("0" + (i + 5), "05", c.Clave, c.IdConfirmacionComprobanteElectronico.ToString())),
                     mensajes.Select(m => (m.TipoComprobante, m.Estado, m.Clave, m.IdEmitio)));
                 Assert.False(leer(registradas[0]).PendienteDeRevisar);
@@ -52,7 +52,7 @@ namespace PuntoVenta.Tests
                 Assert.Equal(("3", "Azucar,Sal"), (fila.TipoAccion, string.Join(",", fila.ListaConfirmacionComprobanteElectronicoDetalle.Select(d => d.Comentario))));
                 Assert.Single(ln.Consultar(new ComprobanteElectronico { Clave = fila.Clave }));
                 // De otro receptor: se guarda sin mensaje
-                var ajena = Ce.Confirmacion("1", proveedor, true);
+                var ajena = AyudaComprobantes.Confirmacion("1", proveedor, true);
                 Assert.Null(leer(ajena).IdComprobanteElectronico);
                 Assert.Empty(ln.Consultar(new ComprobanteElectronico { Clave = ajena.Clave }));
             }
@@ -60,7 +60,7 @@ namespace PuntoVenta.Tests
             // Insertar: una clave nueva se guarda, la misma acción no cambia nada, otra acción la actualiza
             var nueva = new ConfirmacionComprobanteElectronico
             {
-                IdConfirmacionComprobanteElectronico = Ayuda.Id("ConfirmacionComprobanteElectronico", "IdConfirmacionComprobanteElectronico"), Clave = "506" + Ce.Digitos(47),
+                IdConfirmacionComprobanteElectronico = Ayuda.Id("ConfirmacionComprobanteElectronico", "IdConfirmacionComprobanteElectronico"), Clave = "506" + AyudaComprobantes.Digitos(47),
                 IdentificacionProveedor = proveedor, TipoAccion = "1", PendienteDeRevisar = true, FechaDeRegistro = DateTime.Now
             };
             Assert.Equal(1, confirmaciones.Insertar(nueva));

@@ -17,7 +17,7 @@ namespace PuntoVenta.Tests
             int t = Ayuda.Id("ConsecutivoComprobanteElectronico", "IdTerminal");
             var fecha = new DateTime(2024, 3, 5);
             Func<string, int, string, int, string> numero = (local, terminal, tipo, n) => local + terminal.ToString("00000") + tipo + n.ToString("0000000000");
-            using (Ce.Emisor())
+            using (AyudaComprobantes.Emisor())
             {
                 try
                 {

@@ -12,7 +12,7 @@ namespace PuntoVenta.Tests
         {
             var c = new ConfirmacionComprobanteElectronico
             {
-                IdConfirmacionComprobanteElectronico = Ayuda.Id("ConfirmacionComprobanteElectronico", "IdConfirmacionComprobanteElectronico"), Clave = "506" + Ce.Digitos(47),
+                IdConfirmacionComprobanteElectronico = Ayuda.Id("ConfirmacionComprobanteElectronico", "IdConfirmacionComprobanteElectronico"), Clave = "506" + AyudaComprobantes.Digitos(47),
                 TipoComprobante = tipo, IdentificacionProveedor = proveedor, TotalExento = exento, TotalGravado = gravado, TotalImpuesto = impuesto, TotalImpuesto13 = impuesto,
                 TotalComprobante = total, CodigoMoneda = moneda, TipoCambio = 500, FechaDeRegistro = registro
             };
@@ -24,15 +24,15 @@ namespace PuntoVenta.Tests
         public void ConsultasDeComprobantes_YReporteDeAceptadosDelProveedor()
         {
             var ln = new ComprobanteElectronicoLogicaNegocio();
-            string proveedor = "3101" + Ce.Digitos(6);
-            using (Ce.Emisor())
+            string proveedor = "3101" + AyudaComprobantes.Digitos(6);
+            using (AyudaComprobantes.Emisor())
             {
-                var venta = Ce.Venta("04", Ce.Item());
-                var hoy = Ce.Nuevo("04", venta.IdFactura, DateTime.Now, "02", "<a/>");
-                var ayer = Ce.Nuevo("04", venta.IdFactura, DateTime.Now.AddDays(-1), "03", "<b/>");
-                var viejo = Ce.Nuevo("04", venta.IdFactura, DateTime.Now.AddMonths(-4), "02");
+                var venta = AyudaComprobantes.Venta("04", AyudaComprobantes.Item());
+                var hoy = AyudaComprobantes.Nuevo("04", venta.IdFactura, DateTime.Now, "02", "<a/>");
+                var ayer = AyudaComprobantes.Nuevo("04", venta.IdFactura, DateTime.Now.AddDays(-1), "03", "<b/>");
+                var viejo = AyudaComprobantes.Nuevo("04", venta.IdFactura, DateTime.Now.AddMonths(-4), "02");
                 var recibido = Recibido(proveedor, "01", null, 1000, 130, 1130, "CRC", DateTime.Now.AddMinutes(-3));
-                var mensaje = Ce.Nuevo("05", recibido.IdConfirmacionComprobanteElectronico, DateTime.Now, "02");
+                var mensaje = AyudaComprobantes.Nuevo("05", recibido.IdConfirmacionComprobanteElectronico, DateTime.Now, "02");
                 Func<ComprobanteElectronico, int?> id = x => x.IdComprobanteElectronico;
                 var filtro = new ComprobanteElectronico { TipoComprobante = "04", IdEmitio = venta.IdFactura.ToString() };
 
@@ -48,7 +48,7 @@ namespace PuntoVenta.Tests
 
                 hoy.XML = "<c/>";
                 Assert.Equal(1, ln.ModificarXML(hoy));
-                Assert.Equal("<c/>", Ce.Leer(hoy.IdComprobanteElectronico).XML);
+                Assert.Equal("<c/>", AyudaComprobantes.Leer(hoy.IdComprobanteElectronico).XML);
                 ayer.SubidoDropbox = true;
                 ln.Modificar(ayer);
                 var dropbox = ln.ObtenerComprobantesElectronicosParaSubirDropbox().Select(id).ToList();
@@ -59,7 +59,7 @@ namespace PuntoVenta.Tests
                 var nota = Recibido(proveedor, "03", 10, null, 0, 10, "USD", DateTime.Now.AddMinutes(-2));
                 var simple = Recibido(proveedor, "01", null, null, null, 700, "CRC", DateTime.Now.AddMinutes(-1));
                 Recibido(proveedor, "01", 1, null, null, 1, "CRC", DateTime.Now.AddDays(-9));
-                var compra = Ce.Compra(proveedor);
+                var compra = AyudaComprobantes.Compra(proveedor);
                 Assert.Equal(new (string, decimal?, decimal?, decimal?, decimal?)[]
                 {
                     (recibido.Clave, 0, 1000, 130, 1130), (nota.Clave, -5000, 0, 0, -5000), (simple.Clave, 700, 0, 0, 700), (compra.Clave, null, 1000, 130, 1130)

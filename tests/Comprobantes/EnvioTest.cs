@@ -17,7 +17,7 @@ namespace PuntoVenta.Tests
         // Aceptado: XML firmado del esquema dado con su clave, y la respuesta de Hacienda guardada
         public static ComprobanteElectronico Aceptado(int? id, string esquema)
         {
-            var ce = Ce.Leer(id);
+            var ce = AyudaComprobantes.Leer(id);
             Assert.Equal("02", ce.Estado);
             XElement xml = XElement.Parse(ce.XML), respuesta = XElement.Parse(ce.XMLRespuesta);
             Assert.Equal(esquema, xml.Name.NamespaceName);
@@ -33,11 +33,11 @@ namespace PuntoVenta.Tests
             var u = new UtilidadesLogicaNegocios();
             var ln = new ComprobanteElectronicoLogicaNegocio();
             var facturas = new FacturaLogicaNegocio();
-            using (Ce.Emisor())
+            using (AyudaComprobantes.Emisor())
             {
                 // El nombre con tilde y comillas tipográficas queda entero; la línea sin artículo ni comentario, sin detalle
-                int idItem = Ce.Item("Café “Especial”");
-                var factura = Ce.Venta("01", "01", new FacturaItem { IdItem = idItem, Cantidad = 2, PrecioSinImpuesto = 1000, ImpuestoPorcentaje = 13, Total = 2260 },
+                int idItem = AyudaComprobantes.Item("Café “Especial”");
+                var factura = AyudaComprobantes.Venta("01", "01", new FacturaItem { IdItem = idItem, Cantidad = 2, PrecioSinImpuesto = 1000, ImpuestoPorcentaje = 13, Total = 2260 },
                     new FacturaItem { Cantidad = 1, PrecioSinImpuesto = 0, Total = 0 });
                 string numero = u.ConsecutivoCE(1, 1, factura.FechaRegistro.Value);
                 var ce = ln.RegistrarComprobanteElectronico(factura, numero, 1);
@@ -46,13 +46,13 @@ namespace PuntoVenta.Tests
                 var leida = facturas.Obtener(new Factura { IdFactura = factura.IdFactura });
                 Assert.Equal(("03", ce.Clave, numero, (bool?)false), (leida.EstadoHacienda, leida.Clave, leida.NumeroComprobanteElectronico, leida.PedienteEnviarHacienda));
 
-                var tiquete = Ce.Venta("04", idItem);
+                var tiquete = AyudaComprobantes.Venta("04", idItem);
                 ce = ln.RegistrarComprobanteElectronico(tiquete, u.ConsecutivoCE(4, 1, DateTime.Now), 4);
                 xml = XElement.Parse(Aceptado(ce.IdComprobanteElectronico, V44 + "tiqueteElectronico").XML);
                 Assert.Equal("2260.00000", Valores(xml, "TotalComprobante").Single());
 
                 // La nota de hoy sobre un tiquete de hace tres días lleva la fecha de hoy en la clave
-                tiquete.notaCliente = Ce.Nota("03", tiquete, false);
+                tiquete.notaCliente = AyudaComprobantes.Nota("03", tiquete, false);
                 tiquete.FechaRegistro = DateTime.Now.AddDays(-3);
                 numero = u.ConsecutivoCE(3, 1, DateTime.Now);
                 ce = ln.RegistrarComprobanteElectronico(tiquete, numero, 3);
@@ -62,8 +62,8 @@ namespace PuntoVenta.Tests
                 Assert.Equal(("03", ce.Clave, numero), (nota.EstadoHacienda, nota.Clave, nota.NumeroComprobanteElectronico));
 
                 // Sin token la nota queda pendiente y el tiquete que corrige no cambia
-                tiquete.notaCliente = Ce.Nota("03", tiquete, false);
-                using (Ce.Emisor("otra-clave"))
+                tiquete.notaCliente = AyudaComprobantes.Nota("03", tiquete, false);
+                using (AyudaComprobantes.Emisor("otra-clave"))
                 {
                     Assert.ThrowsAny<Exception>(() => ln.RegistrarComprobanteElectronico(tiquete, u.ConsecutivoCE(3, 1, DateTime.Now), 3));
                 }
@@ -71,8 +71,8 @@ namespace PuntoVenta.Tests
                 Assert.Equal(("02", (bool?)true, "03"), (nota.EstadoHacienda, nota.PedienteEnviarHacienda, facturas.Obtener(tiquete).EstadoHacienda));
 
                 // Sin token (contraseña ATV equivocada) la factura queda pendiente y no hay comprobante
-                var otra = Ce.Venta("01", idItem);
-                using (Ce.Emisor("otra-clave"))
+                var otra = AyudaComprobantes.Venta("01", idItem);
+                using (AyudaComprobantes.Emisor("otra-clave"))
                 {
                     Assert.Equal("Token invalido", Assert.ThrowsAny<Exception>(() => ln.RegistrarComprobanteElectronico(otra, u.ConsecutivoCE(1, 1, DateTime.Now), 1)).Message);
                 }
@@ -85,11 +85,11 @@ namespace PuntoVenta.Tests
         [Fact]
         public void RegistrarComprobanteElectronico_TiqueteConIvaDevueltoYExoneracionSinTarifa()
         {
-            using (Ce.Emisor())
+            using (AyudaComprobantes.Emisor())
             {
                 // Servicio de salud pagado con tarjeta: su IVA se devuelve y se resta del total; la línea exonerada al 0 % va entera a exonerada
-                var tiquete = Ce.Venta("04", "02", new FacturaItem { IdItem = Ce.Item(null, true), Cabys = "8612000000000", Cantidad = 1, PrecioSinImpuesto = 1000, ImpuestoPorcentaje = 13, Total = 1130 },
-                    new FacturaItem { IdItem = Ce.Item(), Cantidad = 1, PrecioSinImpuesto = 500, ImpuestoPorcentaje = 0, ExoneracionPorcentaje = 13, TipoExoneracion = "04",
+                var tiquete = AyudaComprobantes.Venta("04", "02", new FacturaItem { IdItem = AyudaComprobantes.Item(null, true), Cabys = "8612000000000", Cantidad = 1, PrecioSinImpuesto = 1000, ImpuestoPorcentaje = 13, Total = 1130 },
+                    new FacturaItem { IdItem = AyudaComprobantes.Item(), Cantidad = 1, PrecioSinImpuesto = 500, ImpuestoPorcentaje = 0, ExoneracionPorcentaje = 13, TipoExoneracion = "04",
                         ExoneracionNumero = "AL-1", ExoneracionFechaEmision = DateTime.Today, Total = 500 });
                 var ce = new ComprobanteElectronicoLogicaNegocio().RegistrarComprobanteElectronico(tiquete, new UtilidadesLogicaNegocios().ConsecutivoCE(4, 1, DateTime.Now), 4);
                 var xml = XElement.Parse(Aceptado(ce.IdComprobanteElectronico, V44 + "tiqueteElectronico").XML);
@@ -102,16 +102,16 @@ namespace PuntoVenta.Tests
         {
             var ln = new ComprobanteElectronicoLogicaNegocio();
             var notas = new NotaClienteLogicaNegocio();
-            using (Ce.Emisor())
+            using (AyudaComprobantes.Emisor())
             {
-                var factura = Ce.Venta("01", Ce.Item());
+                var factura = AyudaComprobantes.Venta("01", AyudaComprobantes.Item());
                 new UtilidadesLogicaNegocios().ActualizarCampo("Factura", "FechaRegistro = FechaRegistro - interval '3 days'", "IdFactura = " + factura.IdFactura);
-                var debito = Ce.Nota("02", factura, true);
-                var credito = Ce.Nota("03", factura, true);
-                var compra = Ce.Compra("3101" + Ce.Digitos(6));
-                string proveedor = "3101" + Ce.Digitos(6);
+                var debito = AyudaComprobantes.Nota("02", factura, true);
+                var credito = AyudaComprobantes.Nota("03", factura, true);
+                var compra = AyudaComprobantes.Compra("3101" + AyudaComprobantes.Digitos(6));
+                string proveedor = "3101" + AyudaComprobantes.Digitos(6);
                 var pendientes = new[] { ln.ObtenerPorIdEmitio("02", debito.IdNotaCliente.ToString()), ln.ObtenerPorIdEmitio("03", credito.IdNotaCliente.ToString()), compra }
-                    .Concat(new[] { "1", "2", "3" }.Select(a => Ce.Leer(Ce.Confirmacion(a, proveedor).IdComprobanteElectronico))).ToList();
+                    .Concat(new[] { "1", "2", "3" }.Select(a => AyudaComprobantes.Leer(AyudaComprobantes.Confirmacion(a, proveedor).IdComprobanteElectronico))).ToList();
                 Assert.All(pendientes, x => Assert.Equal("05", x.Estado));
 
                 new UtilidadesLogicaNegocios().EnviarFacturasPendientesHacienda();

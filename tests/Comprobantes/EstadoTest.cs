@@ -33,28 +33,28 @@ namespace PuntoVenta.Tests
         public void ConsultarComprobantesPendiente_GuardaElVeredictoDeHacienda()
         {
             var u = new UtilidadesLogicaNegocios();
-            using (Ce.Emisor())
+            using (AyudaComprobantes.Emisor())
             {
-                int idItem = Ce.Item();
-                var venta = Ce.Venta("04", idItem);
+                int idItem = AyudaComprobantes.Item();
+                var venta = AyudaComprobantes.Venta("04", idItem);
                 var aceptado = new ComprobanteElectronicoLogicaNegocio().RegistrarComprobanteElectronico(venta, u.ConsecutivoCE(4, 1, DateTime.Now), 4);
                 // Enviado sin respuesta aún (la consulta tras el envío falló)
                 u.ActualizarCampo("ComprobanteElectronico", "Estado = '01', XMLRespuesta = null", "IdComprobanteElectronico = " + aceptado.IdComprobanteElectronico);
-                var alterada = Ce.Venta("04", idItem);
-                var rechazado = Ce.Nuevo("04", alterada.IdFactura, DateTime.Now, "01");
-                Recibido(rechazado.Clave, Ce.Leer(aceptado.IdComprobanteElectronico).XML.Replace(aceptado.Clave, rechazado.Clave));
-                var perdido = Ce.Nuevo("04", venta.IdFactura, DateTime.Now, "01");
+                var alterada = AyudaComprobantes.Venta("04", idItem);
+                var rechazado = AyudaComprobantes.Nuevo("04", alterada.IdFactura, DateTime.Now, "01");
+                Recibido(rechazado.Clave, AyudaComprobantes.Leer(aceptado.IdComprobanteElectronico).XML.Replace(aceptado.Clave, rechazado.Clave));
+                var perdido = AyudaComprobantes.Nuevo("04", venta.IdFactura, DateTime.Now, "01");
 
                 u.ConsultarComprobantesPendiente();
 
                 EnvioTest.Aceptado(aceptado.IdComprobanteElectronico, EnvioTest.V44 + "tiqueteElectronico");
-                var leido = Ce.Leer(rechazado.IdComprobanteElectronico);
+                var leido = AyudaComprobantes.Leer(rechazado.IdComprobanteElectronico);
                 var respuesta = XElement.Parse(leido.XMLRespuesta).Elements().ToDictionary(e => e.Name.LocalName, e => e.Value);
                 Assert.Equal(("03", rechazado.Clave, "3"), (leido.Estado, respuesta["Clave"], respuesta["Mensaje"]));
                 Assert.Contains("firma", respuesta["DetalleMensaje"]);
                 Assert.Equal("05", new FacturaLogicaNegocio().Obtener(alterada).EstadoHacienda);
                 // Hacienda no lo conoce: sigue enviado
-                Assert.Equal("01", Ce.Leer(perdido.IdComprobanteElectronico).Estado);
+                Assert.Equal("01", AyudaComprobantes.Leer(perdido.IdComprobanteElectronico).Estado);
             }
         }
     }

@@ -9,7 +9,7 @@ using LogicaNegocios;
 namespace PuntoVenta.Tests
 {
     // Emisor 1 con el certificado de prueba (certificado.p12, PIN 1234) y el usuario ATV del sustituto, y los documentos que se le emiten
-    sealed class Ce : IDisposable
+    sealed class AyudaComprobantes : IDisposable
     {
         static readonly Random azar = new Random();
         readonly EmisorFacturaElectronica previo = new EmisorFacturaElectronicaAccesoDatos().Obtener(new EmisorFacturaElectronica { IdEmisorFacturaElectronica = 1 });
@@ -19,9 +19,9 @@ namespace PuntoVenta.Tests
         public static ComprobanteElectronico Leer(int? id) => new ComprobanteElectronicoLogicaNegocio().ConsultarPorId(id.Value);
 
         // Pone el emisor de las pruebas; al desecharlo deja el que había
-        public static Ce Emisor(string contrasena = "clave-atv")
+        public static AyudaComprobantes Emisor(string contrasena = "clave-atv")
         {
-            var ce = new Ce();
+            var ce = new AyudaComprobantes();
             var emisor = new EmisorFacturaElectronica
             {
                 IdEmisorFacturaElectronica = 1, TipoIdentificacion = "02", Identificacion = "3101123456", NombreComercial = "Soda La Esquina", IdProvincia = 1, IdCanton = 1,
