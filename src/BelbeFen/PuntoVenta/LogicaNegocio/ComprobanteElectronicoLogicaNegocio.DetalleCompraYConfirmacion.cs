@@ -146,7 +146,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     {
                         linealDetalleFacturaCompra.ImpuestoNeto = Math.Round((decimal)(compraItem.ImpuestoMonto - (0)), 5); //compraItem.Exento que no exitia
                     }
-                    impuestoAsumidoxLinea = (decimal)linealDetalleFacturaCompra.ImpuestoNeto;
+                    impuestoAsumidoxLinea = linealDetalleFacturaCompra.ImpuestoNeto;
                 }
                 else
                 {
@@ -458,7 +458,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                         utilidadLogicaNegocio.ActualizarCampo("ComprobanteElectronico", "Estado = '01'",
                             "IdComprobanteElectronico = " + comprobanteElectronico.IdComprobanteElectronico.ToString());
 
-                        string url1 = (string)task.Result.Headers.GetValues("Location").ElementAt(0);
+                        string url1 = task.Result.Headers.GetValues("Location").ElementAt(0);
 
                         utilidadLogicaNegocio.ActualizarCampo("ConfirmacionComprobanteElectronico", "urlReceptor = '"
                           + EscaparSql(url1) + "'", "IdConfirmacionComprobanteElectronico = " + confirmacionComprobanteElectronico.IdConfirmacionComprobanteElectronico.ToString());
@@ -611,7 +611,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                         utilidadLogicaNegocio.ActualizarCampo("ComprobanteElectronico", "Estado = '01'",
                             "IdComprobanteElectronico = " + comprobanteElectronico.IdComprobanteElectronico.ToString());
 
-                        string url1 = (string)task.Result.Headers.GetValues("Location").ElementAt(0);
+                        string url1 = task.Result.Headers.GetValues("Location").ElementAt(0);
 
                         utilidadLogicaNegocio.ActualizarCampo("ConfirmacionComprobanteElectronico", "urlReceptor = '"
                           + EscaparSql(url1) + "'", "IdConfirmacionComprobanteElectronico = " + confirmacionComprobanteElectronico.IdConfirmacionComprobanteElectronico.ToString());

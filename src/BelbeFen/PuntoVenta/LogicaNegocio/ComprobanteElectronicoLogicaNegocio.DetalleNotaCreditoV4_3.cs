@@ -129,9 +129,9 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                         }
                         else
                         {
-                            TotalImpuestos = Math.Round((decimal)((decimal)facturaItem.TotalImpuestos - (decimal)facturaItem.ExoneracionMonto), 5);
+                            TotalImpuestos = Math.Round((decimal)facturaItem.TotalImpuestos - (decimal)facturaItem.ExoneracionMonto, 5);
 
-                            facturaElectronicaLineaDetalle.ImpuestoNeto = Math.Round((decimal)((decimal)facturaItem.TotalImpuestos - (decimal)facturaItem.ExoneracionMonto), 5).ToString("#.00000", CultureInfo.InvariantCulture);
+                            facturaElectronicaLineaDetalle.ImpuestoNeto = Math.Round((decimal)facturaItem.TotalImpuestos - (decimal)facturaItem.ExoneracionMonto, 5).ToString("#.00000", CultureInfo.InvariantCulture);
                             facturaElectronicaLineaDetalle.ImpuestoNetoSpecified = true;
                         }
                     }

@@ -160,7 +160,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
             if (facturaItem.CodigoDescuento == "01" || facturaItem.CodigoDescuento == "03")
             {
-                impuestoAsumidoEmisorFabrica = (decimal)(facturaItem.DescuentoMonto ?? 0) * ((decimal)(facturaItem.ImpuestoPorcentaje ?? 0) / 100);
+                impuestoAsumidoEmisorFabrica = (facturaItem.DescuentoMonto ?? 0) * ((facturaItem.ImpuestoPorcentaje ?? 0) / 100);
             }
 
             List<ImpuestoTypeNC> lista = new List<ImpuestoTypeNC>();
@@ -168,7 +168,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     ImpuestoTypeNC impuesto = new ImpuestoTypeNC()
                     {
                         Codigo = (CodigoImpuestoTypeNC)Enum.Parse(typeof(CodigoImpuestoTypeNC), "Item" + facturaItem.CodigoImpuesto),
-                        Tarifa = (decimal)(facturaItem.ImpuestoPorcentaje ?? 0),
+                        Tarifa = facturaItem.ImpuestoPorcentaje ?? 0,
                         TarifaSpecified = true,
                         Monto = Math.Round((decimal)facturaItem.TotalImpuestos + impuestoAsumidoEmisorFabrica, 5)
                     };
@@ -191,12 +191,12 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
                         if (facturaItem.ExoneracionArticulo != null)
                         {
-                            impuesto.Exoneracion.Articulo = ((decimal)Math.Round((decimal)facturaItem.ExoneracionArticulo, 0)).ToString() ?? "";
+                            impuesto.Exoneracion.Articulo = Math.Round((decimal)facturaItem.ExoneracionArticulo, 0).ToString() ?? "";
                         }
 
                         if (facturaItem.ExoneracionInciso != null)
                         {
-                            impuesto.Exoneracion.Inciso = ((decimal)Math.Round((decimal)facturaItem.ExoneracionInciso, 0)).ToString() ?? "";
+                            impuesto.Exoneracion.Inciso = Math.Round((decimal)facturaItem.ExoneracionInciso, 0).ToString() ?? "";
                         }
                     }
                 }

@@ -44,7 +44,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 #endregion
 
                 var subTotal = (decimal)(facturaItem.Cantidad * facturaItem.PrecioSinImpuesto);
-                var subTotalLinea = Math.Round((decimal)(subTotal), 5) - Math.Round(facturaItem.DescuentoMonto ?? 0, 5);
+                var subTotalLinea = Math.Round(subTotal, 5) - Math.Round(facturaItem.DescuentoMonto ?? 0, 5);
                 var montoTotalLinea = subTotalLinea + Math.Round((decimal)(facturaItem.TotalImpuestos), 5);
                 var montoExento = Math.Round((decimal)(facturaItem.ExoneracionMonto), 5);
                 decimal montoImpuestoNeto = montoTotalLinea - montoExento;
@@ -68,10 +68,10 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     (UnidadMedidaType)Enum.Parse(typeof(UnidadMedidaType), unidadMedidaCodigo);
                 facturaDetalle.UnidadMedidaComercial = unidadMedidaCodigo;
                 facturaDetalle.Detalle = detalle;
-                facturaDetalle.PrecioUnitario = ((decimal)(Math.Round((decimal)(facturaItem.PrecioSinImpuesto), 5))).ToString("#.00000",
+                facturaDetalle.PrecioUnitario = Math.Round((decimal)(facturaItem.PrecioSinImpuesto), 5).ToString("#.00000",
                     System.Globalization.CultureInfo.InvariantCulture);
 
-                facturaDetalle.MontoTotal = ((decimal)(Math.Round(subTotal, 5))).ToString("#.00000",
+                facturaDetalle.MontoTotal = Math.Round(subTotal, 5).ToString("#.00000",
                     System.Globalization.CultureInfo.InvariantCulture);
 
                 if (facturaItem.DescuentoMonto != null && ((decimal)facturaItem.DescuentoMonto) > 0)
@@ -80,7 +80,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     {
                         new DescuentoTypeND
                         {
-                                MontoDescuento =  ((decimal)(Math.Round((decimal)(facturaItem.DescuentoMonto), 5))).ToString("#.00000",
+                                MontoDescuento =  Math.Round((decimal)(facturaItem.DescuentoMonto), 5).ToString("#.00000",
                                                   System.Globalization.CultureInfo.InvariantCulture),
 
                                 NaturalezaDescuento = "Descuento al cliente."
@@ -104,21 +104,21 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                         else
                         {
                             montoImpuestoNeto =
-                                Math.Round((decimal)((decimal)facturaItem.TotalImpuestos - (decimal)facturaItem.ExoneracionMonto), 5);
+                                Math.Round((decimal)facturaItem.TotalImpuestos - (decimal)facturaItem.ExoneracionMonto, 5);
 
                             facturaDetalle.ImpuestoNeto =
-                                ((decimal)(Math.Round((decimal)((decimal)facturaItem.TotalImpuestos -
-                                                                (decimal)facturaItem.ExoneracionMonto), 5))).ToString("#.00000",
+                                Math.Round((decimal)facturaItem.TotalImpuestos -
+                                                                (decimal)facturaItem.ExoneracionMonto, 5).ToString("#.00000",
                                                                                                                       System.Globalization.CultureInfo.InvariantCulture);
                             facturaDetalle.ImpuestoNetoSpecified = true;
                         }
                     }
                 }
 
-                facturaDetalle.SubTotal = ((decimal)(Math.Round((decimal)(subTotalLinea), 5))).ToString("#.00000",
+                facturaDetalle.SubTotal = Math.Round(subTotalLinea, 5).ToString("#.00000",
                   System.Globalization.CultureInfo.InvariantCulture);
 
-                facturaDetalle.MontoTotalLinea = ((decimal)(Math.Round((decimal)(subTotalLinea + montoImpuestoNeto), 5))).ToString("#.00000",
+                facturaDetalle.MontoTotalLinea = Math.Round(subTotalLinea + montoImpuestoNeto, 5).ToString("#.00000",
                                 System.Globalization.CultureInfo.InvariantCulture);
 
                 listaFacturaDetalle.Add(facturaDetalle);
@@ -138,15 +138,15 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             {
                 Codigo = (ImpuestoTypeCodigoND)Enum.Parse(typeof(ImpuestoTypeCodigoND), "Item01"),
 
-                Tarifa = ((decimal)(facturaItem.ImpuestoPorcentaje ?? 0)).ToString("#.00000",
+                Tarifa = (facturaItem.ImpuestoPorcentaje ?? 0).ToString("#.00000",
                     System.Globalization.CultureInfo.InvariantCulture),
                 TarifaSpecified = true,
 
-                Monto = ((decimal)(Math.Round((decimal)(facturaItem.TotalImpuestos), 5))).ToString("#.00000",
+                Monto = Math.Round((decimal)(facturaItem.TotalImpuestos), 5).ToString("#.00000",
                     System.Globalization.CultureInfo.InvariantCulture),
             };
 
-            decimal signosPorcentajeImpuesto = (decimal)(facturaItem.ImpuestoPorcentaje ?? 0);
+            decimal signosPorcentajeImpuesto = facturaItem.ImpuestoPorcentaje ?? 0;
             string codigoDetalle;
 
             // Exento - No se aplica el impuesto.
@@ -196,7 +196,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     NombreInstitucion = facturaItem.ExoneracionInstitucion,
                     FechaEmision = (DateTime)facturaItem.ExoneracionFechaEmision,
                     MontoExoneracion =
-                      ((decimal)(Math.Round((decimal)(facturaItem.ExoneracionMonto), 5))).ToString("#.00000",
+                      Math.Round((decimal)(facturaItem.ExoneracionMonto), 5).ToString("#.00000",
                         System.Globalization.CultureInfo.InvariantCulture),
 
                     PorcentajeExoneracion = ((decimal)(facturaItem.ExoneracionPorcentaje)).ToString("00"),

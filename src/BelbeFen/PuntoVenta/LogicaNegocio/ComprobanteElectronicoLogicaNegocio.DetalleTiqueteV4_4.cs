@@ -132,12 +132,12 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 if (facturaItem.ExoneracionPorcentaje > 0 && facturaItem.ExoneracionPorcentaje != porcentajeExoneracion100) // Exonerado Parcial
                 {
                     detalle.ImpuestoNeto = Math.Round((decimal)facturaItem.TotalImpuestos - (decimal)facturaItem.ExoneracionMonto,5);
-                    ImpuestoNetoSum = (decimal)detalle.ImpuestoNeto;
+                    ImpuestoNetoSum = detalle.ImpuestoNeto;
                 }
                 else if (facturaItem.ExoneracionPorcentaje == porcentajeExoneracion100) // Totalmente exonerado
                 {
                     detalle.ImpuestoNeto = decimal.Zero;
-                    ImpuestoNetoSum = (decimal)detalle.ImpuestoNeto;
+                    ImpuestoNetoSum = detalle.ImpuestoNeto;
                 }
                 else
                 {
