@@ -17,37 +17,37 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
     {
         private FacturaElectronicaV_4_4.NotaCreditoElectronica HaciendaCRI_CrearXML_NotaCreditoElectronicaV4_4(BelbeFen.PuntoVenta.Entidades.ComprobanteElectronico comprobanteElectronico)
         {
-            FacturaElectronicaV_4_4.NotaCreditoElectronica nt = new FacturaElectronicaV_4_4.NotaCreditoElectronica();
+            FacturaElectronicaV_4_4.NotaCreditoElectronica notaCredito = new FacturaElectronicaV_4_4.NotaCreditoElectronica();
 
-            NotaClienteLogicaNegocio nlndato = new NotaClienteLogicaNegocio();
-            BelbeFen.PuntoVenta.Entidades.NotaCliente notaCliente = nlndato.Obtener(new BelbeFen.PuntoVenta.Entidades.NotaCliente()
+            NotaClienteLogicaNegocio notaClienteLogicaNegocio = new NotaClienteLogicaNegocio();
+            BelbeFen.PuntoVenta.Entidades.NotaCliente notaCliente = notaClienteLogicaNegocio.Obtener(new BelbeFen.PuntoVenta.Entidades.NotaCliente()
             {
                 IdNotaCliente = Convert.ToInt32(comprobanteElectronico.IdEmitio)
             });
 
-            NotaClienteItemLogicaNegocio nilndato = new NotaClienteItemLogicaNegocio();
-            List<BelbeFen.PuntoVenta.Entidades.NotaClienteItem> notaClienteItems = nilndato.Consultar(new BelbeFen.PuntoVenta.Entidades.NotaClienteItem()
+            NotaClienteItemLogicaNegocio notaClienteItemLogicaNegocio = new NotaClienteItemLogicaNegocio();
+            List<BelbeFen.PuntoVenta.Entidades.NotaClienteItem> notaClienteItems = notaClienteItemLogicaNegocio.Consultar(new BelbeFen.PuntoVenta.Entidades.NotaClienteItem()
             {
                 IdNotaCliente = notaCliente.IdNotaCliente
             });
 
-            FacturaLogicaNegocio flndato = new FacturaLogicaNegocio();
-            BelbeFen.PuntoVenta.Entidades.Factura fc;
+            FacturaLogicaNegocio facturaLogicaNegocio = new FacturaLogicaNegocio();
+            BelbeFen.PuntoVenta.Entidades.Factura factura;
             if (notaCliente.IdFactura != null)
             {
-                fc = flndato.ObtenerFacturaConDetalle(new BelbeFen.PuntoVenta.Entidades.Factura()
+                factura = facturaLogicaNegocio.ObtenerFacturaConDetalle(new BelbeFen.PuntoVenta.Entidades.Factura()
                 {
                     IdFactura = notaCliente.IdFactura,
                 });
-                notaCliente.ModoPago = fc.ModoPago;
+                notaCliente.ModoPago = factura.ModoPago;
             }
             else
             {
-                fc = new BelbeFen.PuntoVenta.Entidades.Factura();
+                factura = new BelbeFen.PuntoVenta.Entidades.Factura();
             }
 
 
-            FacturaItemLogicaNegocio filndato = new FacturaItemLogicaNegocio();
+            FacturaItemLogicaNegocio facturaItemLogicaNegocio = new FacturaItemLogicaNegocio();
             List<BelbeFen.PuntoVenta.Entidades.FacturaItem> facturaItems = new List<BelbeFen.PuntoVenta.Entidades.FacturaItem>();
 
 
@@ -61,7 +61,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                         item.IdFactura = 0;
 
 
-                    List<BelbeFen.PuntoVenta.Entidades.FacturaItem> lstFacturaItems = filndato.Consultar(new BelbeFen.PuntoVenta.Entidades.FacturaItem
+                    List<BelbeFen.PuntoVenta.Entidades.FacturaItem> lstFacturaItems = facturaItemLogicaNegocio.Consultar(new BelbeFen.PuntoVenta.Entidades.FacturaItem
                     {
                         IdFactura = item.IdFactura,
                         NumeroLinea = item.NumeroLinea ?? 0,
@@ -84,73 +84,73 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
                     facturaItem.Cabys = LlenarCodigoCabys((item.Cabys ?? "").Trim());
 
-                    fc.ListadoFacturaItem.Add(facturaItem);
+                    factura.ListadoFacturaItem.Add(facturaItem);
                 }
             }
             else if (notaCliente.InformacionReferenciaTipoDocumento == "01")
             {
-                facturaItems = filndato.ConsultarConDetalle(new BelbeFen.PuntoVenta.Entidades.FacturaItem
+                facturaItems = facturaItemLogicaNegocio.ConsultarConDetalle(new BelbeFen.PuntoVenta.Entidades.FacturaItem
                 {
-                    IdFactura = fc.IdFactura
+                    IdFactura = factura.IdFactura
                 });
-                fc.ListadoFacturaItem = facturaItems;
+                factura.ListadoFacturaItem = facturaItems;
             }
 
 
-            EmisorFacturaElectronicaLogicaNegocio efelndato = new EmisorFacturaElectronicaLogicaNegocio();
-            BelbeFen.PuntoVenta.Entidades.EmisorFacturaElectronica efe = efelndato.Obtener(new BelbeFen.PuntoVenta.Entidades.EmisorFacturaElectronica()
+            EmisorFacturaElectronicaLogicaNegocio emisorFacturaElectronicaLogicaNegocio = new EmisorFacturaElectronicaLogicaNegocio();
+            BelbeFen.PuntoVenta.Entidades.EmisorFacturaElectronica emisor = emisorFacturaElectronicaLogicaNegocio.Obtener(new BelbeFen.PuntoVenta.Entidades.EmisorFacturaElectronica()
             {
                 IdEmisorFacturaElectronica = comprobanteElectronico.IdEmisorCE == null ? 1 : comprobanteElectronico.IdEmisorCE
             });
 
-            ParametroLogicaNegocio parndato = new ParametroLogicaNegocio();
-            List<BelbeFen.PuntoVenta.Entidades.Parametro> parametros = parndato.ObtenerTodos();
+            ParametroLogicaNegocio parametroLogicaNegocio = new ParametroLogicaNegocio();
+            List<BelbeFen.PuntoVenta.Entidades.Parametro> parametros = parametroLogicaNegocio.ObtenerTodos();
 
             List<BelbeFen.PuntoVenta.Entidades.FacturaMedioPago> facturaMedioPagos = new List<BelbeFen.PuntoVenta.Entidades.FacturaMedioPago>();
 
 
             //INFORMACION EMISOR
-            nt.Clave = comprobanteElectronico.Clave;
-            nt.NumeroConsecutivo = comprobanteElectronico.NumeroConsecutivo;
-            nt.FechaEmision = (DateTime)comprobanteElectronico.Fecha;
+            notaCredito.Clave = comprobanteElectronico.Clave;
+            notaCredito.NumeroConsecutivo = comprobanteElectronico.NumeroConsecutivo;
+            notaCredito.FechaEmision = (DateTime)comprobanteElectronico.Fecha;
 
-            nt.Emisor = new FacturaElectronicaV_4_4.EmisorTypeNC();
-            nt.Emisor.Nombre = efe.NombreComercial;
+            notaCredito.Emisor = new FacturaElectronicaV_4_4.EmisorTypeNC();
+            notaCredito.Emisor.Nombre = emisor.NombreComercial;
 
-            nt.Emisor.Identificacion = new FacturaElectronicaV_4_4.IdentificacionTypeNC();
-            nt.Emisor.Identificacion.Numero = efe.Identificacion;
-            nt.Emisor.Identificacion.Tipo = (FacturaElectronicaV_4_4.IdentificacionTypeTipoNC)Enum.Parse(typeof(FacturaElectronicaV_4_3.IdentificacionTypeTipo), "Item" + efe.TipoIdentificacion);
+            notaCredito.Emisor.Identificacion = new FacturaElectronicaV_4_4.IdentificacionTypeNC();
+            notaCredito.Emisor.Identificacion.Numero = emisor.Identificacion;
+            notaCredito.Emisor.Identificacion.Tipo = (FacturaElectronicaV_4_4.IdentificacionTypeTipoNC)Enum.Parse(typeof(FacturaElectronicaV_4_3.IdentificacionTypeTipo), "Item" + emisor.TipoIdentificacion);
 
-            nt.Emisor.NombreComercial = efe.NombreComercial;
+            notaCredito.Emisor.NombreComercial = emisor.NombreComercial;
 
-            nt.Emisor.Ubicacion = new FacturaElectronicaV_4_4.UbicacionTypeNC();
+            notaCredito.Emisor.Ubicacion = new FacturaElectronicaV_4_4.UbicacionTypeNC();
 
-            nt.Emisor.Ubicacion.Provincia = efe.IdProvincia.ToString();
-            nt.Emisor.Ubicacion.Canton = efe.IdCanton.Value.ToString("00");
-            nt.Emisor.Ubicacion.Distrito = efe.IdDistrito.Value.ToString("00");
-            nt.Emisor.Ubicacion.Barrio = "Barrio No indicado";
-            nt.Emisor.Ubicacion.OtrasSenas = efe.OtrasSennas;
+            notaCredito.Emisor.Ubicacion.Provincia = emisor.IdProvincia.ToString();
+            notaCredito.Emisor.Ubicacion.Canton = emisor.IdCanton.Value.ToString("00");
+            notaCredito.Emisor.Ubicacion.Distrito = emisor.IdDistrito.Value.ToString("00");
+            notaCredito.Emisor.Ubicacion.Barrio = "Barrio No indicado";
+            notaCredito.Emisor.Ubicacion.OtrasSenas = emisor.OtrasSennas;
 
-            nt.Emisor.Telefono = new FacturaElectronicaV_4_4.TelefonoTypeNC();
-            nt.Emisor.Telefono.CodigoPais = "506";
-            nt.Emisor.Telefono.NumTelefono = efe.Telefono.ToString() ?? "";
+            notaCredito.Emisor.Telefono = new FacturaElectronicaV_4_4.TelefonoTypeNC();
+            notaCredito.Emisor.Telefono.CodigoPais = "506";
+            notaCredito.Emisor.Telefono.NumTelefono = emisor.Telefono.ToString() ?? "";
 
-            nt.Emisor.CorreoElectronico = efe.CorreoElectronico.Split(';');
+            notaCredito.Emisor.CorreoElectronico = emisor.CorreoElectronico.Split(';');
 
-            nt.CodigoActividadEmisor = efe.CodigoActividad;
+            notaCredito.CodigoActividadEmisor = emisor.CodigoActividad;
 
-            nt.ProveedorSistemas = Utilidades.ObtenerIdentificacionProveedorSistemas();
+            notaCredito.ProveedorSistemas = Utilidades.ObtenerIdentificacionProveedorSistemas();
 
 
             //Codigo actividad
-            if (!string.IsNullOrEmpty(fc.CodigoActividad))
+            if (!string.IsNullOrEmpty(factura.CodigoActividad))
             {
-                nt.CodigoActividadEmisor = fc.CodigoActividad;
+                notaCredito.CodigoActividadEmisor = factura.CodigoActividad;
             }
             //Codigo actividad cliente
-            if (!string.IsNullOrEmpty(fc.ActividadCliente))
+            if (!string.IsNullOrEmpty(factura.ActividadCliente))
             {
-                nt.CodigoActividadReceptor = fc.ActividadCliente;
+                notaCredito.CodigoActividadReceptor = factura.ActividadCliente;
             }
 
 
@@ -158,71 +158,71 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
 
             //INFORMACION SOBRE LOS MEDIOS DE PAGO Y CONDICIONES
-            nt.CondicionVenta = (FacturaElectronicaV_4_4.NotaCreditoElectronicaCondicionVenta)Enum.Parse(typeof(FacturaElectronicaV_4_4.NotaCreditoElectronicaCondicionVenta), "Item" + notaCliente.ModoPago);
+            notaCredito.CondicionVenta = (FacturaElectronicaV_4_4.NotaCreditoElectronicaCondicionVenta)Enum.Parse(typeof(FacturaElectronicaV_4_4.NotaCreditoElectronicaCondicionVenta), "Item" + notaCliente.ModoPago);
 
-            if (fc.ModoPago == "02")
+            if (factura.ModoPago == "02")
             {
-                nt.PlazoCredito = "30";
+                notaCredito.PlazoCredito = "30";
             }
 
 
 
             //INFORMACION SOBRE EL TOTALES Y MEDIOS QUE SE REALIZO EL PAGO
-            nt.ResumenFactura = new FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFactura();
+            notaCredito.ResumenFactura = new FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFactura();
 
-            if (fc.ModoPago == "01")
+            if (factura.ModoPago == "01")
             {
 
-                FacturaMedioPagoLogicaNegocio mplndato = new FacturaMedioPagoLogicaNegocio();
-                BelbeFen.PuntoVenta.Entidades.FacturaMedioPago mp = mplndato.Consultar(new BelbeFen.PuntoVenta.Entidades.FacturaMedioPago
+                FacturaMedioPagoLogicaNegocio facturaMedioPagoLogicaNegocio = new FacturaMedioPagoLogicaNegocio();
+                BelbeFen.PuntoVenta.Entidades.FacturaMedioPago medioPago = facturaMedioPagoLogicaNegocio.Consultar(new BelbeFen.PuntoVenta.Entidades.FacturaMedioPago
                 {
-                    IdFactura = fc.IdFactura,
+                    IdFactura = factura.IdFactura,
                 }).ToList().First();
 
 
                 List<FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaMedioPago> mediosDePago = new List<FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaMedioPago>();
-                FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaMedioPago mpdpp = new FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaMedioPago();
+                FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaMedioPago itemMedioPago = new FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaMedioPago();
 
-                if (mp.IdMedioPago == "04")
+                if (medioPago.IdMedioPago == "04")
                 {
-                    mpdpp.TipoMedioPago = FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaMedioPagoTipoMedioPago.Item04;
+                    itemMedioPago.TipoMedioPago = FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaMedioPagoTipoMedioPago.Item04;
                 }
-                else if (mp.IdMedioPago == "07")
+                else if (medioPago.IdMedioPago == "07")
                 {
-                    mpdpp.TipoMedioPago = FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaMedioPagoTipoMedioPago.Item07;
+                    itemMedioPago.TipoMedioPago = FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaMedioPagoTipoMedioPago.Item07;
                 }
-                else if (mp.IdMedioPago == "03")
+                else if (medioPago.IdMedioPago == "03")
                 {
-                    mpdpp.TipoMedioPago = FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaMedioPagoTipoMedioPago.Item03;
+                    itemMedioPago.TipoMedioPago = FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaMedioPagoTipoMedioPago.Item03;
                 }
-                else if (mp.IdMedioPago == "02")
+                else if (medioPago.IdMedioPago == "02")
                 {
-                    mpdpp.TipoMedioPago = FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaMedioPagoTipoMedioPago.Item02;
+                    itemMedioPago.TipoMedioPago = FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaMedioPagoTipoMedioPago.Item02;
                 }
                 else
                 {
-                    mpdpp.TipoMedioPago = FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaMedioPagoTipoMedioPago.Item01;
+                    itemMedioPago.TipoMedioPago = FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaMedioPagoTipoMedioPago.Item01;
                 }
 
-                mp.Monto = notaCliente.Total;
+                medioPago.Monto = notaCliente.Total;
 
 
-                mpdpp.TipoMedioPagoSpecified = true;
-                mpdpp.TotalMedioPagoSpecified = true;
-                mpdpp.TotalMedioPago = System.Math.Round((decimal)mp.Monto, 5);
+                itemMedioPago.TipoMedioPagoSpecified = true;
+                itemMedioPago.TotalMedioPagoSpecified = true;
+                itemMedioPago.TotalMedioPago = System.Math.Round((decimal)medioPago.Monto, 5);
 
-                mediosDePago.Add(mpdpp);
+                mediosDePago.Add(itemMedioPago);
 
 
-                nt.ResumenFactura.MedioPago = mediosDePago.ToArray();
+                notaCredito.ResumenFactura.MedioPago = mediosDePago.ToArray();
             }
 
 
             //CALCULO DE LOS MONTOS
-            flndato.CarcularMontosFacturaEnviarHacienda(fc);
+            facturaLogicaNegocio.CarcularMontosFacturaEnviarHacienda(factura);
 
 
-            foreach (BelbeFen.PuntoVenta.Entidades.FacturaItem item in fc.ListadoFacturaItem)
+            foreach (BelbeFen.PuntoVenta.Entidades.FacturaItem item in factura.ListadoFacturaItem)
             {
                 decimal impuesto = item.ImpuestoPorcentaje ?? 0;
                 if (string.IsNullOrEmpty(item.TarifaImpuesto))
@@ -269,30 +269,30 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
 
             //Gravadados
-            List<BelbeFen.PuntoVenta.Entidades.FacturaItem> fnd = fc.ListadoFacturaItem.Where(x => x.TipoArticulo == "03").ToList();
+            List<BelbeFen.PuntoVenta.Entidades.FacturaItem> listaServicios = factura.ListadoFacturaItem.Where(x => x.TipoArticulo == "03").ToList();
 
 
             //Calculamos el total base imponibles, o mayor a 0
-            decimal totalGravadosServicios = fnd.Where(x => x.ImpuestoPorcentaje != 0 || (x.ExoneracionPorcentaje > 0 && (x.TarifaImpuesto == "02" || x.TarifaImpuesto == "03" || x.TarifaImpuesto == "04" || x.TarifaImpuesto == "06" || x.TarifaImpuesto == "07" || x.TarifaImpuesto == "08" || x.TarifaImpuesto == "09")))
+            decimal totalGravadosServicios = listaServicios.Where(x => x.ImpuestoPorcentaje != 0 || (x.ExoneracionPorcentaje > 0 && (x.TarifaImpuesto == "02" || x.TarifaImpuesto == "03" || x.TarifaImpuesto == "04" || x.TarifaImpuesto == "06" || x.TarifaImpuesto == "07" || x.TarifaImpuesto == "08" || x.TarifaImpuesto == "09")))
                                                     .Sum(y => y.SubTotalSinDescuento() * (y.ImpuestoPorcentaje == 0 ? 0 : (y.ImpuestoPorcentaje - y.ExoneracionPorcentaje) / y.ImpuestoPorcentaje)).Value;
 
-            decimal totalExentosServicios = fnd.Where(x => x.ImpuestoPorcentaje == 0 && x.ExoneracionPorcentaje == 0 && (x.TarifaImpuesto == "05" || x.TarifaImpuesto == "10"))
+            decimal totalExentosServicios = listaServicios.Where(x => x.ImpuestoPorcentaje == 0 && x.ExoneracionPorcentaje == 0 && (x.TarifaImpuesto == "05" || x.TarifaImpuesto == "10"))
                 .Sum(y => y.SubTotalSinDescuento());
 
-            decimal totalExoneradoServicios = fnd.Where(x => x.ExoneracionPorcentaje > 0).Sum(y => y.SubTotalSinDescuento() * (y.ImpuestoPorcentaje == 0 ? 1 : y.ExoneracionPorcentaje / y.ImpuestoPorcentaje)).Value;
+            decimal totalExoneradoServicios = listaServicios.Where(x => x.ExoneracionPorcentaje > 0).Sum(y => y.SubTotalSinDescuento() * (y.ImpuestoPorcentaje == 0 ? 1 : y.ExoneracionPorcentaje / y.ImpuestoPorcentaje)).Value;
 
 
-            List<BelbeFen.PuntoVenta.Entidades.FacturaItem> mc = fc.ListadoFacturaItem.Where(x => x.TipoArticulo == "01" || string.IsNullOrEmpty(x.Item.TipoArticulo)).ToList();
+            List<BelbeFen.PuntoVenta.Entidades.FacturaItem> listaMercancias = factura.ListadoFacturaItem.Where(x => x.TipoArticulo == "01" || string.IsNullOrEmpty(x.Item.TipoArticulo)).ToList();
 
-            decimal totalGravadosBienes = mc.Where(x => x.ImpuestoPorcentaje != 0 || (x.ExoneracionPorcentaje > 0 && (x.TarifaImpuesto == "02" || x.TarifaImpuesto == "03" || x.TarifaImpuesto == "04" || x.TarifaImpuesto == "06" || x.TarifaImpuesto == "07" || x.TarifaImpuesto == "08" || x.TarifaImpuesto == "09"))).Sum(y => y.SubTotalSinDescuento() * (y.ImpuestoPorcentaje == 0 ? 0 : (y.ImpuestoPorcentaje - y.ExoneracionPorcentaje) / y.ImpuestoPorcentaje)).Value;
+            decimal totalGravadosBienes = listaMercancias.Where(x => x.ImpuestoPorcentaje != 0 || (x.ExoneracionPorcentaje > 0 && (x.TarifaImpuesto == "02" || x.TarifaImpuesto == "03" || x.TarifaImpuesto == "04" || x.TarifaImpuesto == "06" || x.TarifaImpuesto == "07" || x.TarifaImpuesto == "08" || x.TarifaImpuesto == "09"))).Sum(y => y.SubTotalSinDescuento() * (y.ImpuestoPorcentaje == 0 ? 0 : (y.ImpuestoPorcentaje - y.ExoneracionPorcentaje) / y.ImpuestoPorcentaje)).Value;
 
-            decimal totalExentosBienes = mc.Where(x => x.ImpuestoPorcentaje == 0 && x.ExoneracionPorcentaje == 0 && (x.TarifaImpuesto == "05" || x.TarifaImpuesto == "10")).Sum(y => y.SubTotalSinDescuento());
+            decimal totalExentosBienes = listaMercancias.Where(x => x.ImpuestoPorcentaje == 0 && x.ExoneracionPorcentaje == 0 && (x.TarifaImpuesto == "05" || x.TarifaImpuesto == "10")).Sum(y => y.SubTotalSinDescuento());
 
-            decimal totalExoneradoBienes = mc.Where(x => x.ExoneracionPorcentaje > 0).Sum(y => y.SubTotalSinDescuento() * (y.ImpuestoPorcentaje == 0 ? 1 : y.ExoneracionPorcentaje / y.ImpuestoPorcentaje)).Value;
+            decimal totalExoneradoBienes = listaMercancias.Where(x => x.ExoneracionPorcentaje > 0).Sum(y => y.SubTotalSinDescuento() * (y.ImpuestoPorcentaje == 0 ? 1 : y.ExoneracionPorcentaje / y.ImpuestoPorcentaje)).Value;
 
-            decimal totalServiciosNoSujetos = fnd.Where(x => x.ImpuestoPorcentaje == 0 && x.ExoneracionPorcentaje == 0 && (x.TarifaImpuesto == "01" || x.TarifaImpuesto == "11")).Sum(y => y.SubTotalSinDescuento());
+            decimal totalServiciosNoSujetos = listaServicios.Where(x => x.ImpuestoPorcentaje == 0 && x.ExoneracionPorcentaje == 0 && (x.TarifaImpuesto == "01" || x.TarifaImpuesto == "11")).Sum(y => y.SubTotalSinDescuento());
 
-            decimal totalMercNOSujeta = mc.Where(x => x.ImpuestoPorcentaje == 0 && x.ExoneracionPorcentaje == 0 && (x.TarifaImpuesto == "01" || x.TarifaImpuesto == "11")).Sum(y => y.SubTotalSinDescuento());
+            decimal totalMercNOSujeta = listaMercancias.Where(x => x.ImpuestoPorcentaje == 0 && x.ExoneracionPorcentaje == 0 && (x.TarifaImpuesto == "01" || x.TarifaImpuesto == "11")).Sum(y => y.SubTotalSinDescuento());
 
 
             //Redondear
@@ -308,20 +308,20 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             //Total Venta
             decimal totalVenta = System.Math.Round(totalGravadosServicios + totalExentosServicios + totalExentosBienes + totalExoneradoServicios + totalGravadosBienes + totalServiciosNoSujetos + totalExoneradoBienes + totalMercNOSujeta, 5);
 
-            decimal totalDescuentos = fc.ListadoFacturaItem.Sum(y => y.DescuentoMonto) ?? 0;
+            decimal totalDescuentos = factura.ListadoFacturaItem.Sum(y => y.DescuentoMonto) ?? 0;
             totalDescuentos = System.Math.Round(totalDescuentos, 5);
 
             //Total Venta Neta
             decimal totalVentaNeta = System.Math.Round(totalVenta - totalDescuentos, 5);
 
-            nt.DetalleServicio = HaciendaCRI_CrearXML_DetalleNotaCreditoV4_4(fc.ListadoFacturaItem).ToArray();
+            notaCredito.DetalleServicio = HaciendaCRI_CrearXML_DetalleNotaCreditoV4_4(factura.ListadoFacturaItem).ToArray();
             decimal totalImpuestos = 0;
             decimal totalAsumidoFabrica = 0;
 
-            foreach (FacturaElectronicaV_4_4.NotaCreditoElectronicaLineaDetalle dt in nt.DetalleServicio)
+            foreach (FacturaElectronicaV_4_4.NotaCreditoElectronicaLineaDetalle detalle in notaCredito.DetalleServicio)
             {
-                totalImpuestos += dt.ImpuestoNeto;
-                totalAsumidoFabrica += dt.ImpuestoAsumidoEmisorFabrica;
+                totalImpuestos += detalle.ImpuestoNeto;
+                totalAsumidoFabrica += detalle.ImpuestoAsumidoEmisorFabrica;
             }
 
             //Total Comprobante
@@ -329,84 +329,84 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
 
             //Moneda
-            if (!string.IsNullOrEmpty(fc.Moneda) && fc.Moneda == "02") //DOLAR
+            if (!string.IsNullOrEmpty(factura.Moneda) && factura.Moneda == "02") //DOLAR
             {
-                nt.ResumenFactura.CodigoTipoMoneda = new FacturaElectronicaV_4_4.CodigoMonedaTypeNC();
-                nt.ResumenFactura.CodigoTipoMoneda.CodigoMoneda = (FacturaElectronicaV_4_4.CodigoMonedaTypeCodigoMonedaNC)Enum.Parse(typeof(FacturaElectronicaV_4_4.CodigoMonedaTypeCodigoMonedaNC), "USD");
-                nt.ResumenFactura.CodigoTipoMoneda.TipoCambio = (decimal)fc.TipoCambioCompra;
+                notaCredito.ResumenFactura.CodigoTipoMoneda = new FacturaElectronicaV_4_4.CodigoMonedaTypeNC();
+                notaCredito.ResumenFactura.CodigoTipoMoneda.CodigoMoneda = (FacturaElectronicaV_4_4.CodigoMonedaTypeCodigoMonedaNC)Enum.Parse(typeof(FacturaElectronicaV_4_4.CodigoMonedaTypeCodigoMonedaNC), "USD");
+                notaCredito.ResumenFactura.CodigoTipoMoneda.TipoCambio = (decimal)factura.TipoCambioCompra;
             }
             else //COLON
             {
-                nt.ResumenFactura.CodigoTipoMoneda = new FacturaElectronicaV_4_4.CodigoMonedaTypeNC();
-                nt.ResumenFactura.CodigoTipoMoneda.CodigoMoneda = (FacturaElectronicaV_4_4.CodigoMonedaTypeCodigoMonedaNC)Enum.Parse(typeof(FacturaElectronicaV_4_4.CodigoMonedaTypeCodigoMonedaNC), "CRC");
-                nt.ResumenFactura.CodigoTipoMoneda.TipoCambio = 1;
+                notaCredito.ResumenFactura.CodigoTipoMoneda = new FacturaElectronicaV_4_4.CodigoMonedaTypeNC();
+                notaCredito.ResumenFactura.CodigoTipoMoneda.CodigoMoneda = (FacturaElectronicaV_4_4.CodigoMonedaTypeCodigoMonedaNC)Enum.Parse(typeof(FacturaElectronicaV_4_4.CodigoMonedaTypeCodigoMonedaNC), "CRC");
+                notaCredito.ResumenFactura.CodigoTipoMoneda.TipoCambio = 1;
             }
 
 
 
-            nt.ResumenFactura.TotalServGravados = totalGravadosServicios;
-            nt.ResumenFactura.TotalServGravadosSpecified = true;
-            nt.ResumenFactura.TotalServExentos = totalExentosServicios;
-            nt.ResumenFactura.TotalServExentosSpecified = true;
-            nt.ResumenFactura.TotalServExonerado = totalExoneradoServicios;
-            nt.ResumenFactura.TotalServExoneradoSpecified = totalExoneradoServicios != 0;
-            nt.ResumenFactura.TotalMercanciasGravadas = totalGravadosBienes;
-            nt.ResumenFactura.TotalMercanciasGravadasSpecified = true;
-            nt.ResumenFactura.TotalMercanciasExentas = totalExentosBienes;
-            nt.ResumenFactura.TotalMercanciasExentasSpecified = true;
-            nt.ResumenFactura.TotalMercExonerada = totalExoneradoBienes;
-            nt.ResumenFactura.TotalMercExoneradaSpecified = (totalExoneradoBienes == 0 ? false : true);
-            nt.ResumenFactura.TotalGravado = totalGravadosServicios + totalGravadosBienes;
-            nt.ResumenFactura.TotalGravadoSpecified = true;
-            nt.ResumenFactura.TotalExento = totalExentosServicios + totalExentosBienes;
-            nt.ResumenFactura.TotalExentoSpecified = true;
-            nt.ResumenFactura.TotalExonerado = (totalExoneradoServicios + totalExoneradoBienes);
-            nt.ResumenFactura.TotalExoneradoSpecified = (totalExoneradoServicios + totalExoneradoBienes == 0 ? false : true);
-            nt.ResumenFactura.TotalVenta = totalVenta;
-            nt.ResumenFactura.TotalDescuentos = totalDescuentos;
-            nt.ResumenFactura.TotalDescuentosSpecified = (totalDescuentos == 0 ? false : true);
-            nt.ResumenFactura.TotalVentaNeta = totalVentaNeta;
-            nt.ResumenFactura.TotalImpuesto = totalImpuestos;
-            nt.ResumenFactura.TotalImpuestoSpecified = true;
-            nt.ResumenFactura.TotalImpAsumEmisorFabrica = totalAsumidoFabrica;
-            nt.ResumenFactura.TotalImpAsumEmisorFabricaSpecified = true;
-            nt.ResumenFactura.TotalServNoSujeto = totalServiciosNoSujetos;
-            nt.ResumenFactura.TotalServNoSujetoSpecified = (totalServiciosNoSujetos == 0 ? false : true);
-            nt.ResumenFactura.TotalMercNoSujeta = totalMercNOSujeta;
-            nt.ResumenFactura.TotalMercNoSujetaSpecified = (totalMercNOSujeta == 0 ? false : true);
-            nt.ResumenFactura.TotalNoSujeto = totalServiciosNoSujetos + totalMercNOSujeta;
-            nt.ResumenFactura.TotalNoSujetoSpecified = (totalServiciosNoSujetos + totalMercNOSujeta) == 0 ? false : true;
-            nt.ResumenFactura.TotalIVADevuelto = 0;
-            nt.ResumenFactura.TotalIVADevueltoSpecified = false;
-            nt.ResumenFactura.TotalOtrosCargos = 0;
-            nt.ResumenFactura.TotalOtrosCargosSpecified = false;
-            nt.ResumenFactura.TotalComprobante = totalComprobante + nt.ResumenFactura.TotalOtrosCargos - nt.ResumenFactura.TotalIVADevuelto;
+            notaCredito.ResumenFactura.TotalServGravados = totalGravadosServicios;
+            notaCredito.ResumenFactura.TotalServGravadosSpecified = true;
+            notaCredito.ResumenFactura.TotalServExentos = totalExentosServicios;
+            notaCredito.ResumenFactura.TotalServExentosSpecified = true;
+            notaCredito.ResumenFactura.TotalServExonerado = totalExoneradoServicios;
+            notaCredito.ResumenFactura.TotalServExoneradoSpecified = totalExoneradoServicios != 0;
+            notaCredito.ResumenFactura.TotalMercanciasGravadas = totalGravadosBienes;
+            notaCredito.ResumenFactura.TotalMercanciasGravadasSpecified = true;
+            notaCredito.ResumenFactura.TotalMercanciasExentas = totalExentosBienes;
+            notaCredito.ResumenFactura.TotalMercanciasExentasSpecified = true;
+            notaCredito.ResumenFactura.TotalMercExonerada = totalExoneradoBienes;
+            notaCredito.ResumenFactura.TotalMercExoneradaSpecified = (totalExoneradoBienes == 0 ? false : true);
+            notaCredito.ResumenFactura.TotalGravado = totalGravadosServicios + totalGravadosBienes;
+            notaCredito.ResumenFactura.TotalGravadoSpecified = true;
+            notaCredito.ResumenFactura.TotalExento = totalExentosServicios + totalExentosBienes;
+            notaCredito.ResumenFactura.TotalExentoSpecified = true;
+            notaCredito.ResumenFactura.TotalExonerado = (totalExoneradoServicios + totalExoneradoBienes);
+            notaCredito.ResumenFactura.TotalExoneradoSpecified = (totalExoneradoServicios + totalExoneradoBienes == 0 ? false : true);
+            notaCredito.ResumenFactura.TotalVenta = totalVenta;
+            notaCredito.ResumenFactura.TotalDescuentos = totalDescuentos;
+            notaCredito.ResumenFactura.TotalDescuentosSpecified = (totalDescuentos == 0 ? false : true);
+            notaCredito.ResumenFactura.TotalVentaNeta = totalVentaNeta;
+            notaCredito.ResumenFactura.TotalImpuesto = totalImpuestos;
+            notaCredito.ResumenFactura.TotalImpuestoSpecified = true;
+            notaCredito.ResumenFactura.TotalImpAsumEmisorFabrica = totalAsumidoFabrica;
+            notaCredito.ResumenFactura.TotalImpAsumEmisorFabricaSpecified = true;
+            notaCredito.ResumenFactura.TotalServNoSujeto = totalServiciosNoSujetos;
+            notaCredito.ResumenFactura.TotalServNoSujetoSpecified = (totalServiciosNoSujetos == 0 ? false : true);
+            notaCredito.ResumenFactura.TotalMercNoSujeta = totalMercNOSujeta;
+            notaCredito.ResumenFactura.TotalMercNoSujetaSpecified = (totalMercNOSujeta == 0 ? false : true);
+            notaCredito.ResumenFactura.TotalNoSujeto = totalServiciosNoSujetos + totalMercNOSujeta;
+            notaCredito.ResumenFactura.TotalNoSujetoSpecified = (totalServiciosNoSujetos + totalMercNOSujeta) == 0 ? false : true;
+            notaCredito.ResumenFactura.TotalIVADevuelto = 0;
+            notaCredito.ResumenFactura.TotalIVADevueltoSpecified = false;
+            notaCredito.ResumenFactura.TotalOtrosCargos = 0;
+            notaCredito.ResumenFactura.TotalOtrosCargosSpecified = false;
+            notaCredito.ResumenFactura.TotalComprobante = totalComprobante + notaCredito.ResumenFactura.TotalOtrosCargos - notaCredito.ResumenFactura.TotalIVADevuelto;
 
-            if (facturaMedioPagos.Exists(x => x.IdMedioPago == "02") && fc.ListadoFacturaItem.Exists(x => x.Item.TipoArticulo == "03" && (x.Item.EsServicioDeSalud == true)))
+            if (facturaMedioPagos.Exists(x => x.IdMedioPago == "02") && factura.ListadoFacturaItem.Exists(x => x.Item.TipoArticulo == "03" && (x.Item.EsServicioDeSalud == true)))
             {
                 if (facturaMedioPagos.Count == 1)
                 {
-                    nt.ResumenFactura.TotalIVADevuelto = fc.ListadoFacturaItem.Where(x => x.Item.TipoArticulo == "03" && (x.Item.EsServicioDeSalud == true)).Sum(y => y.TotalImpuestos.Value);
+                    notaCredito.ResumenFactura.TotalIVADevuelto = factura.ListadoFacturaItem.Where(x => x.Item.TipoArticulo == "03" && (x.Item.EsServicioDeSalud == true)).Sum(y => y.TotalImpuestos.Value);
                 }
                 else
                 {
                     //calculo de proporcional
                     decimal montoMixto = facturaMedioPagos.Where(x => x.IdMedioPago == "02").Sum(y => y.Monto.Value);
 
-                    decimal porProporcional = montoMixto / fc.Total.Value;
+                    decimal porProporcional = montoMixto / factura.Total.Value;
 
-                    nt.ResumenFactura.TotalIVADevuelto = fc.ListadoFacturaItem.Where(x => x.Item.TipoArticulo == "03" && (x.Item.EsServicioDeSalud == true)).Sum(y => y.TotalImpuestos.Value) * porProporcional;
+                    notaCredito.ResumenFactura.TotalIVADevuelto = factura.ListadoFacturaItem.Where(x => x.Item.TipoArticulo == "03" && (x.Item.EsServicioDeSalud == true)).Sum(y => y.TotalImpuestos.Value) * porProporcional;
                 }
             }
-            nt.ResumenFactura.TotalIVADevueltoSpecified = nt.ResumenFactura.TotalIVADevuelto != 0;
-            nt.ResumenFactura.TotalComprobante -= nt.ResumenFactura.TotalIVADevuelto;
+            notaCredito.ResumenFactura.TotalIVADevueltoSpecified = notaCredito.ResumenFactura.TotalIVADevuelto != 0;
+            notaCredito.ResumenFactura.TotalComprobante -= notaCredito.ResumenFactura.TotalIVADevuelto;
 
 
 
             //Desglose impuesto
             List<FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaTotalDesgloseImpuesto> TotalDesgloseImpuesto = new List<FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaTotalDesgloseImpuesto>();
 
-            foreach (FacturaElectronicaV_4_4.NotaCreditoElectronicaLineaDetalle item in nt.DetalleServicio)
+            foreach (FacturaElectronicaV_4_4.NotaCreditoElectronicaLineaDetalle item in notaCredito.DetalleServicio)
             {
 
                 if (item.Impuesto != null)
@@ -427,11 +427,11 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             }
 
 
-            var query2 = TotalDesgloseImpuesto.GroupBy(x => new { x.Codigo, x.CodigoTarifaIVA }).Select(y => new Comun.TotalDesgloseImpuestoNC() { Codigo = y.Key.Codigo, CodigoTarifaIVA = y.Key.CodigoTarifaIVA, lista = y.ToList() });
+            var impuestosAgrupados = TotalDesgloseImpuesto.GroupBy(x => new { x.Codigo, x.CodigoTarifaIVA }).Select(y => new Comun.TotalDesgloseImpuestoNC() { Codigo = y.Key.Codigo, CodigoTarifaIVA = y.Key.CodigoTarifaIVA, lista = y.ToList() });
 
             List<FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaTotalDesgloseImpuesto> totalDesglose2 = new List<FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaTotalDesgloseImpuesto>();
 
-            foreach (var item in query2)
+            foreach (var item in impuestosAgrupados)
             {
                 FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaTotalDesgloseImpuesto resumenImpuesto = new FacturaElectronicaV_4_4.NotaCreditoElectronicaResumenFacturaTotalDesgloseImpuesto();
                 resumenImpuesto.Codigo = item.Codigo;
@@ -441,60 +441,60 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 totalDesglose2.Add(resumenImpuesto);
             }
 
-            nt.ResumenFactura.TotalDesgloseImpuesto = totalDesglose2.ToArray();
+            notaCredito.ResumenFactura.TotalDesgloseImpuesto = totalDesglose2.ToArray();
 
 
 
 
             //INFORMACION SOBRE EL RECEPTOR
-            nt.Otros = new FacturaElectronicaV_4_4.NotaCreditoElectronicaOtros();
+            notaCredito.Otros = new FacturaElectronicaV_4_4.NotaCreditoElectronicaOtros();
 
-            ClienteLogicaNegocio clndato = new ClienteLogicaNegocio();
+            ClienteLogicaNegocio clienteLogicaNegocio = new ClienteLogicaNegocio();
             BelbeFen.PuntoVenta.Entidades.Cliente clienteReceptor = null;
             if (notaCliente.IdCliente != null)
             {
-                clienteReceptor = clndato.Obtener(new BelbeFen.PuntoVenta.Entidades.Cliente()
+                clienteReceptor = clienteLogicaNegocio.Obtener(new BelbeFen.PuntoVenta.Entidades.Cliente()
                 {
                     IdCliente = notaCliente.IdCliente,
                 });
             }
             else
             {
-                clienteReceptor = clndato.Obtener(new BelbeFen.PuntoVenta.Entidades.Cliente()
+                clienteReceptor = clienteLogicaNegocio.Obtener(new BelbeFen.PuntoVenta.Entidades.Cliente()
                 {
-                    IdCliente = fc.IdCliente,
+                    IdCliente = factura.IdCliente,
                 }); ;
             }
 
 
             if (clienteReceptor != null)
             {
-                nt.Receptor = new FacturaElectronicaV_4_4.ReceptorTypeNC();
-                nt.Receptor.Nombre = clienteReceptor.Nombre;
+                notaCredito.Receptor = new FacturaElectronicaV_4_4.ReceptorTypeNC();
+                notaCredito.Receptor.Nombre = clienteReceptor.Nombre;
 
                 if (clienteReceptor.TipoIdentificacion != "05")
                 {
-                    nt.Receptor.Identificacion = new FacturaElectronicaV_4_4.IdentificacionTypeNC();
-                    nt.Receptor.Identificacion.Numero = clienteReceptor.Identificacion;
-                    nt.Receptor.Identificacion.Tipo = (FacturaElectronicaV_4_4.IdentificacionTypeTipoNC)Enum.Parse(typeof(FacturaElectronicaV_4_4.IdentificacionTypeTipoNC), "Item" + clienteReceptor.TipoIdentificacion);
+                    notaCredito.Receptor.Identificacion = new FacturaElectronicaV_4_4.IdentificacionTypeNC();
+                    notaCredito.Receptor.Identificacion.Numero = clienteReceptor.Identificacion;
+                    notaCredito.Receptor.Identificacion.Tipo = (FacturaElectronicaV_4_4.IdentificacionTypeTipoNC)Enum.Parse(typeof(FacturaElectronicaV_4_4.IdentificacionTypeTipoNC), "Item" + clienteReceptor.TipoIdentificacion);
                 }
                 else
                 {
-                    nt.Receptor.OtrasSenasExtranjero = clienteReceptor.Identificacion;
+                    notaCredito.Receptor.OtrasSenasExtranjero = clienteReceptor.Identificacion;
                 }
 
-                nt.Receptor.NombreComercial = clienteReceptor.Nombre;
-                nt.Receptor.CorreoElectronico = clienteReceptor.CorreoElectronico;
+                notaCredito.Receptor.NombreComercial = clienteReceptor.Nombre;
+                notaCredito.Receptor.CorreoElectronico = clienteReceptor.CorreoElectronico;
 
 
-                if (fc != null && fc.IdClienteSucursal != null)
+                if (factura != null && factura.IdClienteSucursal != null)
                 {
                     var clienteSucursalLogica = new LogicaNegocios.Ventas.ClienteSucursalLogicaNegocios();
-                    var sucursal = clienteSucursalLogica.Obtener(null, null, fc.IdClienteSucursal).FirstOrDefault();
+                    var sucursal = clienteSucursalLogica.Obtener(null, null, factura.IdClienteSucursal).FirstOrDefault();
                     if (sucursal != null)
                     {
-                        nt.Receptor.NombreComercial = sucursal.Nombre;
-                        nt.Receptor.CorreoElectronico = !string.IsNullOrEmpty(sucursal.CorreoElectronico) ? sucursal.CorreoElectronico : clienteReceptor.CorreoElectronico;
+                        notaCredito.Receptor.NombreComercial = sucursal.Nombre;
+                        notaCredito.Receptor.CorreoElectronico = !string.IsNullOrEmpty(sucursal.CorreoElectronico) ? sucursal.CorreoElectronico : clienteReceptor.CorreoElectronico;
                     }
                 }
             }
@@ -505,7 +505,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             {
                 string informeReferenciaDoc = "";
                 string observaciones = "";
-                if (fc.TipoComprobanteElectronico == "0" + 1.ToString())
+                if (factura.TipoComprobanteElectronico == "0" + 1.ToString())
                 {
                     informeReferenciaDoc = "01";
                     observaciones = notaCliente.Observaciones;
@@ -518,12 +518,12 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
 
                 notaCliente.InformacionReferenciaTipoDocumento = string.IsNullOrEmpty(notaCliente.InformacionReferenciaTipoDocumento) ? "01" : notaCliente.InformacionReferenciaTipoDocumento;
-                nt.InformacionReferencia = new FacturaElectronicaV_4_4.NotaCreditoElectronicaInformacionReferencia[]{
+                notaCredito.InformacionReferencia = new FacturaElectronicaV_4_4.NotaCreditoElectronicaInformacionReferencia[]{
                     new FacturaElectronicaV_4_4.NotaCreditoElectronicaInformacionReferencia()
                     {
                         TipoDocIR = (FacturaElectronicaV_4_4.TipoDocReferenciaTypeNC)Enum.Parse(typeof(FacturaElectronicaV_4_4.TipoDocReferenciaTypeNC), "Item" + informeReferenciaDoc),
-                        Numero = fc.Clave,
-                        FechaEmisionIR = fc.FechaRegistro.Value,
+                        Numero = factura.Clave,
+                        FechaEmisionIR = factura.FechaRegistro.Value,
                         Codigo = (FacturaElectronicaV_4_4.CodigoReferenciaTypeNC)Enum.Parse(typeof(FacturaElectronicaV_4_4.CodigoReferenciaTypeNC),"Item"+notaCliente.InformacionReferenciaTipoDocumento),
                         CodigoSpecified=true,
                         Razon=string.IsNullOrEmpty(observaciones) ? "Devolución." : observaciones,
@@ -531,7 +531,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 };
             }
 
-            return nt;
+            return notaCredito;
         }
     }
 }

@@ -15,28 +15,28 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             FacturaElectronicaV_4_4.NotaDebitoElectronica ND = new FacturaElectronicaV_4_4.NotaDebitoElectronica();
 
             NotaClienteLogicaNegocio notaClienteLogica = new NotaClienteLogicaNegocio();
-            NotaCliente facturaEnvio = notaClienteLogica.Obtener(new NotaCliente() { IdNotaCliente = Convert.ToInt32(comprobanteElectronico.IdEmitio) });
-            NotaClienteItemLogicaNegocio facturaDetalleLogica = new NotaClienteItemLogicaNegocio();
-            List<NotaClienteItem> detalleFactura = facturaDetalleLogica.Consultar(new NotaClienteItem() { IdNotaCliente = facturaEnvio.IdNotaCliente });
+            NotaCliente notaCliente = notaClienteLogica.Obtener(new NotaCliente() { IdNotaCliente = Convert.ToInt32(comprobanteElectronico.IdEmitio) });
+            NotaClienteItemLogicaNegocio notaClienteItemLogica = new NotaClienteItemLogicaNegocio();
+            List<NotaClienteItem> detalleNota = notaClienteItemLogica.Consultar(new NotaClienteItem() { IdNotaCliente = notaCliente.IdNotaCliente });
 
             FacturaLogicaNegocio facturaLogica = new FacturaLogicaNegocio();
             Factura factura;
 
-            if (facturaEnvio.IdFactura == null)
+            if (notaCliente.IdFactura == null)
             {
                 factura = new Factura();
             }
             else
             {
-                factura = facturaLogica.ObtenerFacturaConDetalle(new Factura() { IdFactura = facturaEnvio.IdFactura });
+                factura = facturaLogica.ObtenerFacturaConDetalle(new Factura() { IdFactura = notaCliente.IdFactura });
             }
 
             FacturaItemLogicaNegocio itemsFacturaLogica = new FacturaItemLogicaNegocio();
             List<FacturaItem> itemFactura = new List<FacturaItem>();
 
-            if (facturaEnvio.InformacionReferenciaTipoDocumento == "03" || facturaEnvio.InformacionReferenciaCodigo == "03" || string.IsNullOrEmpty(facturaEnvio.InformacionReferenciaTipoDocumento))
+            if (notaCliente.InformacionReferenciaTipoDocumento == "03" || notaCliente.InformacionReferenciaCodigo == "03" || string.IsNullOrEmpty(notaCliente.InformacionReferenciaTipoDocumento))
             {
-                foreach (var item in detalleFactura)
+                foreach (var item in detalleNota)
                 {
                     FacturaItem pItemDetalle = new FacturaItem();
                     if (item.IdFactura == null) { item.IdFactura = 0; }
@@ -57,7 +57,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     factura.ListadoFacturaItem.Add(pItemDetalle);
                 }
             }
-            else if (facturaEnvio.InformacionReferenciaTipoDocumento == "01")
+            else if (notaCliente.InformacionReferenciaTipoDocumento == "01")
             {
                 itemFactura = itemsFacturaLogica.ConsultarConDetalle(new FacturaItem() { IdFactura = factura.IdFactura });
                 factura.ListadoFacturaItem = itemFactura;
@@ -99,7 +99,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             {
                 ND.CodigoActividadReceptor = factura.ActividadCliente;
             }
-            ND.CondicionVenta = (FacturaElectronicaV_4_4.NotaDebitoElectronicaCondicionVenta)Enum.Parse(typeof(FacturaElectronicaV_4_4.NotaDebitoElectronicaCondicionVenta), "Item" + facturaEnvio.ModoPago);
+            ND.CondicionVenta = (FacturaElectronicaV_4_4.NotaDebitoElectronicaCondicionVenta)Enum.Parse(typeof(FacturaElectronicaV_4_4.NotaDebitoElectronicaCondicionVenta), "Item" + notaCliente.ModoPago);
             if (factura.ModoPago == "02")
             {
                 ND.PlazoCredito = "30";
@@ -301,10 +301,10 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     }
                     else
                     {
-                        var cpem = medioPago.Where(x => x.IdMedioPago == "02").Sum(y => y.Monto.Value) / factura.Total.Value;
+                        var prorrateo = medioPago.Where(x => x.IdMedioPago == "02").Sum(y => y.Monto.Value) / factura.Total.Value;
                         ND.ResumenFactura.TotalIVADevuelto = factura.ListadoFacturaItem
                             .Where(x => x.Item.TipoArticulo == "03" && x.Item.EsServicioDeSalud.HasValue ? x.Item.EsServicioDeSalud.Value : false)
-                            .Sum(y => y.TotalImpuestos.Value) * cpem;
+                            .Sum(y => y.TotalImpuestos.Value) * prorrateo;
                     }
                 }
             }
@@ -329,7 +329,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 }
             }
 
-            var d = from item in desgloseImpuesto
+            var impuestosAgrupados = from item in desgloseImpuesto
                     group item by new
                     {
                         X1 = item.Codigo,
@@ -337,26 +337,26 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     } into y
                     select new Comun.TotalDesgloseImpuestoND { Codigo = y.Key.X1, CodigoTarifaIVA = y.Key.X2, lista = y.ToList() };
 
-            List<FacturaElectronicaV_4_4.NotaDebitoElectronicaResumenFacturaTotalDesgloseImpuesto> li = new List<FacturaElectronicaV_4_4.NotaDebitoElectronicaResumenFacturaTotalDesgloseImpuesto>();
-            foreach (var item in d)
+            List<FacturaElectronicaV_4_4.NotaDebitoElectronicaResumenFacturaTotalDesgloseImpuesto> desgloseAgrupado = new List<FacturaElectronicaV_4_4.NotaDebitoElectronicaResumenFacturaTotalDesgloseImpuesto>();
+            foreach (var item in impuestosAgrupados)
             {
                 FacturaElectronicaV_4_4.NotaDebitoElectronicaResumenFacturaTotalDesgloseImpuesto imp = new FacturaElectronicaV_4_4.NotaDebitoElectronicaResumenFacturaTotalDesgloseImpuesto();
                 imp.Codigo = item.Codigo;
                 imp.CodigoTarifaIVA = item.CodigoTarifaIVA;
                 imp.CodigoTarifaIVASpecified = true;
                 imp.TotalMontoImpuesto = item.lista.Sum(y => y.TotalMontoImpuesto) < 0 ? 0 : item.lista.Sum(y => y.TotalMontoImpuesto);
-                li.Add(imp);
+                desgloseAgrupado.Add(imp);
             }
 
-            ND.ResumenFactura.TotalDesgloseImpuesto = li.ToArray();
+            ND.ResumenFactura.TotalDesgloseImpuesto = desgloseAgrupado.ToArray();
 
             ND.Otros = new FacturaElectronicaV_4_4.NotaDebitoElectronicaOtros();
 
             ClienteLogicaNegocio clienteLogicaNegocio = new ClienteLogicaNegocio();
             Cliente cliente = null;
 
-            if (facturaEnvio.IdCliente != null)
-                cliente = clienteLogicaNegocio.Obtener(new Cliente() { IdCliente = facturaEnvio.IdCliente });
+            if (notaCliente.IdCliente != null)
+                cliente = clienteLogicaNegocio.Obtener(new Cliente() { IdCliente = notaCliente.IdCliente });
             else
                 cliente = clienteLogicaNegocio.Obtener(new Cliente() { IdCliente = factura.IdCliente });
 
@@ -393,22 +393,22 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             }
 
 
-            if (facturaEnvio.IdFactura != null)
+            if (notaCliente.IdFactura != null)
             {
                 string tipoDocumento = "";
                 string razon = "";
                 if (factura.TipoComprobanteElectronico == "0" + 1)
                 {
                     tipoDocumento = "01";
-                    razon = facturaEnvio.Observaciones;
+                    razon = notaCliente.Observaciones;
                 }
                 else
                 {
                     tipoDocumento = "04";
-                    razon = facturaEnvio.Observaciones;
+                    razon = notaCliente.Observaciones;
                 }
 
-                facturaEnvio.InformacionReferenciaTipoDocumento = string.IsNullOrEmpty(facturaEnvio.InformacionReferenciaTipoDocumento) ? "01" : facturaEnvio.InformacionReferenciaTipoDocumento;
+                notaCliente.InformacionReferenciaTipoDocumento = string.IsNullOrEmpty(notaCliente.InformacionReferenciaTipoDocumento) ? "01" : notaCliente.InformacionReferenciaTipoDocumento;
 
                 ND.InformacionReferencia = new FacturaElectronicaV_4_4.NotaDebitoElectronicaInformacionReferencia[]
                 {
@@ -417,7 +417,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                         TipoDocIR = (FacturaElectronicaV_4_4.TipoDocReferenciaTypeND)Enum.Parse(typeof(FacturaElectronicaV_4_4.TipoDocReferenciaTypeND), "Item" + tipoDocumento),//01 fe, 04 te
                         Numero = factura.Clave,
                         FechaEmisionIR = factura.FechaRegistro.Value,
-                        Codigo = (FacturaElectronicaV_4_4.CodigoReferenciaTypeND)Enum.Parse(typeof(FacturaElectronicaV_4_4.CodigoReferenciaTypeND), "Item" + facturaEnvio.InformacionReferenciaTipoDocumento),
+                        Codigo = (FacturaElectronicaV_4_4.CodigoReferenciaTypeND)Enum.Parse(typeof(FacturaElectronicaV_4_4.CodigoReferenciaTypeND), "Item" + notaCliente.InformacionReferenciaTipoDocumento),
                         CodigoSpecified = true,
                         Razon = string.IsNullOrEmpty(razon) ? "Devolución." : razon
                     }
