@@ -376,19 +376,19 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     //se registra el xml firmado en el comprobante
                     comprobanteElectronico.XML = xmlDoc.InnerXml;
                     //se crea el objeto que se debe de enviar a hacienda
-                    string Party = string.Empty;
-                    Party = CadenaConfirmarComprobanteReceptor(comprobanteElectronico, xmlDoc, confirmacionComprobanteElectronico);
+                    string json = string.Empty;
+                    json = CadenaConfirmarComprobanteReceptor(comprobanteElectronico, xmlDoc, confirmacionComprobanteElectronico);
                     //se vuelve a guardar el xml firmado
                     this.ModificarXML(comprobanteElectronico);
 
-                    HttpClient googleClient = Comun.Utilidades.ObtenerHttpClient();
+                    HttpClient cliente = Comun.Utilidades.ObtenerHttpClient();
                     System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
                     //se limpian los headers de las peticiones que se van a realizar
-                    googleClient.DefaultRequestHeaders.Accept.Clear();
+                    cliente.DefaultRequestHeaders.Accept.Clear();
                     //aceptar respuestas tipo json
-                    googleClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+                    cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                     //poner el token en la cabecera del header
-                    googleClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
+                    cliente.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
 
                     //enviar el json
                     //validar si es pruebas o produccion
@@ -405,7 +405,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     {
                         url = "https://api-sandbox.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/";
                     }
-                    var task = googleClient.PostAsync(url, new StringContent(Party, Encoding.UTF8, "application/json"));
+                    var task = cliente.PostAsync(url, new StringContent(json, Encoding.UTF8, "application/json"));
                     //obtener la respuesta del web service
                     UtilidadesLogicaNegocios utilidadLogicaNegocio = new UtilidadesLogicaNegocios();
                     if (!task.Result.IsSuccessStatusCode)
@@ -523,23 +523,23 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     //se registra el xml firmado en el comprobante
                     comprobanteElectronico.XML = xmlDoc.InnerXml;
                     //se crea el objeto que se debe de enviar a hacienda
-                    string Party = string.Empty;
-                    Party = CadenaConfirmarComprobanteReceptor(comprobanteElectronico, xmlDoc, confirmacionComprobanteElectronico);
+                    string json = string.Empty;
+                    json = CadenaConfirmarComprobanteReceptor(comprobanteElectronico, xmlDoc, confirmacionComprobanteElectronico);
                     //se vuelve a guardar el xml firmado
                     this.ModificarXML(comprobanteElectronico);
 
-                    HttpClient googleClient = Comun.Utilidades.ObtenerHttpClient();
+                    HttpClient cliente = Comun.Utilidades.ObtenerHttpClient();
 
                     System.Net.ServicePointManager.SecurityProtocol =
                     System.Net.SecurityProtocolType.Tls |
                     System.Net.SecurityProtocolType.Tls11 |
                     System.Net.SecurityProtocolType.Tls12;
                     //se limpian los headers de las peticiones que se van a realizar
-                    googleClient.DefaultRequestHeaders.Accept.Clear();
+                    cliente.DefaultRequestHeaders.Accept.Clear();
                     //aceptar respuestas tipo json
-                    googleClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+                    cliente.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                     //poner el token en la cabecera del header
-                    googleClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
+                    cliente.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
 
                     //enviar el json
                     //validar si es pruebas o produccion
@@ -557,7 +557,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     {
                         url = "https://api-sandbox.comprobanteselectronicos.go.cr/recepcion/v1/recepcion/";
                     }
-                    var task = googleClient.PostAsync(url, new StringContent(Party, Encoding.UTF8, "application/json"));
+                    var task = cliente.PostAsync(url, new StringContent(json, Encoding.UTF8, "application/json"));
                     //obtener la respuesta del web service
                     UtilidadesLogicaNegocios utilidadLogicaNegocio = new UtilidadesLogicaNegocios();
                     if (!task.Result.IsSuccessStatusCode)

@@ -120,9 +120,9 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             };
 
             #region Codigo Tarifa
-            var EnumTarifa = facturaItem.ImpuestoPorcentaje ?? 0;
+            var tarifa = facturaItem.ImpuestoPorcentaje ?? 0;
             string codigoITarifaSC = "";
-            switch (EnumTarifa)
+            switch (tarifa)
             {
                 case 0:
                     codigoITarifaSC = "01"; //01-Tarifa 0% (Exento)

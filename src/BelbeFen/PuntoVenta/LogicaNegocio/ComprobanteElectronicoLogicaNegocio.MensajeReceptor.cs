@@ -43,12 +43,12 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     XmlDocument documentoEnviar = new XmlDocument();
 
                     //Se crea la delcaracion del Document,
-                    XmlDeclaration Xmlld;
-                    Xmlld = documentoEnviar.CreateXmlDeclaration("1.0", "UTF-8", null);
+                    XmlDeclaration declaracion;
+                    declaracion = documentoEnviar.CreateXmlDeclaration("1.0", "UTF-8", null);
 
                     //Add the new node to the document.
                     XmlElement root = documentoEnviar.DocumentElement;
-                    documentoEnviar.InsertBefore(Xmlld, root);
+                    documentoEnviar.InsertBefore(declaracion, root);
 
                     Entidades.ConfirmacionComprobanteElectronico confirmacionComprobanteElectronico = null;
 
@@ -377,8 +377,8 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             esquemaComprobanteReceptorCRI.clave = objComprobanteElectronicoCRI.Clave;
 
             esquemaComprobanteReceptorCRI.fecha = objComprobanteElectronicoCRI.Fecha.Value.ToString("yyyy-MM-ddTHH:mm:sszzz");
-            byte[] ainArray = Encoding.UTF8.GetBytes(documentoXml.InnerXml);
-            esquemaComprobanteReceptorCRI.comprobanteXml = Convert.ToBase64String(ainArray);
+            byte[] bytesXml = Encoding.UTF8.GetBytes(documentoXml.InnerXml);
+            esquemaComprobanteReceptorCRI.comprobanteXml = Convert.ToBase64String(bytesXml);
 
             esquemaComprobanteReceptorCRI.emisor = new EsquemaComprobanteReceptorCRI.EmisorType();
             esquemaComprobanteReceptorCRI.emisor.tipoIdentificacion = emisor.TipoIdentificacion;

@@ -11,8 +11,8 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
         private FacturaElectronicaV_4_3.TiqueteElectronico HaciendaCRI_CrearXML_TiqueteElectronicoV4_3(global::BelbeFen.PuntoVenta.Entidades.ComprobanteElectronico comprobanteElectronico, bool cedulaExiste)
         {
 
-            FacturaLogicaNegocio bl = new FacturaLogicaNegocio();
-            Factura factura = bl.ObtenerFacturaConDetalle(new Factura() { IdFactura = Convert.ToInt32(comprobanteElectronico.IdEmitio) });
+            FacturaLogicaNegocio blFactura = new FacturaLogicaNegocio();
+            Factura factura = blFactura.ObtenerFacturaConDetalle(new Factura() { IdFactura = Convert.ToInt32(comprobanteElectronico.IdEmitio) });
 
             FacturaItemLogicaNegocio blItem = new FacturaItemLogicaNegocio();
             List<FacturaItem> listadoFacturaItem = new List<FacturaItem>();
@@ -23,37 +23,37 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             EmisorFacturaElectronica emisor = blEmisor.Obtener(new EmisorFacturaElectronica() { IdEmisorFacturaElectronica = comprobanteElectronico.IdEmisorCE == null ? 1 : comprobanteElectronico.IdEmisorCE });
             List<FacturaMedioPago> medios = new List<FacturaMedioPago>();
 
-            FacturaElectronicaV_4_3.TiqueteElectronico exm = new FacturaElectronicaV_4_3.TiqueteElectronico();
-            exm.Clave = comprobanteElectronico.Clave;
-            exm.NumeroConsecutivo = comprobanteElectronico.NumeroConsecutivo;
-            exm.FechaEmision = comprobanteElectronico.Fecha.Value;
-            exm.Emisor = new EmisorTypeT();
-            exm.Emisor.Nombre = emisor.NombreComercial;
-            exm.Emisor.Identificacion = new IdentificacionTypeT();
-            exm.Emisor.Identificacion.Numero = emisor.Identificacion;
-            exm.Emisor.Identificacion.Tipo = (IdentificacionTypeTipoT)Enum.Parse(typeof(IdentificacionTypeTipo), "Item" + emisor.TipoIdentificacion);
-            exm.Emisor.NombreComercial = emisor.NombreComercial;
-            exm.Emisor.Ubicacion = new UbicacionTypeT();
-            exm.Emisor.Ubicacion.Provincia = emisor.IdProvincia.ToString();
-            exm.Emisor.Ubicacion.Canton = emisor.IdCanton.Value.ToString("00");
-            exm.Emisor.Ubicacion.Distrito = emisor.IdDistrito.Value.ToString("00");
-            exm.Emisor.Ubicacion.Barrio = "01";
-            exm.Emisor.Ubicacion.OtrasSenas = emisor.OtrasSennas;
-            exm.Emisor.Telefono = new TelefonoTypeT();
-            exm.Emisor.Telefono.CodigoPais = "506";
-            exm.Emisor.Telefono.NumTelefono = emisor.Telefono.ToString() ?? "";
-            exm.Emisor.CorreoElectronico = emisor.CorreoElectronico;
-            exm.CodigoActividad = emisor.CodigoActividad;
+            FacturaElectronicaV_4_3.TiqueteElectronico tiqueteElectronico = new FacturaElectronicaV_4_3.TiqueteElectronico();
+            tiqueteElectronico.Clave = comprobanteElectronico.Clave;
+            tiqueteElectronico.NumeroConsecutivo = comprobanteElectronico.NumeroConsecutivo;
+            tiqueteElectronico.FechaEmision = comprobanteElectronico.Fecha.Value;
+            tiqueteElectronico.Emisor = new EmisorTypeT();
+            tiqueteElectronico.Emisor.Nombre = emisor.NombreComercial;
+            tiqueteElectronico.Emisor.Identificacion = new IdentificacionTypeT();
+            tiqueteElectronico.Emisor.Identificacion.Numero = emisor.Identificacion;
+            tiqueteElectronico.Emisor.Identificacion.Tipo = (IdentificacionTypeTipoT)Enum.Parse(typeof(IdentificacionTypeTipo), "Item" + emisor.TipoIdentificacion);
+            tiqueteElectronico.Emisor.NombreComercial = emisor.NombreComercial;
+            tiqueteElectronico.Emisor.Ubicacion = new UbicacionTypeT();
+            tiqueteElectronico.Emisor.Ubicacion.Provincia = emisor.IdProvincia.ToString();
+            tiqueteElectronico.Emisor.Ubicacion.Canton = emisor.IdCanton.Value.ToString("00");
+            tiqueteElectronico.Emisor.Ubicacion.Distrito = emisor.IdDistrito.Value.ToString("00");
+            tiqueteElectronico.Emisor.Ubicacion.Barrio = "01";
+            tiqueteElectronico.Emisor.Ubicacion.OtrasSenas = emisor.OtrasSennas;
+            tiqueteElectronico.Emisor.Telefono = new TelefonoTypeT();
+            tiqueteElectronico.Emisor.Telefono.CodigoPais = "506";
+            tiqueteElectronico.Emisor.Telefono.NumTelefono = emisor.Telefono.ToString() ?? "";
+            tiqueteElectronico.Emisor.CorreoElectronico = emisor.CorreoElectronico;
+            tiqueteElectronico.CodigoActividad = emisor.CodigoActividad;
             if (!string.IsNullOrEmpty(factura.CodigoActividad))
             {
-                exm.CodigoActividad = LlenarCodigoActividad(factura.CodigoActividad);
+                tiqueteElectronico.CodigoActividad = LlenarCodigoActividad(factura.CodigoActividad);
             }
-            exm.CondicionVenta = (TiqueteElectronicoCondicionVenta)Enum.Parse(typeof(TiqueteElectronicoCondicionVenta), "Item" + factura.ModoPago);
-            exm.PlazoCredito = factura.ModoPago == "01" ? "0" : "30";
+            tiqueteElectronico.CondicionVenta = (TiqueteElectronicoCondicionVenta)Enum.Parse(typeof(TiqueteElectronicoCondicionVenta), "Item" + factura.ModoPago);
+            tiqueteElectronico.PlazoCredito = factura.ModoPago == "01" ? "0" : "30";
 
             if (factura.ModoPago != "01")
             {
-                exm.MedioPago = new TiqueteElectronicoMedioPago[] { (TiqueteElectronicoMedioPago)Enum.Parse(typeof(TiqueteElectronicoMedioPago), "Item99") };
+                tiqueteElectronico.MedioPago = new TiqueteElectronicoMedioPago[] { (TiqueteElectronicoMedioPago)Enum.Parse(typeof(TiqueteElectronicoMedioPago), "Item99") };
             }
             else
             {
@@ -76,14 +76,14 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                         listadoMedioPagos.Add((TiqueteElectronicoMedioPago)Enum.Parse(typeof(TiqueteElectronicoMedioPago), "Item" + itemMedioPago.IdMedioPago));
                     }
                 }
-                exm.MedioPago = listadoMedioPagos.ToArray();
+                tiqueteElectronico.MedioPago = listadoMedioPagos.ToArray();
             }
 
           
 
             #region Totales
 
-            bl.CarcularMontosFacturaEnviarHacienda(factura);
+            blFactura.CarcularMontosFacturaEnviarHacienda(factura);
 
 
             decimal dTotalGravadosNetos = decimal.Round(factura.ListadoFacturaItem.ToList().Where(x => x.Item.TipoArticulo == "03").Where(x => x.ImpuestoPorcentaje != 0 || x.ExoneracionPorcentaje > 0).Sum(y => y.SubTotalSinDescuento() * (y.ImpuestoPorcentaje == 0 ? 0 : (y.ImpuestoPorcentaje - y.ExoneracionPorcentaje) / y.ImpuestoPorcentaje)).Value, 5);
@@ -112,60 +112,60 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             decimal dTotalComprobante = decimal.Round(dTotalVentaNeta + dTotalImpuestos, 5);
 
 
-            exm.DetalleServicio = CrearDetalleTiqueteElectronicoV4_3(factura.ListadoFacturaItem).ToArray();
-            exm.ResumenFactura = new TiqueteElectronicoResumenFactura();
+            tiqueteElectronico.DetalleServicio = CrearDetalleTiqueteElectronicoV4_3(factura.ListadoFacturaItem).ToArray();
+            tiqueteElectronico.ResumenFactura = new TiqueteElectronicoResumenFactura();
             if (!string.IsNullOrEmpty(factura.Moneda) && factura.Moneda == "02")
             {
-                exm.ResumenFactura.CodigoTipoMoneda = new CodigoMonedaTypeT();
-                exm.ResumenFactura.CodigoTipoMoneda.CodigoMoneda = (CodigoMonedaTypeCodigoMonedaT)Enum.Parse(typeof(CodigoMonedaTypeCodigoMonedaT), "USD");
-                exm.ResumenFactura.CodigoTipoMoneda.TipoCambio = factura.TipoCambioCompra.Value;
+                tiqueteElectronico.ResumenFactura.CodigoTipoMoneda = new CodigoMonedaTypeT();
+                tiqueteElectronico.ResumenFactura.CodigoTipoMoneda.CodigoMoneda = (CodigoMonedaTypeCodigoMonedaT)Enum.Parse(typeof(CodigoMonedaTypeCodigoMonedaT), "USD");
+                tiqueteElectronico.ResumenFactura.CodigoTipoMoneda.TipoCambio = factura.TipoCambioCompra.Value;
             }
             else
             {
-                exm.ResumenFactura.CodigoTipoMoneda = new CodigoMonedaTypeT();
-                exm.ResumenFactura.CodigoTipoMoneda.CodigoMoneda = (CodigoMonedaTypeCodigoMonedaT)Enum.Parse(typeof(CodigoMonedaTypeCodigoMonedaT), "CRC");
-                exm.ResumenFactura.CodigoTipoMoneda.TipoCambio = factura.TipoCambioCompra ?? 0m;
+                tiqueteElectronico.ResumenFactura.CodigoTipoMoneda = new CodigoMonedaTypeT();
+                tiqueteElectronico.ResumenFactura.CodigoTipoMoneda.CodigoMoneda = (CodigoMonedaTypeCodigoMonedaT)Enum.Parse(typeof(CodigoMonedaTypeCodigoMonedaT), "CRC");
+                tiqueteElectronico.ResumenFactura.CodigoTipoMoneda.TipoCambio = factura.TipoCambioCompra ?? 0m;
             }
-            exm.ResumenFactura.TotalServGravados = dTotalGravadosNetos;
-            exm.ResumenFactura.TotalServGravadosSpecified = dTotalGravadosNetos != 0 ? true : false;
+            tiqueteElectronico.ResumenFactura.TotalServGravados = dTotalGravadosNetos;
+            tiqueteElectronico.ResumenFactura.TotalServGravadosSpecified = dTotalGravadosNetos != 0 ? true : false;
 
-            exm.ResumenFactura.TotalServExentos = dTotalExentosNetos;
-            exm.ResumenFactura.TotalServExentosSpecified = dTotalExentosNetos != 0 ? true : false;
+            tiqueteElectronico.ResumenFactura.TotalServExentos = dTotalExentosNetos;
+            tiqueteElectronico.ResumenFactura.TotalServExentosSpecified = dTotalExentosNetos != 0 ? true : false;
 
-            exm.ResumenFactura.TotalServExonerado = dTotalExoneradosNetos;
-            exm.ResumenFactura.TotalServExoneradoSpecified = dTotalExoneradosNetos != 0 ? true : false;
+            tiqueteElectronico.ResumenFactura.TotalServExonerado = dTotalExoneradosNetos;
+            tiqueteElectronico.ResumenFactura.TotalServExoneradoSpecified = dTotalExoneradosNetos != 0 ? true : false;
 
-            exm.ResumenFactura.TotalMercanciasGravadas = dTotalGravadosNetos2;
-            exm.ResumenFactura.TotalMercanciasGravadasSpecified = dTotalGravadosNetos2 != 0 ? true : false;
+            tiqueteElectronico.ResumenFactura.TotalMercanciasGravadas = dTotalGravadosNetos2;
+            tiqueteElectronico.ResumenFactura.TotalMercanciasGravadasSpecified = dTotalGravadosNetos2 != 0 ? true : false;
 
-            exm.ResumenFactura.TotalMercanciasExentas = dTotalExentosNetos2;
-            exm.ResumenFactura.TotalMercanciasExentasSpecified = dTotalExentosNetos2 != 0 ? true : false;
+            tiqueteElectronico.ResumenFactura.TotalMercanciasExentas = dTotalExentosNetos2;
+            tiqueteElectronico.ResumenFactura.TotalMercanciasExentasSpecified = dTotalExentosNetos2 != 0 ? true : false;
 
-            exm.ResumenFactura.TotalMercExonerada = dTotalExoneradosNetos2;
-            exm.ResumenFactura.TotalMercExoneradaSpecified = dTotalExoneradosNetos2 != 0 ? true : false;
-            exm.ResumenFactura.TotalGravado = dTotalGravadosNetos + dTotalGravadosNetos2;
-            exm.ResumenFactura.TotalGravadoSpecified = (dTotalGravadosNetos + dTotalGravadosNetos2) != 0 ? true : false;
+            tiqueteElectronico.ResumenFactura.TotalMercExonerada = dTotalExoneradosNetos2;
+            tiqueteElectronico.ResumenFactura.TotalMercExoneradaSpecified = dTotalExoneradosNetos2 != 0 ? true : false;
+            tiqueteElectronico.ResumenFactura.TotalGravado = dTotalGravadosNetos + dTotalGravadosNetos2;
+            tiqueteElectronico.ResumenFactura.TotalGravadoSpecified = (dTotalGravadosNetos + dTotalGravadosNetos2) != 0 ? true : false;
 
-            exm.ResumenFactura.TotalExento = dTotalExentosNetos + dTotalExentosNetos2;
-            exm.ResumenFactura.TotalExentoSpecified = (dTotalExentosNetos + dTotalExentosNetos2) != 0 ? true : false;
+            tiqueteElectronico.ResumenFactura.TotalExento = dTotalExentosNetos + dTotalExentosNetos2;
+            tiqueteElectronico.ResumenFactura.TotalExentoSpecified = (dTotalExentosNetos + dTotalExentosNetos2) != 0 ? true : false;
 
-            exm.ResumenFactura.TotalExonerado = dTotalExoneradosNetos + dTotalExoneradosNetos2;
-            exm.ResumenFactura.TotalExoneradoSpecified = (dTotalExoneradosNetos + dTotalExoneradosNetos2) != 0 ? true : false;
+            tiqueteElectronico.ResumenFactura.TotalExonerado = dTotalExoneradosNetos + dTotalExoneradosNetos2;
+            tiqueteElectronico.ResumenFactura.TotalExoneradoSpecified = (dTotalExoneradosNetos + dTotalExoneradosNetos2) != 0 ? true : false;
 
-            exm.ResumenFactura.TotalVenta = dTotalDeVenta;
-            exm.ResumenFactura.TotalDescuentos = dTotalDesc;
-            exm.ResumenFactura.TotalDescuentosSpecified = dTotalDesc != 0 ? true : false;
-            exm.ResumenFactura.TotalVentaNeta = dTotalVentaNeta;
-            exm.ResumenFactura.TotalImpuesto = dTotalImpuestos;
-            exm.ResumenFactura.TotalImpuestoSpecified = dTotalImpuestos != 0 ? true : false;
+            tiqueteElectronico.ResumenFactura.TotalVenta = dTotalDeVenta;
+            tiqueteElectronico.ResumenFactura.TotalDescuentos = dTotalDesc;
+            tiqueteElectronico.ResumenFactura.TotalDescuentosSpecified = dTotalDesc != 0 ? true : false;
+            tiqueteElectronico.ResumenFactura.TotalVentaNeta = dTotalVentaNeta;
+            tiqueteElectronico.ResumenFactura.TotalImpuesto = dTotalImpuestos;
+            tiqueteElectronico.ResumenFactura.TotalImpuestoSpecified = dTotalImpuestos != 0 ? true : false;
 
-            exm.ResumenFactura.TotalIVADevuelto = 0;
-            exm.ResumenFactura.TotalIVADevueltoSpecified = false;
+            tiqueteElectronico.ResumenFactura.TotalIVADevuelto = 0;
+            tiqueteElectronico.ResumenFactura.TotalIVADevueltoSpecified = false;
 
 
-            exm.ResumenFactura.TotalOtrosCargos = 0;
-            exm.ResumenFactura.TotalOtrosCargosSpecified = false;
-            exm.ResumenFactura.TotalComprobante = dTotalComprobante + exm.ResumenFactura.TotalOtrosCargos - exm.ResumenFactura.TotalIVADevuelto;
+            tiqueteElectronico.ResumenFactura.TotalOtrosCargos = 0;
+            tiqueteElectronico.ResumenFactura.TotalOtrosCargosSpecified = false;
+            tiqueteElectronico.ResumenFactura.TotalComprobante = dTotalComprobante + tiqueteElectronico.ResumenFactura.TotalOtrosCargos - tiqueteElectronico.ResumenFactura.TotalIVADevuelto;
 
             //Calculo del IVA devuelto cuando hay medio de pago 02
             if (medios.Exists(x => x.IdMedioPago == "02"))
@@ -173,20 +173,20 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 if (factura.ListadoFacturaItem.Exists(x => x.Item.TipoArticulo == "03" && x.Item.EsServicioDeSalud == true))
                 {
                     if (medios.Count == 1)
-                        exm.ResumenFactura.TotalIVADevuelto = factura.ListadoFacturaItem.Where(x => x.Item.TipoArticulo == "03" && x.Item.EsServicioDeSalud == true).Sum(y => y.TotalImpuestos.Value);
+                        tiqueteElectronico.ResumenFactura.TotalIVADevuelto = factura.ListadoFacturaItem.Where(x => x.Item.TipoArticulo == "03" && x.Item.EsServicioDeSalud == true).Sum(y => y.TotalImpuestos.Value);
                     else
                     {
                         decimal dPorcenCredito = medios.Where(x => x.IdMedioPago == "02").Sum(y => y.Monto.Value) / factura.Total.Value;
-                        exm.ResumenFactura.TotalIVADevuelto = factura.ListadoFacturaItem.Where(x => x.Item.TipoArticulo == "03" && x.Item.EsServicioDeSalud == true).Sum(y => y.TotalImpuestos.Value) * dPorcenCredito;
+                        tiqueteElectronico.ResumenFactura.TotalIVADevuelto = factura.ListadoFacturaItem.Where(x => x.Item.TipoArticulo == "03" && x.Item.EsServicioDeSalud == true).Sum(y => y.TotalImpuestos.Value) * dPorcenCredito;
                     }
                 }
             }
-            exm.ResumenFactura.TotalIVADevueltoSpecified = exm.ResumenFactura.TotalIVADevuelto != 0;
-            exm.ResumenFactura.TotalComprobante -= exm.ResumenFactura.TotalIVADevuelto;
+            tiqueteElectronico.ResumenFactura.TotalIVADevueltoSpecified = tiqueteElectronico.ResumenFactura.TotalIVADevuelto != 0;
+            tiqueteElectronico.ResumenFactura.TotalComprobante -= tiqueteElectronico.ResumenFactura.TotalIVADevuelto;
 
             #endregion
 
-            exm.Otros = new TiqueteElectronicoOtros();
+            tiqueteElectronico.Otros = new TiqueteElectronicoOtros();
             ClienteLogicaNegocio clienteLogicaNegocio = new ClienteLogicaNegocio();
             Cliente cliente = clienteLogicaNegocio.Obtener(new Cliente() { IdCliente = factura.IdCliente });
             if (cliente != null)
@@ -198,21 +198,21 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 {
                     if (cedulaExiste)
                     {
-                        exm.Receptor = new ReceptorTypeT();
-                        exm.Receptor.Nombre = cliente.Nombre;
+                        tiqueteElectronico.Receptor = new ReceptorTypeT();
+                        tiqueteElectronico.Receptor.Nombre = cliente.Nombre;
                         if (cliente.TipoIdentificacion != "05")
                         {
-                            exm.Receptor.Identificacion = new IdentificacionTypeT();
-                            exm.Receptor.Identificacion.Numero = cliente.Identificacion;
-                            exm.Receptor.Identificacion.Tipo = (IdentificacionTypeTipoT)Enum.Parse(typeof(IdentificacionTypeTipoT), "Item" + cliente.TipoIdentificacion);
+                            tiqueteElectronico.Receptor.Identificacion = new IdentificacionTypeT();
+                            tiqueteElectronico.Receptor.Identificacion.Numero = cliente.Identificacion;
+                            tiqueteElectronico.Receptor.Identificacion.Tipo = (IdentificacionTypeTipoT)Enum.Parse(typeof(IdentificacionTypeTipoT), "Item" + cliente.TipoIdentificacion);
                         }
                         else
                         {
-                            exm.Receptor.IdentificacionExtranjero = cliente.Identificacion;
+                            tiqueteElectronico.Receptor.IdentificacionExtranjero = cliente.Identificacion;
                         }
 
-                        exm.Receptor.NombreComercial = cliente.Nombre;
-                        exm.Receptor.CorreoElectronico = cliente.CorreoElectronico;
+                        tiqueteElectronico.Receptor.NombreComercial = cliente.Nombre;
+                        tiqueteElectronico.Receptor.CorreoElectronico = cliente.CorreoElectronico;
 
 
                         if (factura != null)
@@ -223,8 +223,8 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                                 var clienteSucursal2 = clienteSucursalLogicaNegocios.Obtener(null, null, factura.IdClienteSucursal).FirstOrDefault();
                                 if (clienteSucursal2 != null)
                                 {
-                                    exm.Receptor.NombreComercial = clienteSucursal2.Nombre;
-                                    exm.Receptor.CorreoElectronico = !string.IsNullOrEmpty(clienteSucursal2.CorreoElectronico) ? clienteSucursal2.CorreoElectronico : cliente.CorreoElectronico;
+                                    tiqueteElectronico.Receptor.NombreComercial = clienteSucursal2.Nombre;
+                                    tiqueteElectronico.Receptor.CorreoElectronico = !string.IsNullOrEmpty(clienteSucursal2.CorreoElectronico) ? clienteSucursal2.CorreoElectronico : cliente.CorreoElectronico;
                                 }
                             }
                         }
@@ -234,7 +234,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
             if (factura.IdFacturaReferencia != null)
             {
-                Factura facturaReferencia = bl.ObtenerFacturaConDetalle(new Factura() { IdFactura = factura.IdFacturaReferencia });
+                Factura facturaReferencia = blFactura.ObtenerFacturaConDetalle(new Factura() { IdFactura = factura.IdFacturaReferencia });
                 if (facturaReferencia != null)
                 {
                     string tipoDoc = "";
@@ -246,7 +246,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     }
                     else tipoDoc = "04";
 
-                    exm.InformacionReferencia = new TiqueteElectronicoInformacionReferencia[]
+                    tiqueteElectronico.InformacionReferencia = new TiqueteElectronicoInformacionReferencia[]
                     {
                         new TiqueteElectronicoInformacionReferencia()
                         {
@@ -261,7 +261,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             }
             else if (!string.IsNullOrEmpty(factura.ReferenciaTipoDocumento) && !string.IsNullOrEmpty(factura.ReferenciaCodigoReferencia) && !string.IsNullOrEmpty(factura.ReferenciaNumeroDocumento))
             {
-                exm.InformacionReferencia = new TiqueteElectronicoInformacionReferencia[]
+                tiqueteElectronico.InformacionReferencia = new TiqueteElectronicoInformacionReferencia[]
                     {
                         new TiqueteElectronicoInformacionReferencia()
                         {
@@ -274,7 +274,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     };
             }
 
-            return exm;
+            return tiqueteElectronico;
         }
     }
 }

@@ -300,7 +300,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     }
                 }
             }
-            var groupedBook = listaImpuestos.GroupBy(x => new { x.Codigo, x.CodigoTarifaIVA })
+            var impuestosAgrupados = listaImpuestos.GroupBy(x => new { x.Codigo, x.CodigoTarifaIVA })
                                   .Select(y => new TotalDesgloseImpuesto()
                                   {
                                       Codigo = y.Key.Codigo,
@@ -309,13 +309,13 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                                   });
             var nuevaListaImpuestos = new List<TiqueteElectronicoResumenFacturaTotalDesgloseImpuesto>();
 
-            foreach (var al in groupedBook)
+            foreach (var grupo in impuestosAgrupados)
             {
                 var impuesto1 = new TiqueteElectronicoResumenFacturaTotalDesgloseImpuesto();
-                impuesto1.Codigo = al.Codigo;
-                impuesto1.CodigoTarifaIVA = al.CodigoTarifaIVA;
+                impuesto1.Codigo = grupo.Codigo;
+                impuesto1.CodigoTarifaIVA = grupo.CodigoTarifaIVA;
                 impuesto1.CodigoTarifaIVASpecified = true;
-                impuesto1.TotalMontoImpuesto = al.lista.Sum(y => y.TotalMontoImpuesto) < 0 ? 0 : al.lista.Sum(y => y.TotalMontoImpuesto);
+                impuesto1.TotalMontoImpuesto = grupo.lista.Sum(y => y.TotalMontoImpuesto) < 0 ? 0 : grupo.lista.Sum(y => y.TotalMontoImpuesto);
                 nuevaListaImpuestos.Add(impuesto1);
             }
 

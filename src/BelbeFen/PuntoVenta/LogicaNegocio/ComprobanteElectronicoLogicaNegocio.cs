@@ -39,14 +39,14 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
         public bool ExisteEnDropbox(int idComprobanteElectronico)
         {
-            ComprobanteElectronicoAccesoDatos cuentasXCobrarAccesoDatos = new ComprobanteElectronicoAccesoDatos();
-            return cuentasXCobrarAccesoDatos.ExisteEnDropbox(idComprobanteElectronico);
+            ComprobanteElectronicoAccesoDatos comprobanteElectronicoAccesoDatos = new ComprobanteElectronicoAccesoDatos();
+            return comprobanteElectronicoAccesoDatos.ExisteEnDropbox(idComprobanteElectronico);
         }
 
         public int ModificarXML(ComprobanteElectronico comprobanteElectronico)
         {
-            ComprobanteElectronicoAccesoDatos cuentasXCobrarAccesoDatos = new ComprobanteElectronicoAccesoDatos();
-            return cuentasXCobrarAccesoDatos.ModificarXML(comprobanteElectronico);
+            ComprobanteElectronicoAccesoDatos comprobanteElectronicoAccesoDatos = new ComprobanteElectronicoAccesoDatos();
+            return comprobanteElectronicoAccesoDatos.ModificarXML(comprobanteElectronico);
         }
 
         public int Eliminar(ComprobanteElectronico comprobanteElectronico)

@@ -27,11 +27,11 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
         public int Insertar(EmisorFacturaElectronica emisorFacturaElectronica)
         {
             int result = 0;
-            EmisorFacturaElectronicaAccesoDatos obj = new EmisorFacturaElectronicaAccesoDatos();
+            EmisorFacturaElectronicaAccesoDatos emisorFacturaElectronicaAccesoDatos = new EmisorFacturaElectronicaAccesoDatos();
             LogicaNegocios.Sistema.ActividadLogicaNegocios actividadLogicaNegocios = new LogicaNegocios.Sistema.ActividadLogicaNegocios();
             using (TransactionScope scope = new TransactionScope())
             {               
-                result = obj.Insertar(emisorFacturaElectronica);
+                result = emisorFacturaElectronicaAccesoDatos.Insertar(emisorFacturaElectronica);
                 actividadLogicaNegocios.Registrar(emisorFacturaElectronica.ListaActividades);
                 scope.Complete();
             }
@@ -46,11 +46,11 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
         public int Modificar(EmisorFacturaElectronica emisorFacturaElectronica)
         {
             int result = 0;
-            EmisorFacturaElectronicaAccesoDatos obj = new EmisorFacturaElectronicaAccesoDatos();
+            EmisorFacturaElectronicaAccesoDatos emisorFacturaElectronicaAccesoDatos = new EmisorFacturaElectronicaAccesoDatos();
             LogicaNegocios.Sistema.ActividadLogicaNegocios actividadLogicaNegocios = new LogicaNegocios.Sistema.ActividadLogicaNegocios();
             using (TransactionScope scope = new TransactionScope())
             {
-                result = obj.Modificar(emisorFacturaElectronica);
+                result = emisorFacturaElectronicaAccesoDatos.Modificar(emisorFacturaElectronica);
                 actividadLogicaNegocios.Registrar(emisorFacturaElectronica.ListaActividades);
                 scope.Complete();
             }
