@@ -90,7 +90,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 // Sin conexión con Hacienda: queda pendiente de enviar
             }
 
-            IEnumerable<string> causa = null;
+            IEnumerable<string> causa;
             if (respuesta != null && (respuesta.IsSuccessStatusCode
                 || respuesta.Headers.TryGetValues("X-Error-Cause", out causa) && string.Join(" ", causa).Contains("ya fue recibido anteriormente")))
             {
