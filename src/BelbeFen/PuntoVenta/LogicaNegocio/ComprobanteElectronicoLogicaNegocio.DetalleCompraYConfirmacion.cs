@@ -225,9 +225,9 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             {
                 ConfirmacionComprobanteElectronicoDetalleLogicaNegocio confirmacionComprobanteElectronicoDetalleLogicaNegocio = new ConfirmacionComprobanteElectronicoDetalleLogicaNegocio();
 
-                LogicaNegocios.UtilidadesLogicaNegocios utilidadesLogicaNegocios = new LogicaNegocios.UtilidadesLogicaNegocios();
+                UtilidadesLogicaNegocios utilidadesLogicaNegocios = new UtilidadesLogicaNegocios();
 
-                DateTime fecha = System.DateTime.Now;
+                DateTime fecha = DateTime.Now;
                 if (confirmacionComprobanteElectronico.FechaDeRegistro == null)
                 {
                     confirmacionComprobanteElectronico.FechaDeRegistro = fecha;

@@ -108,7 +108,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             return comprobanteElectronicoAccesoDatos.ObtenerPorId(idComprobanteElectronico);
         }
 
-        public ComprobanteElectronico RegistrarComprobanteElectronico(BelbeFen.PuntoVenta.Entidades.Factura factura, string numeroConsecutivo, int tipoComprobante)
+        public ComprobanteElectronico RegistrarComprobanteElectronico(Factura factura, string numeroConsecutivo, int tipoComprobante)
         {
             EmisorFacturaElectronicaLogicaNegocio emisorFacturaElectronicaLogicaNegocio = new EmisorFacturaElectronicaLogicaNegocio();
             EmisorFacturaElectronica emisorFacturaElectronica = emisorFacturaElectronicaLogicaNegocio.Obtener(new EmisorFacturaElectronica() { IdEmisorFacturaElectronica = 1 });
