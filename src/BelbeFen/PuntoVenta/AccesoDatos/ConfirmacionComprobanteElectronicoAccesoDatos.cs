@@ -26,7 +26,7 @@ namespace BelbeFen.PuntoVenta.AccesoDatos
         public List<ConfirmacionComprobanteElectronico> Consultar(bool? pendienteDeRevisar)
         {
             return Sql.Lista<ConfirmacionComprobanteElectronico>("select * from confirmacioncomprobanteelectronico where @p0::integer is null"
-                + " or coalesce(pendientederevisar, 0) = @p0 order by idconfirmacioncomprobanteelectronico", pendienteDeRevisar == null ? (object)null : pendienteDeRevisar.Value ? 1 : 0);
+                + " or coalesce(pendientederevisar, 0) = @p0 order by idconfirmacioncomprobanteelectronico", pendienteDeRevisar == null ? null : pendienteDeRevisar.Value ? 1 : 0);
         }
     }
 }

@@ -88,7 +88,7 @@ namespace BelbeFen.PuntoVenta.AccesoDatos
             var sql = "select i.iditem, i.codigo, i.nombre, i.idproveedor, p.nombre as proveedor, i.codigoproveedor, i.costo, i.existenciaminima, "
                 + Existencias + " as existencias from item i left join proveedor p on p.idproveedor = i.idproveedor where 1 = 1";
             var valores = new List<object>();
-            sql += Filtros(idsItems, soloItemsActivos ? (bool?)true : null, idProveedor, valores);
+            sql += Filtros(idsItems, soloItemsActivos ? true : null, idProveedor, valores);
             if (soloExistenciasMenoresALaMinima) sql += " and " + Existencias + " < coalesce(i.existenciaminima, 0)";
             return Sql.DataSet(sql + " order by p.nombre, i.nombre", valores.ToArray());
         }
