@@ -61,7 +61,7 @@ namespace PuntoVenta.Tests
                 });
                 Assert.Empty(lineas.Consultar(new MovimientoInventarioItem { IdItem = otro.IdItem }));
                 Assert.Equal(valor == "1" ? 12 : 10, Ayuda.Existencias(otro.IdItem));
-                Assert.Equal(valor == "1" ? proveedor : (int?)null, new ItemLogicaNegocio().Obtener(otro).IdProveedor);
+                Assert.Equal(valor == "1" ? proveedor : null, new ItemLogicaNegocio().Obtener(otro).IdProveedor);
             }
         }
 

@@ -143,7 +143,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             }
             else
             {
-                compraItem.Utilidad = Math.Round((decimal)(resta * 100) / nuevoCosteoSinImp, 3);
+                compraItem.Utilidad = Math.Round(resta * 100 / nuevoCosteoSinImp, 3);
             }
         }
 
@@ -199,7 +199,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
             compraItem.Item.ImpuestoPorcentaje = (item.ImpuestoPorcentaje == null) ? 0 : item.ImpuestoPorcentaje;
 
-            compraItem.Cantidad = (decimal)cta0;
+            compraItem.Cantidad = cta0;
 
             compraItem.DescuentoPorcentaje = 0;
 
@@ -277,13 +277,13 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             compraItem.NumeroLinea = Convert.ToInt32(detalle.NumeroLinea);
             compraItem.ActualizarDatos = true;
             compraItem.DescuentoPorcentaje = 0;
-            compraItem.ImpuestoPorcentaje = (decimal?)(impuesto == null ? 0 : impuesto.Tarifa);
+            compraItem.ImpuestoPorcentaje = impuesto == null ? 0 : impuesto.Tarifa;
             compraItem.Item.ImpuestoPorcentaje = compraItem.ImpuestoPorcentaje;
             compraItem.Cantidad = detalle.Cantidad;
             compraItem.DescuentoPorcentaje = 0;
             compraItem.PrecioItemNuevoConImp = (detalle.MontoTotalLinea / detalle.Cantidad);
             compraItem.Accion = "01";
-            compraItem.Total = (decimal)detalle.MontoTotalLinea;
+            compraItem.Total = detalle.MontoTotalLinea;
             compraItem.CostoSinImpuesto = detalle.SubTotal / ((decimal)compraItem.Cantidad);
             compraItem.NuevoCostoSinImp = detalle.SubTotal / ((decimal)compraItem.Cantidad);
 
@@ -304,13 +304,13 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             compraItem.NumeroLinea = Convert.ToInt32(detalle.NumeroLinea);
             compraItem.ActualizarDatos = true;
             compraItem.DescuentoPorcentaje = 0;
-            compraItem.ImpuestoPorcentaje = (decimal?)(impuesto == null ? 0 : impuesto.Tarifa);
+            compraItem.ImpuestoPorcentaje = impuesto == null ? 0 : impuesto.Tarifa;
             compraItem.Item.ImpuestoPorcentaje = compraItem.ImpuestoPorcentaje;
             compraItem.Cantidad = detalle.Cantidad;
             compraItem.DescuentoPorcentaje = 0;
             compraItem.PrecioItemNuevoConImp = (detalle.MontoTotalLinea / detalle.Cantidad);
             compraItem.Accion = "01";
-            compraItem.Total = (decimal)detalle.MontoTotalLinea;
+            compraItem.Total = detalle.MontoTotalLinea;
             compraItem.CostoSinImpuesto = detalle.SubTotal / ((decimal)compraItem.Cantidad);
             compraItem.NuevoCostoSinImp = detalle.SubTotal / ((decimal)compraItem.Cantidad);
             compraItem.CodigoBarrasCE = detalle.CodigoComercial == null ? "" : detalle.CodigoComercial.First().Codigo;

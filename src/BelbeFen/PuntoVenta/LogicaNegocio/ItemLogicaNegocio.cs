@@ -158,9 +158,9 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             item.PrecioSinImpuesto = item.PrecioSinImpuesto ?? 0;
 
             decimal montoImpuesto = (decimal)item.PrecioSinImpuesto * (utilidad / 100);
-            item.PrecioSinImpuesto = (decimal)item.PrecioSinImpuesto + (decimal)montoImpuesto;
+            item.PrecioSinImpuesto = (decimal)item.PrecioSinImpuesto + montoImpuesto;
             decimal montoImpuesto2 = (decimal)item.PrecioSinImpuesto * (impuesto / 100);
-            item.PrecioConImpuesto = (decimal)item.PrecioSinImpuesto + (decimal)montoImpuesto2;
+            item.PrecioConImpuesto = (decimal)item.PrecioSinImpuesto + montoImpuesto2;
 
 
             return item;
@@ -176,7 +176,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             decimal costo = item.Costo == null ? 0 : (decimal)item.Costo;
             decimal impuesto = item.ImpuestoPorcentaje == null ? 0 : (decimal)item.ImpuestoPorcentaje ;
             decimal precioConImpuesto = item.PrecioConImpuesto == null ? 0 : (decimal)item.PrecioConImpuesto;
-            item.PrecioSinImpuesto = Math.Round(precioConImpuesto / (decimal)( 1+ (impuesto / 100)), 2);
+            item.PrecioSinImpuesto = Math.Round(precioConImpuesto / ( 1+ (impuesto / 100)), 2);
 
             decimal diferencia = (decimal)item.PrecioSinImpuesto - costo;
             if (costo == 0)
@@ -212,7 +212,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             int Cien = 100;
             decimal montoDescuento = porcentajeDecuento == 0 ? 0 : Math.Round((decimal)((item.PrecioSinImpuesto * Uno) * (porcentajeDecuento / Cien)), 5);
             item.PrecioSinImpuesto = item.PrecioSinImpuesto - montoDescuento;
-            item.PrecioConImpuesto = item.PrecioSinImpuesto + ((item.ImpuestoPorcentaje ?? 0) == 0 ? 0 : Math.Round((decimal)((decimal)item.PrecioSinImpuesto * ((decimal)item.ImpuestoPorcentaje / Cien)), 5));
+            item.PrecioConImpuesto = item.PrecioSinImpuesto + ((item.ImpuestoPorcentaje ?? 0) == 0 ? 0 : Math.Round((decimal)item.PrecioSinImpuesto * ((decimal)item.ImpuestoPorcentaje / Cien), 5));
             return item;
         }
 
