@@ -41,7 +41,6 @@ public class ActividadClienteLogicaNegocios
             }
             catch (System.Exception ex)
             {
-                string fd = ex.Message;
             }
         }
         return actividadCliente;

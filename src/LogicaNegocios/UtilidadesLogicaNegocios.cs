@@ -27,14 +27,12 @@ namespace LogicaNegocios
 
             System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls12;
             var get = client.GetAsync("https://api.hacienda.go.cr/fe/ex?autorizacion=" + autorizacion);
-            List<Cabys> cabys = new List<Cabys>();
             RootExoneracion exoneracion = null;
 
 
             if (get.Result.IsSuccessStatusCode)
             {
                 var rJson = get.Result.Content.ReadAsStringAsync().Result;
-                List<Caby> valoresDolar = new List<Caby>();
                 try
                 {
                     exoneracion = JsonConvert.DeserializeObject<RootExoneracion>(rJson);
@@ -405,7 +403,6 @@ namespace LogicaNegocios
 
         public string ClaveCE(string numeroConscutivo, System.DateTime fecha, string identificacion)
         {
-            ParametroLogicaNegocio lN = new ParametroLogicaNegocio();
             string dia = fecha.Day.ToString("00");
             string mes = fecha.Month.ToString("00");
             string año = fecha.Year.ToString().Substring(2, 2);

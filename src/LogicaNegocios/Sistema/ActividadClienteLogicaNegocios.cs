@@ -49,7 +49,6 @@ namespace LogicaNegocios.Sistema
                 }
                 catch (Exception err)
                 {
-                    var mensaje = err.Message;
                 }
              }
             

@@ -77,8 +77,6 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             compraItem.NuevoCostoSinImp = precioSinImpCompra;
 
             compraItem.ImpuestoMonto = (compraItem.ImpuestoPorcentaje == 0) ? 0 : Math.Round((decimal)(compraItem.SubTotal * (compraItem.ImpuestoPorcentaje / c)), 5);
-
-            decimal? precioItemNuevoConImp = compraItem.PrecioItemNuevoConImp / (n + compraItem.ImpuestoPorcentaje / c);
         }
 
         public void CalcularMontosItemCompra(CompraItem compraItem, bool recalcularPrecioVenta)

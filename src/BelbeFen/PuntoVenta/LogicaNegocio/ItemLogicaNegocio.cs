@@ -80,7 +80,6 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             {
                 if (accion == "01") //Insertar
                 {
-                    LogicaNegocios.UtilidadesLogicaNegocios utilidades = new LogicaNegocios.UtilidadesLogicaNegocios();
                     item.IdItem = dato.ObtenerValorMaximo();
                     dato.Insertar(item);
                 }
