@@ -59,7 +59,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
         public void RegistrarMovimientoInventarioItem(MovimientoInventarioItem movimientoInventarioItem, string accion)
         {
             MovimientoInventarioItemAccesoDatos movimientoInventarioItemAccesoDatos = new MovimientoInventarioItemAccesoDatos();
-            BodegaInventarioLogicaNegocio bodegaInventarioAccesoDatos = new BodegaInventarioLogicaNegocio();
+            BodegaInventarioLogicaNegocio bodegaInventarioLogicaNegocio = new BodegaInventarioLogicaNegocio();
 
             using (TransactionScope ts = new TransactionScope())
             {
@@ -75,14 +75,14 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     Parametro parametro = parametroLogicaNegocio.Obtener(new Parametro() { IdParametro = 36});
                     if (parametro != null && parametro.Valor == "1")
                     {
-                        using (TransactionScope scopesitel = new TransactionScope(TransactionScopeOption.Suppress))
+                        using (TransactionScope sinTransaccion = new TransactionScope(TransactionScopeOption.Suppress))
                         {
-                            bodegaInventarioAccesoDatos.RegistrarBodegaInventario(new BodegaInventario() { IdBodega = movimientoInventarioItem.IdBodega, IdItem = movimientoInventarioItem.IdItem }, (decimal)movimientoInventarioItem.Cantidad, false);
-                            scopesitel.Complete();
+                            bodegaInventarioLogicaNegocio.RegistrarBodegaInventario(new BodegaInventario() { IdBodega = movimientoInventarioItem.IdBodega, IdItem = movimientoInventarioItem.IdItem }, (decimal)movimientoInventarioItem.Cantidad, false);
+                            sinTransaccion.Complete();
                         }
                     }
                     else {
-                        bodegaInventarioAccesoDatos.RegistrarBodegaInventario(new BodegaInventario() { IdBodega = movimientoInventarioItem.IdBodega, IdItem = movimientoInventarioItem.IdItem }, (decimal)movimientoInventarioItem.Cantidad, false);
+                        bodegaInventarioLogicaNegocio.RegistrarBodegaInventario(new BodegaInventario() { IdBodega = movimientoInventarioItem.IdBodega, IdItem = movimientoInventarioItem.IdItem }, (decimal)movimientoInventarioItem.Cantidad, false);
                     }
                     
                 }

@@ -52,7 +52,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
         public void RegistrarMovimientoInventario(MovimientoInventario movimientoInventario, string accion)
         {
             MovimientoInventarioAccesoDatos movimientoInventarioAccesoDatos = new MovimientoInventarioAccesoDatos();
-            MovimientoInventarioItemLogicaNegocio movimientoInventarioItemAccesoDatos = new MovimientoInventarioItemLogicaNegocio();
+            MovimientoInventarioItemLogicaNegocio movimientoInventarioItemLogicaNegocio = new MovimientoInventarioItemLogicaNegocio();
 
             using (TransactionScope ts = new TransactionScope())
             {
@@ -73,7 +73,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
                     foreach(MovimientoInventarioItem mit in movimientoInventario.listaMovimientoInventarioItems)
                     {
-                        movimientoInventarioItemAccesoDatos.RegistrarMovimientoInventarioItem(mit, "01");
+                        movimientoInventarioItemLogicaNegocio.RegistrarMovimientoInventarioItem(mit, "01");
                     }
 
                     if (movimientoInventario.IdProveedor != null)
@@ -94,11 +94,11 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                         Parametro parametro = parametroLogicaNegocio.Obtener(new Parametro() { IdParametro = 36 });
                         if (parametro != null && parametro.Valor == "1")
                         {
-                            using (TransactionScope scopesitel = new TransactionScope(TransactionScopeOption.Suppress))
+                            using (TransactionScope sinTransaccion = new TransactionScope(TransactionScopeOption.Suppress))
                             {
                                 utilidadesLogicaNegocios.ActualizarCampo("Item", "IdProveedor= " + movimientoInventario.IdProveedor.ToString(), "IdItem in(" + valorIdItem + ")");
 
-                                scopesitel.Complete();
+                                sinTransaccion.Complete();
                             }
                         }
                         else
@@ -117,7 +117,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
         public void AjustarInventario(MovimientoInventario movimientoInventario, Item item, string accion)
         {
-            BodegaInventarioLogicaNegocio bodegaInventarioAccesoDatos = new BodegaInventarioLogicaNegocio();
+            BodegaInventarioLogicaNegocio bodegaInventarioLogicaNegocio = new BodegaInventarioLogicaNegocio();
 
             using (TransactionScope ts = new TransactionScope())
             {
@@ -131,15 +131,15 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 Parametro parametro = parametroLogicaNegocio.Obtener(new Parametro() { IdParametro = 36 });
                 if (parametro != null && parametro.Valor == "1")
                 {
-                    using (TransactionScope scopesitel = new TransactionScope(TransactionScopeOption.Suppress))
+                    using (TransactionScope sinTransaccion = new TransactionScope(TransactionScopeOption.Suppress))
                     {
-                        bodegaInventarioAccesoDatos.RegistrarBodegaInventario(bodInv, (decimal)item.Existencias, true);
+                        bodegaInventarioLogicaNegocio.RegistrarBodegaInventario(bodInv, (decimal)item.Existencias, true);
 
-                        scopesitel.Complete();
+                        sinTransaccion.Complete();
                     }
                 }
                 else {
-                    bodegaInventarioAccesoDatos.RegistrarBodegaInventario(bodInv, (decimal)item.Existencias, true);
+                    bodegaInventarioLogicaNegocio.RegistrarBodegaInventario(bodInv, (decimal)item.Existencias, true);
                 }
 
 

@@ -101,10 +101,10 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                             Item item;
                             if (parametro != null && parametro.Valor == "1")
                             {
-                                using (TransactionScope scopesitel = new TransactionScope(TransactionScopeOption.Suppress))
+                                using (TransactionScope sinTransaccion = new TransactionScope(TransactionScopeOption.Suppress))
                                 {
                                     item = itemLogicaNegocio.Obtener(new Item() { IdItem = nca.IdItem });
-                                    scopesitel.Complete();
+                                    sinTransaccion.Complete();
                                 }
                             }
                             else {
@@ -132,8 +132,8 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     string consecutivo = utilidadesLogicaNegocios.ConsecutivoCE(tipoComprobante, (int)notaCliente.Caja.IdTerminal, System.DateTime.Now);
 
                     EmisorFacturaElectronicaLogicaNegocio emisorFacturaElectronicaLogicaNegocio = new EmisorFacturaElectronicaLogicaNegocio();
-                    int envio = notaCliente.IdEmisorCE.HasValue ? (int)notaCliente.IdEmisorCE : 1;
-                    EmisorFacturaElectronica eFE = emisorFacturaElectronicaLogicaNegocio.Obtener(new EmisorFacturaElectronica() { IdEmisorFacturaElectronica = envio });
+                    int idEmisor = notaCliente.IdEmisorCE.HasValue ? (int)notaCliente.IdEmisorCE : 1;
+                    EmisorFacturaElectronica eFE = emisorFacturaElectronicaLogicaNegocio.Obtener(new EmisorFacturaElectronica() { IdEmisorFacturaElectronica = idEmisor });
 
                     ComprobanteElectronico comprobanteElectronico = new ComprobanteElectronico();
                     comprobanteElectronico.IdComprobanteElectronico = utilidadesLogicaNegocios.ObtenerValorMaximo("ComprobanteElectronico", "IdComprobanteElectronico", "1=1");
@@ -167,7 +167,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 if (rebajarInventario && notaCliente.InformacionReferenciaTipoDocumento == "01")
                 {
                     FacturaItemLogicaNegocio facturaItemLogicaNegocio = new FacturaItemLogicaNegocio();
-                    BodegaInventarioLogicaNegocio bodegaInventarioAccesoDatos = new BodegaInventarioLogicaNegocio();
+                    BodegaInventarioLogicaNegocio bodegaInventarioLogicaNegocio = new BodegaInventarioLogicaNegocio();
 
                     utilidadesLogicaNegocios.ActualizarCampo("CuentaPorCobrar", "Estado = '03'", "IdFactura = " + factura.IdFactura.ToString());
 
@@ -184,13 +184,13 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                             parametro = parametroLogicaNegocio.Obtener(new Parametro() { IdParametro = 36 });
                             if (parametro != null && parametro.Valor == "1")
                             {
-                                using (TransactionScope scopesitel = new TransactionScope(TransactionScopeOption.Suppress))
+                                using (TransactionScope sinTransaccion = new TransactionScope(TransactionScopeOption.Suppress))
                                 {
-                                    bodegaInventarioAccesoDatos.RegistrarBodegaInventario(new BodegaInventario() { IdBodega = 1, IdItem = facturaItem.IdItem }, (decimal)facturaItem.Cantidad, false);
+                                    bodegaInventarioLogicaNegocio.RegistrarBodegaInventario(new BodegaInventario() { IdBodega = 1, IdItem = facturaItem.IdItem }, (decimal)facturaItem.Cantidad, false);
                                 }
                             }
                             else {
-                                bodegaInventarioAccesoDatos.RegistrarBodegaInventario(new BodegaInventario() { IdBodega = 1, IdItem = facturaItem.IdItem }, (decimal)facturaItem.Cantidad, false);
+                                bodegaInventarioLogicaNegocio.RegistrarBodegaInventario(new BodegaInventario() { IdBodega = 1, IdItem = facturaItem.IdItem }, (decimal)facturaItem.Cantidad, false);
                             }
 
                         }
@@ -211,7 +211,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                         utilidadesLogicaNegocios.ActualizarCampo("CuentaPorCobrar", "Saldo = " + saldo.ToString(System.Globalization.CultureInfo.InvariantCulture), " IdCuentaPorCobrar = " + cuentaPorCobrar.IdCuentaPorCobrar.ToString());
                     }
 
-                    BodegaInventarioLogicaNegocio bodegaInventarioAccesoDatos = new BodegaInventarioLogicaNegocio();
+                    BodegaInventarioLogicaNegocio bodegaInventarioLogicaNegocio = new BodegaInventarioLogicaNegocio();
 
                     ParametroLogicaNegocio parametroLogicaNegocio = new ParametroLogicaNegocio();
                     Parametro parametro = parametroLogicaNegocio.Obtener(new Parametro() { IdParametro = 36 });
@@ -223,13 +223,13 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                             parametro = parametroLogicaNegocio.Obtener(new Parametro() { IdParametro = 36 });
                             if (parametro != null && parametro.Valor == "1")
                             {
-                                using (TransactionScope scopesitel = new TransactionScope(TransactionScopeOption.Suppress))
+                                using (TransactionScope sinTransaccion = new TransactionScope(TransactionScopeOption.Suppress))
                                 {
-                                    bodegaInventarioAccesoDatos.RegistrarBodegaInventario(new BodegaInventario() { IdBodega = 1 , IdItem = nci.IdItem }, (decimal)nci.Cantidad, false);
+                                    bodegaInventarioLogicaNegocio.RegistrarBodegaInventario(new BodegaInventario() { IdBodega = 1 , IdItem = nci.IdItem }, (decimal)nci.Cantidad, false);
                                 }
                             }
                             else {
-                                bodegaInventarioAccesoDatos.RegistrarBodegaInventario(new BodegaInventario() { IdBodega = 1, IdItem = nci.IdItem }, (decimal)nci.Cantidad, false);
+                                bodegaInventarioLogicaNegocio.RegistrarBodegaInventario(new BodegaInventario() { IdBodega = 1, IdItem = nci.IdItem }, (decimal)nci.Cantidad, false);
                             }
 
                         }//APLICADO AJUSTAR INVENTARIO
@@ -238,7 +238,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                 }
                 else
                 {
-                    BodegaInventarioLogicaNegocio bodegaInventarioAccesoDatos = new BodegaInventarioLogicaNegocio();
+                    BodegaInventarioLogicaNegocio bodegaInventarioLogicaNegocio = new BodegaInventarioLogicaNegocio();
 
                     ParametroLogicaNegocio parametroLogicaNegocio = new ParametroLogicaNegocio();
                     Parametro parametro = parametroLogicaNegocio.Obtener(new Parametro() { IdParametro = 36 });
@@ -250,13 +250,13 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                             parametro = parametroLogicaNegocio.Obtener(new Parametro() { IdParametro = 36 });
                             if (parametro != null && parametro.Valor == "1")
                             {
-                                using (TransactionScope scopesitel = new TransactionScope(TransactionScopeOption.Suppress))
+                                using (TransactionScope sinTransaccion = new TransactionScope(TransactionScopeOption.Suppress))
                                 {
-                                    bodegaInventarioAccesoDatos.RegistrarBodegaInventario(new BodegaInventario() { IdBodega = 1, IdItem = nci.IdItem }, (decimal)nci.Cantidad, false);
+                                    bodegaInventarioLogicaNegocio.RegistrarBodegaInventario(new BodegaInventario() { IdBodega = 1, IdItem = nci.IdItem }, (decimal)nci.Cantidad, false);
                                 }
                             }
                             else {
-                                bodegaInventarioAccesoDatos.RegistrarBodegaInventario(new BodegaInventario() { IdBodega = 1, IdItem = nci.IdItem }, (decimal)nci.Cantidad, false);
+                                bodegaInventarioLogicaNegocio.RegistrarBodegaInventario(new BodegaInventario() { IdBodega = 1, IdItem = nci.IdItem }, (decimal)nci.Cantidad, false);
                             }
                             
                         }//APLICADO AJUSTAR INVENTARIO
