@@ -30,12 +30,12 @@ public class ActividadClienteLogicaNegocios
                 if (cl.Codigo != null && !cl.Codigo.Contains("."))
                 {
                     string codigo_sin_formato = cl.Codigo;
-                    string desc1 = Comun.Utilidades.ObtenerActividad_CIIU_4(cl.Codigo);
-                    if (!string.IsNullOrEmpty(desc1))
+                    string codigoCiiu4 = Comun.Utilidades.ObtenerActividad_CIIU_4(cl.Codigo);
+                    if (!string.IsNullOrEmpty(codigoCiiu4))
                     {
-                        cl.Codigo = desc1;
-                        UtilidadesLogicaNegocios dt = new UtilidadesLogicaNegocios();
-                        dt.ActualizarCampo("ActividadCliente", "Codigo='" + cl.Codigo.Replace("'", "''") + "'", "Codigo = '" + codigo_sin_formato.Replace("'", "''") + "' and IdCliente = " + cl.IdCliente.ToString());
+                        cl.Codigo = codigoCiiu4;
+                        UtilidadesLogicaNegocios utilidades = new UtilidadesLogicaNegocios();
+                        utilidades.ActualizarCampo("ActividadCliente", "Codigo='" + cl.Codigo.Replace("'", "''") + "'", "Codigo = '" + codigo_sin_formato.Replace("'", "''") + "' and IdCliente = " + cl.IdCliente.ToString());
                     }
                 }
             }

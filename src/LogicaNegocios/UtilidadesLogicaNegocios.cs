@@ -114,7 +114,7 @@ namespace LogicaNegocios
                 {
                     if (r.Key != null)
                     {
-                        CategoriasMenuLogicaNegocios cmln = new CategoriasMenuLogicaNegocios();
+                        CategoriasMenuLogicaNegocios categoriasMenuLogicaNegocios = new CategoriasMenuLogicaNegocios();
                         #region Imprime
                         var tipoCocina = "";
 
@@ -149,7 +149,7 @@ namespace LogicaNegocios
                         printer.DoubleWidth2();
                         foreach (var itemOrden in factura.ListadoFacturaItem.Where(x => x.TipoCocina == r.Key).ToList())
                         {
-                            cmln.Obtener(new CategoriasMenu() { CategoriaMenu = itemOrden.CategoriaMenu });
+                            categoriasMenuLogicaNegocios.Obtener(new CategoriasMenu() { CategoriaMenu = itemOrden.CategoriaMenu });
                             #region Itemes Ordenes
                             printer.NewLine();
                             comanda = itemOrden.Item != null && !string.IsNullOrEmpty(itemOrden.Item.Nombre) ? itemOrden.Item.Nombre.Replace("*", "") : itemOrden.DescripcionItem.Replace("*", "");
@@ -178,8 +178,8 @@ namespace LogicaNegocios
                             #endregion
 
                         }
-                        var pa = new ParametroLogicaNegocio();
-                        var parametro = pa.Obtener(new Parametro() { IdParametro = 124 });
+                        var parametroLogicaNegocio = new ParametroLogicaNegocio();
+                        var parametro = parametroLogicaNegocio.Obtener(new Parametro() { IdParametro = 124 });
                         if (parametro != null && !string.IsNullOrEmpty(parametro.Valor))
                         {
                             int lineas = 0;
@@ -350,20 +350,20 @@ namespace LogicaNegocios
         #region Configuración
         public int ObtenerValorMaximo(string tabla, string campo, string where)
         {
-            UtilidadesAccesoDatos ln = new UtilidadesAccesoDatos();
-            return ln.ObtenerValorMaximo(tabla, campo, where);
+            UtilidadesAccesoDatos utilidadesAccesoDatos = new UtilidadesAccesoDatos();
+            return utilidadesAccesoDatos.ObtenerValorMaximo(tabla, campo, where);
         }
 
         public int ObtenerValorMaximoNube(string tabla, string campo, string where)
         {
-            UtilidadesAccesoDatos ln = new UtilidadesAccesoDatos();
-            return ln.ObtenerValorMaximoNube(tabla, campo, where);
+            UtilidadesAccesoDatos utilidadesAccesoDatos = new UtilidadesAccesoDatos();
+            return utilidadesAccesoDatos.ObtenerValorMaximoNube(tabla, campo, where);
         }
 
         public int ActualizarCampo(string tabla, string campo, string where)
         {
-            UtilidadesAccesoDatos ln = new UtilidadesAccesoDatos();
-            return ln.ActualizarCampo(tabla, campo, where);
+            UtilidadesAccesoDatos utilidadesAccesoDatos = new UtilidadesAccesoDatos();
+            return utilidadesAccesoDatos.ActualizarCampo(tabla, campo, where);
         }
         #endregion
 
@@ -374,14 +374,14 @@ namespace LogicaNegocios
         public string ConsecutivoCE(int tipoComprabante, int terminal, System.DateTime fecha)
         {
             ConsecutivoComprobanteElectronicoLogicaNegocio consecutivoLogicaNegocio = new ConsecutivoComprobanteElectronicoLogicaNegocio();
-            ParametroLogicaNegocio lN = new ParametroLogicaNegocio();
-            var ln2 = new EmisorFacturaElectronicaLogicaNegocio();
-            var emisor = ln2.Obtener(new EmisorFacturaElectronica() { IdEmisorFacturaElectronica = 1 });
+            ParametroLogicaNegocio parametroLogicaNegocio = new ParametroLogicaNegocio();
+            var emisorLogicaNegocio = new EmisorFacturaElectronicaLogicaNegocio();
+            var emisor = emisorLogicaNegocio.Obtener(new EmisorFacturaElectronica() { IdEmisorFacturaElectronica = 1 });
             string dia = fecha.Day.ToString("00");
             string mes = fecha.Month.ToString("00");
             string año = fecha.Year.ToString().Substring(2, 2);
             string identificacion = Convert.ToDecimal(emisor.Identificacion).ToString("000000000000");
-            var idLocal = int.Parse(lN.Obtener(new Parametro() { IdParametro = 1 }).Valor);
+            var idLocal = int.Parse(parametroLogicaNegocio.Obtener(new Parametro() { IdParametro = 1 }).Valor);
             ConsecutivoComprobanteElectronico consecutivoComprobanteElectronico = consecutivoLogicaNegocio.Obtener(new ConsecutivoComprobanteElectronico()
             { IdLocal = idLocal, IdTerminal = terminal, TipoComprobante = tipoComprabante });
             if (consecutivoComprobanteElectronico == null)
@@ -421,8 +421,8 @@ namespace LogicaNegocios
                 if (lstComprobantes.Count > 0)
                 {
 
-                    var log = new EmisorFacturaElectronicaLogicaNegocio();
-                    var emisor = log.Obtener(new EmisorFacturaElectronica() { IdEmisorFacturaElectronica = 1 });
+                    var emisorLogicaNegocio = new EmisorFacturaElectronicaLogicaNegocio();
+                    var emisor = emisorLogicaNegocio.Obtener(new EmisorFacturaElectronica() { IdEmisorFacturaElectronica = 1 });
                     TokenHacienda hacienda = new TokenHacienda();
                     hacienda.GetTokenHacienda(emisor.UsuarioATV.Trim(), emisor.Contrasenna.Trim());
                     string accessToken = hacienda.accessToken;
@@ -441,8 +441,8 @@ namespace LogicaNegocios
         {
             if (Utilidades.HayConeccionInternet())
             {
-                var log = new EmisorFacturaElectronicaLogicaNegocio();
-                var emisor = log.Obtener(new EmisorFacturaElectronica() { IdEmisorFacturaElectronica = 1 });
+                var emisorLogicaNegocio = new EmisorFacturaElectronicaLogicaNegocio();
+                var emisor = emisorLogicaNegocio.Obtener(new EmisorFacturaElectronica() { IdEmisorFacturaElectronica = 1 });
                 TokenHacienda hacienda = new TokenHacienda();
                 hacienda.GetTokenHacienda(emisor.UsuarioATV.Trim(), emisor.Contrasenna.Trim());
                 string accessToken = hacienda.accessToken;

@@ -40,8 +40,8 @@ namespace LogicaNegocios.Sistema
                         {
                             actividadCliente.Codigo = codigoCiiu4;
 
-                            UtilidadesLogicaNegocios cOperacionesLN = new UtilidadesLogicaNegocios();
-                            cOperacionesLN.ActualizarCampo("ActividadCliente",
+                            UtilidadesLogicaNegocios utilidades = new UtilidadesLogicaNegocios();
+                            utilidades.ActualizarCampo("ActividadCliente",
                                                            "Codigo='" + actividadCliente.Codigo.Replace("'", "''") + "'",
                                                            "Codigo = '" + codigoOriginal.Replace("'", "''") + "' and IdCliente = " + actividadCliente.IdCliente);
                         }
