@@ -141,11 +141,11 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                     local = local == null ? new Local() : local;
 
                     ParametroLogicaNegocio parametroLogicaNegocio = new ParametroLogicaNegocio();
-                    Boolean esnombreCobro = false;
-                    Parametro url = parametroLogicaNegocio.Obtener(new Parametro { IdParametro = 28 });
-                    if ((url != null) && (!string.IsNullOrEmpty(url.Valor)) && (url.Valor == "1"))
+                    Boolean conDecimales = false;
+                    Parametro parametroDecimales = parametroLogicaNegocio.Obtener(new Parametro { IdParametro = 28 });
+                    if ((parametroDecimales != null) && (!string.IsNullOrEmpty(parametroDecimales.Valor)) && (parametroDecimales.Valor == "1"))
                     {
-                        esnombreCobro = true;
+                        conDecimales = true;
                     }
 
                     //Se obtiene la ruta de la impresora en la que se imprimira el cobro
@@ -186,19 +186,19 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                         Factura factura = facturaLogicaNegocio.Obtener(new Factura { IdFactura = cuenta.IdFactura });
                         if (factura != null)
                         {
-                            ct.AgregarTotales("Fact " + (!string.IsNullOrEmpty(factura.NumeroComprobanteElectronico) ? ".." + factura.NumeroComprobanteElectronico.Substring(factura.NumeroComprobanteElectronico.Length - 8) : factura.Numero.Value.ToString("000000000")) + " ", Math.Round(factura.Total.Value, 2), esnombreCobro);
-                            ct.AgregarTotales(" Saldo anterior..", Math.Round(x.SaldoInicial.Value, 2), esnombreCobro);
-                            ct.AgregarTotales(" Abonó...........", Math.Round(x.MontoCobrado.Value, 2), esnombreCobro);
-                            ct.AgregarTotales(" Saldo actual....", Math.Round(x.SaldoFinal.Value, 2), esnombreCobro);
+                            ct.AgregarTotales("Fact " + (!string.IsNullOrEmpty(factura.NumeroComprobanteElectronico) ? ".." + factura.NumeroComprobanteElectronico.Substring(factura.NumeroComprobanteElectronico.Length - 8) : factura.Numero.Value.ToString("000000000")) + " ", Math.Round(factura.Total.Value, 2), conDecimales);
+                            ct.AgregarTotales(" Saldo anterior..", Math.Round(x.SaldoInicial.Value, 2), conDecimales);
+                            ct.AgregarTotales(" Abonó...........", Math.Round(x.MontoCobrado.Value, 2), conDecimales);
+                            ct.AgregarTotales(" Saldo actual....", Math.Round(x.SaldoFinal.Value, 2), conDecimales);
                             ct.TextoIzquierda("");
                         }
                     }
 
                     ct.TextoIzquierda("");
-                    ct.AgregarTotales(" Total abonado...", Math.Round(cobro.Monto.Value, 2), esnombreCobro);
-                    ct.AgregarTotales(" Vuelto..........", Math.Round(cobro.Vuelto.Value, 2), esnombreCobro);
+                    ct.AgregarTotales(" Total abonado...", Math.Round(cobro.Monto.Value, 2), conDecimales);
+                    ct.AgregarTotales(" Vuelto..........", Math.Round(cobro.Vuelto.Value, 2), conDecimales);
                     ct.TextoIzquierda("");
-                    ct.AgregarTotales("SALDO TOTAL A HOY....", Math.Round(cobro.SaldoTotal.Value, 2), esnombreCobro);
+                    ct.AgregarTotales("SALDO TOTAL A HOY....", Math.Round(cobro.SaldoTotal.Value, 2), conDecimales);
                     ct.TextoIzquierda("");
 
                     if (cobro.Estado == "03")
@@ -215,7 +215,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
                                                         item.IdMedioPago == "02" ? "Tarj (Ult 4 dig: " + item.Ultimos4Digitos + ")" :
                                                                 item.IdMedioPago == "04" ? "Transf (Comp: " + item.Comprobante + ")" :
                                                                         "Otro";
-                        ct.AgregarTotales(nombreMdioPago + ":", Math.Round(item.Monto.Value, 2), esnombreCobro);
+                        ct.AgregarTotales(nombreMdioPago + ":", Math.Round(item.Monto.Value, 2), conDecimales);
                     }
 
                     ct.TextoIzquierda("");

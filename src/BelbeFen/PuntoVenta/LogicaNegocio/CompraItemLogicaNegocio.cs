@@ -177,7 +177,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
         public CompraItem CrearCompraItem(Item item, CompraItem compraItem)
         {
-            int cta0 = 1;
+            int cantidadInicial = 1;
             int c100 = 100;
 
             if (compraItem == null)
@@ -197,7 +197,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
             compraItem.Item.ImpuestoPorcentaje = (item.ImpuestoPorcentaje == null) ? 0 : item.ImpuestoPorcentaje;
 
-            compraItem.Cantidad = cta0;
+            compraItem.Cantidad = cantidadInicial;
 
             compraItem.DescuentoPorcentaje = 0;
 

@@ -65,12 +65,12 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             ItemAccesoDatos dato = new ItemAccesoDatos();
             ParametroLogicaNegocio parametroLogicaNegocio = new ParametroLogicaNegocio();
             Parametro parametro = parametroLogicaNegocio.Obtener(new Parametro() { IdParametro = 57 });
-            bool sababirMinisculas = false;
+            bool buscarEnMinusculas = false;
             if (parametro != null && parametro.Valor == "1")
             {
-                sababirMinisculas = true;
+                buscarEnMinusculas = true;
             }
-            return dato.ConsultarConDetalle(item, top, usarLikeEnCodigo, buscarEnTodaElNombre, sababirMinisculas );
+            return dato.ConsultarConDetalle(item, top, usarLikeEnCodigo, buscarEnTodaElNombre, buscarEnMinusculas );
         }
 
         public void RegistrarItem(Item item, string accion, bool actulizarExistencias, decimal cantidad)

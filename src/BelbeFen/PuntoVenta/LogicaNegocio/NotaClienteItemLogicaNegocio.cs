@@ -45,27 +45,27 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
         public void CalcularMontosItemFacturaSegunTotal(NotaClienteItem facturaItem)
         {
-            const int cantidadPorcentajeAMerecerPorCienSignificativo = 1;
-            const int cantidadPorcentajeAMerecer = 100;
+            const int uno = 1;
+            const int cien = 100;
 
             facturaItem.DescuentoMonto = 0;
             facturaItem.DescuentoPorcentaje = 0;
-            facturaItem.Cantidad = facturaItem.Cantidad == null || facturaItem.Cantidad == 0 ? cantidadPorcentajeAMerecerPorCienSignificativo : facturaItem.Cantidad;
+            facturaItem.Cantidad = facturaItem.Cantidad == null || facturaItem.Cantidad == 0 ? uno : facturaItem.Cantidad;
             decimal precioSin = Math.Round((facturaItem.Total / facturaItem.Cantidad).Value, 3);
 
-            facturaItem.PrecioSinImpuesto = Math.Round((precioSin / (cantidadPorcentajeAMerecerPorCienSignificativo + (facturaItem.ImpuestoPorcentaje / cantidadPorcentajeAMerecer))).Value, 5);
+            facturaItem.PrecioSinImpuesto = Math.Round((precioSin / (uno + (facturaItem.ImpuestoPorcentaje / cien))).Value, 5);
             facturaItem.SubTotal = facturaItem.PrecioSinImpuesto*facturaItem.Cantidad - facturaItem.DescuentoMonto;
-            facturaItem.TotalImpuestos = facturaItem.ImpuestoPorcentaje == 0 ? 0 : Math.Round((facturaItem.SubTotal * (facturaItem.ImpuestoPorcentaje/cantidadPorcentajeAMerecer)).Value,5);
-            facturaItem.PrecioConImpuesto = facturaItem.PrecioSinImpuesto + (facturaItem.ImpuestoPorcentaje == 0 ? 0 : Math.Round((facturaItem.PrecioSinImpuesto * (facturaItem.ImpuestoPorcentaje/cantidadPorcentajeAMerecer)).Value, 5));
+            facturaItem.TotalImpuestos = facturaItem.ImpuestoPorcentaje == 0 ? 0 : Math.Round((facturaItem.SubTotal * (facturaItem.ImpuestoPorcentaje/cien)).Value,5);
+            facturaItem.PrecioConImpuesto = facturaItem.PrecioSinImpuesto + (facturaItem.ImpuestoPorcentaje == 0 ? 0 : Math.Round((facturaItem.PrecioSinImpuesto * (facturaItem.ImpuestoPorcentaje/cien)).Value, 5));
             facturaItem.ImpuestoNeto = facturaItem.TotalImpuestos - facturaItem.ExoneracionMonto;
             facturaItem.ImpuestoPorcentajeNeto = facturaItem.ImpuestoPorcentaje;
         }
 
         public void CalcularMontosItemFactura(NotaClienteItem facturaItem, NotaCliente factura)
         {
-            const int cantidadPorcentajeAMerecer = 100;
+            const int cien = 100;
 
-            facturaItem.DescuentoMonto = Math.Round(facturaItem.DescuentoPorcentaje == 0 ? 0 : ((facturaItem.PrecioSinImpuesto * facturaItem.Cantidad) * (facturaItem.DescuentoPorcentaje / cantidadPorcentajeAMerecer)).Value, 5);
+            facturaItem.DescuentoMonto = Math.Round(facturaItem.DescuentoPorcentaje == 0 ? 0 : ((facturaItem.PrecioSinImpuesto * facturaItem.Cantidad) * (facturaItem.DescuentoPorcentaje / cien)).Value, 5);
             if (factura.Cliente != null)
                 if (factura.Cliente.Exento != null)
                     if (factura.Cliente.Exento.Value)
@@ -79,8 +79,8 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             facturaItem.SubTotal = facturaItem.PrecioSinImpuesto * facturaItem.Cantidad - facturaItem.DescuentoMonto;
             if (facturaItem.SubTotal == null)
                 facturaItem.SubTotal = 0;
-            facturaItem.TotalImpuestos = facturaItem.ImpuestoPorcentaje == 0 ? 0 : Math.Round((facturaItem.SubTotal * (facturaItem.ImpuestoPorcentaje / cantidadPorcentajeAMerecer)).Value, 5);
-            facturaItem.PrecioConImpuesto = facturaItem.PrecioSinImpuesto + (facturaItem.ImpuestoPorcentaje == 0 ? 0 : Math.Round((facturaItem.PrecioSinImpuesto * (facturaItem.ImpuestoPorcentaje / cantidadPorcentajeAMerecer)).Value, 5));
+            facturaItem.TotalImpuestos = facturaItem.ImpuestoPorcentaje == 0 ? 0 : Math.Round((facturaItem.SubTotal * (facturaItem.ImpuestoPorcentaje / cien)).Value, 5);
+            facturaItem.PrecioConImpuesto = facturaItem.PrecioSinImpuesto + (facturaItem.ImpuestoPorcentaje == 0 ? 0 : Math.Round((facturaItem.PrecioSinImpuesto * (facturaItem.ImpuestoPorcentaje / cien)).Value, 5));
             facturaItem.Total = Math.Round(facturaItem.SubTotal.Value + facturaItem.TotalImpuestos.Value - facturaItem.ExoneracionMonto.Value, 5);
             facturaItem.ImpuestoNeto = facturaItem.TotalImpuestos - facturaItem.ExoneracionMonto;
             facturaItem.ImpuestoPorcentajeNeto = facturaItem.ImpuestoPorcentaje;

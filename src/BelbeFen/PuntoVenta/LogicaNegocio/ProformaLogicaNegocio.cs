@@ -250,14 +250,14 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             {
                 ParametroLogicaNegocio objParametroLogicaNegocio = new ParametroLogicaNegocio();
                 Parametro parametro;
-                bool indImprimeFacturaElectronica = false;
+                bool conDecimales = false;
 
                 parametro = objParametroLogicaNegocio.Obtener(new Parametro { IdParametro = 28 });
                 if (parametro != null && !string.IsNullOrEmpty(parametro.Valor))
                 {
                     if (parametro.Valor == "1")
                     {
-                        indImprimeFacturaElectronica = true;
+                        conDecimales = true;
                     }
                 }
 
@@ -311,12 +311,12 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
                     crearTicket.TextoIzquierda("");
                     decimal subtotal = (decimal)proforma.ListadoProformaItem.Sum(y => y.Total);
-                    decimal serVicio = (decimal)proforma.ListadoProformaItem.Where(x => x.CobrarServicio).Sum(y => y.TotalImpuestos + y.SubTotal) * (decimal)0.1;
-                    decimal total = subtotal + serVicio;
+                    decimal servicio = (decimal)proforma.ListadoProformaItem.Where(x => x.CobrarServicio).Sum(y => y.TotalImpuestos + y.SubTotal) * (decimal)0.1;
+                    decimal total = subtotal + servicio;
 
-                    crearTicket.AgregarTotales("Subtotal......", Convert.ToDecimal(subtotal), indImprimeFacturaElectronica);
-                    crearTicket.AgregarTotales("Servicio......", Convert.ToDecimal(serVicio), indImprimeFacturaElectronica);
-                    crearTicket.AgregarTotales("Total.........", Convert.ToDecimal(total), indImprimeFacturaElectronica);
+                    crearTicket.AgregarTotales("Subtotal......", Convert.ToDecimal(subtotal), conDecimales);
+                    crearTicket.AgregarTotales("Servicio......", Convert.ToDecimal(servicio), conDecimales);
+                    crearTicket.AgregarTotales("Total.........", Convert.ToDecimal(total), conDecimales);
                     parametro = objParametroLogicaNegocio.Obtener(new Parametro { IdParametro = 5 });
                     if (parametro != null)
                     {
@@ -365,11 +365,11 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
                     crearTicket.TextoIzquierda("");
                     decimal subtotal = (decimal)proforma.ListadoProformaItem.Sum(y => y.Total);
-                    decimal serVicio = (decimal)proforma.ListadoProformaItem.Where(x => x.CobrarServicio).Sum(y => y.TotalImpuestos + y.SubTotal) * (decimal)0.1;
-                    decimal total = subtotal + serVicio;
-                    crearTicket.AgregarTotales("Subtotal......", Convert.ToDecimal(subtotal), indImprimeFacturaElectronica);
-                    crearTicket.AgregarTotales("Servicio......", Convert.ToDecimal(serVicio), indImprimeFacturaElectronica);
-                    crearTicket.AgregarTotales("Total.........", Convert.ToDecimal(total), indImprimeFacturaElectronica);
+                    decimal servicio = (decimal)proforma.ListadoProformaItem.Where(x => x.CobrarServicio).Sum(y => y.TotalImpuestos + y.SubTotal) * (decimal)0.1;
+                    decimal total = subtotal + servicio;
+                    crearTicket.AgregarTotales("Subtotal......", Convert.ToDecimal(subtotal), conDecimales);
+                    crearTicket.AgregarTotales("Servicio......", Convert.ToDecimal(servicio), conDecimales);
+                    crearTicket.AgregarTotales("Total.........", Convert.ToDecimal(total), conDecimales);
                     parametro = objParametroLogicaNegocio.Obtener(new Parametro { IdParametro = 5 });
                     if (parametro != null)
                     {
