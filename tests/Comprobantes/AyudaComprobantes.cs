@@ -26,7 +26,7 @@ namespace PuntoVenta.Tests
             {
                 IdEmisorFacturaElectronica = 1, TipoIdentificacion = "02", Identificacion = "3101123456", NombreComercial = "Soda La Esquina", IdProvincia = 1, IdCanton = 1,
                 IdDistrito = 1, Telefono = 22223333, CorreoElectronico = "emisor@localhost", CodigoActividad = "552005", UsuarioATV = "usuario-atv", Contrasenna = contrasena,
-                Pin = "1234", LlaveCriptograficaATV = File.ReadAllBytes(Serv.Ruta("../../../Comprobantes/certificado.p12"))
+                Pin = "1234", LlaveCriptograficaATV = File.ReadAllBytes(AyudaServicios.Ruta("../../../Comprobantes/certificado.p12"))
             };
             if (ce.previo == null) new EmisorFacturaElectronicaAccesoDatos().Insertar(emisor); else new EmisorFacturaElectronicaAccesoDatos().Modificar(emisor);
             return ce;

@@ -15,7 +15,7 @@ namespace PuntoVenta.Tests
         [Fact]
         public void CrearCompraItemGuardarYLeerLaCompra()
         {
-            var item = Inv.Item("Compra J24");
+            var item = AyudaInventario.Item("Compra J24");
             item.Costo = 100;
             item.PrecioConImpuesto = 150;
             var c = logica.CrearCompraItem(item, null);

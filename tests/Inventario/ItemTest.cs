@@ -22,7 +22,7 @@ namespace PuntoVenta.Tests
         {
             var sucursal = new ClienteSucursal { IdCliente = Ayuda.Id("ClienteSucursal", "IdCliente"), Accion = "01" };
             new ClienteSucursalLogicaNegocios().Registrar(sucursal);
-            var item = new Item { Nombre = "Combo J09", ListaItemRecetas = new List<ItemReceta> { new ItemReceta { IdItemHijo = Inv.Item("Hijo 1").IdItem } },
+            var item = new Item { Nombre = "Combo J09", ListaItemRecetas = new List<ItemReceta> { new ItemReceta { IdItemHijo = AyudaInventario.Item("Hijo 1").IdItem } },
                 ListaClienteSucursalItem = new List<ClienteSucursalItem> { new ClienteSucursalItem { IdClienteSucursal = sucursal.IdClienteSucursal, Accion = "01" } } };
             logica.RegistrarItem(item, "01", true, 7);
             Assert.Equal(item.ListaItemRecetas[0].IdItemHijo, Hijo(item));
@@ -31,7 +31,7 @@ namespace PuntoVenta.Tests
 
             // "02" modifica, cambia la receta y fija (no suma) las existencias; "03" elimina sin tocarlas
             item.Nombre = "Combo J09 b";
-            item.ListaItemRecetas = new List<ItemReceta> { new ItemReceta { IdItemHijo = Inv.Item("Hijo 2").IdItem } };
+            item.ListaItemRecetas = new List<ItemReceta> { new ItemReceta { IdItemHijo = AyudaInventario.Item("Hijo 2").IdItem } };
             item.ListaClienteSucursalItem = null;
             logica.RegistrarItem(item, "02", true, 3);
             Assert.Equal("Combo J09 b", logica.Obtener(new Item { IdItem = item.IdItem }).Nombre);
@@ -47,8 +47,8 @@ namespace PuntoVenta.Tests
         {
             int proveedor = Ayuda.Id("Item", "IdProveedor");
             string marca = "Zq" + System.Guid.NewGuid().ToString("N").Substring(0, 8);
-            var bajo = Inv.Item("CAFE " + marca.ToUpper(), 2, x => { x.Codigo = "COD-" + marca; x.IdProveedor = proveedor; x.ExistenciaMinima = 5; x.MostrarEnMenu = true; x.CodigoProveedor = "P1"; x.CategoriaMenu = "J09"; });
-            var alto = Inv.Item("Sobre minimo", 8, x => { x.IdProveedor = proveedor; x.ExistenciaMinima = 5; x.MostrarEnMenu = false; x.CategoriaMenu = "J09"; });
+            var bajo = AyudaInventario.Item("CAFE " + marca.ToUpper(), 2, x => { x.Codigo = "COD-" + marca; x.IdProveedor = proveedor; x.ExistenciaMinima = 5; x.MostrarEnMenu = true; x.CodigoProveedor = "P1"; x.CategoriaMenu = "J09"; });
+            var alto = AyudaInventario.Item("Sobre minimo", 8, x => { x.IdProveedor = proveedor; x.ExistenciaMinima = 5; x.MostrarEnMenu = false; x.CategoriaMenu = "J09"; });
             System.Func<string, string, bool, bool, List<Item>> buscar = (nombre, codigo, like, todo) =>
                 logica.ConsultarConDetalle(new Item { Nombre = nombre, Codigo = codigo }, "10", like, todo);
             Ayuda.ConParametro(57, "0", () =>

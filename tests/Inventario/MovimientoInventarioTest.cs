@@ -32,7 +32,7 @@ namespace PuntoVenta.Tests
         public void SalidaDeInventarioConProveedor()
         {
             int proveedor = Ayuda.Id("Item", "IdProveedor");
-            Item a = Inv.Item("Mov A", 10), b = Inv.Item("Mov B", 10);
+            Item a = AyudaInventario.Item("Mov A", 10), b = AyudaInventario.Item("Mov B", 10);
             var salida = Mov("02", proveedor, DateTime.Now, null, a, 3, b, 2);
             logica.RegistrarMovimientoInventario(salida, "01");
             Assert.Equal(new decimal?[] { -3, -2 }, Cantidades(salida));
@@ -44,7 +44,7 @@ namespace PuntoVenta.Tests
         public void AjustarInventarioFijaExistenciasYParametro36()
         {
             int proveedor = Ayuda.Id("Item", "IdProveedor");
-            var item = Inv.Item("Ajuste", 10);
+            var item = AyudaInventario.Item("Ajuste", 10);
             var ajuste = Mov("01", null, DateTime.Now, null, item, 5);
             logica.AjustarInventario(ajuste, new Item { IdItem = item.IdItem, Existencias = 12 }, "01");
             Assert.Equal(12, Ayuda.Existencias(item.IdItem));
@@ -53,7 +53,7 @@ namespace PuntoVenta.Tests
             // en una transacción que no se completa: con "0" todo vuelve atrás; con "1" quedan el inventario y el proveedor
             foreach (string valor in new[] { "0", "1" })
             {
-                var otro = Inv.Item("Ajuste " + valor, 10);
+                var otro = AyudaInventario.Item("Ajuste " + valor, 10);
                 Ayuda.ConParametro(36, valor, () =>
                 {
                     using (new TransactionScope())
@@ -69,7 +69,7 @@ namespace PuntoVenta.Tests
         public void ReportesYCantidadSegunFecha()
         {
             int caja = Ayuda.Id("MovimientoInventario", "IdCaja") + 100;
-            Item hijo = Inv.Item("Rep hijo"), padre = Inv.Item("Rep padre", 0);
+            Item hijo = AyudaInventario.Item("Rep hijo"), padre = AyudaInventario.Item("Rep padre", 0);
             new ItemRecetaLogicaNegocios().Registrar(new[] { new ItemReceta { IdItem = padre.IdItem, IdItemHijo = hijo.IdItem } }.ToList());
             var d = new DateTime(2001, 1, 1);
             logica.RegistrarMovimientoInventario(Mov("01", null, d, null, padre, 10), "01");

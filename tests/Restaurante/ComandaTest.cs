@@ -19,54 +19,54 @@ namespace PuntoVenta.Tests
         // Líneas pendientes de imprimir: Sopa (categoría que imprime), Vino (que no), Pan (sin categoría), Flan (categoría sin fila)
         Proforma Pedido(Mesa mesa)
         {
-            var sopa = Rest.Linea(Rest.Item("Sopa J17", Rest.Categoria(true)), 1, 100);
+            var sopa = AyudaRestaurante.Linea(AyudaRestaurante.Item("Sopa J17", AyudaRestaurante.Categoria(true)), 1, 100);
             sopa.Observaciones = "sal";
             sopa.EsParaLlevar = true;
-            var lineas = new[] { sopa, Rest.Linea(Rest.Item("Vino J17", Rest.Categoria(false)), 1, 1), Rest.Linea(Rest.Item("Pan J17"), 2, 1), Rest.Linea(Rest.Item("Flan J17", Ayuda.Unico("Z")), 1, 1) };
+            var lineas = new[] { sopa, AyudaRestaurante.Linea(AyudaRestaurante.Item("Vino J17", AyudaRestaurante.Categoria(false)), 1, 1), AyudaRestaurante.Linea(AyudaRestaurante.Item("Pan J17"), 2, 1), AyudaRestaurante.Linea(AyudaRestaurante.Item("Flan J17", Ayuda.Unico("Z")), 1, 1) };
             foreach (var linea in lineas) linea.PendienteImprimir = true;
-            int id = Rest.Pedido(mesa.IdMesa, "", lineas).IdProforma.Value;
+            int id = AyudaRestaurante.Pedido(mesa.IdMesa, "", lineas).IdProforma.Value;
             return logica.ObtenerPendienteImprimir().Single(x => x.IdProforma == id);
         }
 
         [Fact]
         public void ComandaSoloConLasCategoriasQueImprimen()
         {
-            var mesa = Rest.Mesa();
+            var mesa = AyudaRestaurante.Mesa();
             var proforma = Pedido(mesa);
-            Rest.ConImpresoras("ComandaT3", "CajaT3", () =>
+            AyudaRestaurante.ConImpresoras("ComandaT3", "CajaT3", () =>
             {
-                string texto = Rest.Impreso("ComandaT3", () => logica.ImprimirComanda(proforma, mesero));
+                string texto = AyudaRestaurante.Impreso("ComandaT3", () => logica.ImprimirComanda(proforma, mesero));
                 foreach (string linea in new[] { "Mesa " + mesa.Numero, "Mesero: Mario", "1 - Sopa J17 Observaciones: sal llevar", "2 - Pan J17 ", "1 - Flan J17 " })
                     Assert.Contains("\n" + linea + "\n", texto);
                 Assert.DoesNotContain("Vino", texto);
 
                 proforma.ANombre = "Luis";
-                Ayuda.ConParametro(11, "1", () => texto = Rest.Impreso("ComandaT3", () => logica.ImprimirComanda(proforma, mesero)));
+                Ayuda.ConParametro(11, "1", () => texto = AyudaRestaurante.Impreso("ComandaT3", () => logica.ImprimirComanda(proforma, mesero)));
                 Assert.Contains("Barra " + mesa.IdMesa + " cliente Luis\n", texto);
                 Assert.Contains("\n1 - Sopa J17 Observaciones: sal\nllevar\n", texto);
 
                 proforma.listaItemsAImprimir.RemoveAll(x => x.Item.Nombre != "Vino J17");
-                Assert.Equal("", Rest.Impreso("ComandaT3", () => logica.ImprimirComanda(proforma, mesero)));
+                Assert.Equal("", AyudaRestaurante.Impreso("ComandaT3", () => logica.ImprimirComanda(proforma, mesero)));
             });
         }
 
         [Fact]
         public void ComandaNuevoEnImpresoraDadaODeLosArchivos()
         {
-            var barra = Rest.Mesa("02");
+            var barra = AyudaRestaurante.Mesa("02");
             var proforma = Pedido(barra);
             proforma.ANombre = "Ana";
-            string texto = Rest.Impreso("NuevoT3", () => logica.ImprimirComandaNuevo(proforma, mesero, "NuevoT3"));
+            string texto = AyudaRestaurante.Impreso("NuevoT3", () => logica.ImprimirComandaNuevo(proforma, mesero, "NuevoT3"));
             Assert.Contains("Orden\n", texto);
             Assert.Contains("\0Barra " + barra.Numero + "\nCliente Ana\n", texto);
             Assert.Contains("\n1 - Sopa J17 Obs: sal. Para llevar\n", texto);
             Assert.Contains("\n2 - Pan J17 \n", texto);
             Assert.DoesNotContain("Vino", texto);
 
-            var mesa = Rest.Mesa();
+            var mesa = AyudaRestaurante.Mesa();
             proforma = Pedido(mesa);
-            Rest.ConImpresoras("CocinaT3", null, () =>
-                Assert.Contains("\0Mesa " + mesa.Numero + "\n", Rest.Impreso("CocinaT3", () => logica.ImprimirComandaNuevo(proforma, mesero, ""))));
+            AyudaRestaurante.ConImpresoras("CocinaT3", null, () =>
+                Assert.Contains("\0Mesa " + mesa.Numero + "\n", AyudaRestaurante.Impreso("CocinaT3", () => logica.ImprimirComandaNuevo(proforma, mesero, ""))));
         }
 
         [Fact]
@@ -83,9 +83,9 @@ namespace PuntoVenta.Tests
                 new FacturaItem { DescripcionItem = "Refresco", Cantidad = 1 },
                 new FacturaItem { TipoCocina = "01", DescripcionItem = "Papas", Cantidad = 1, ListadoFacturaItemExtras = null }
             };
-            Rest.ConImpresoras("CocinaT3", null, () =>
+            AyudaRestaurante.ConImpresoras("CocinaT3", null, () =>
             {
-                string texto = Rest.Impreso("CocinaT3", () => utilidades.ImprimirComanda(factura, "Pepe"));
+                string texto = AyudaRestaurante.Impreso("CocinaT3", () => utilidades.ImprimirComanda(factura, "Pepe"));
                 var tiquetes = texto.Split(new[] { "\x1DVA\x03" }, StringSplitOptions.RemoveEmptyEntries);
                 Assert.Equal(2, tiquetes.Length);
                 Assert.Contains("Orden Cocina\n\x1B" + "a\0Num:77\nUrgente\nCliente Rita\n", tiquetes[0]);
@@ -98,11 +98,11 @@ namespace PuntoVenta.Tests
                 Assert.DoesNotContain("Papas", tiquetes[1]);
                 Assert.DoesNotContain("Refresco", texto);
 
-                texto = Rest.Impreso("CocinaT3", () => utilidades.ImprimirAnulacionFactura(factura, "Pepe", "Cobro doble"));
+                texto = AyudaRestaurante.Impreso("CocinaT3", () => utilidades.ImprimirAnulacionFactura(factura, "Pepe", "Cobro doble"));
                 Assert.Contains("Anulación factura 15\n\x1B" + "a\0Num:77\nCliente Rita\n", texto);
                 Assert.Contains("\nUsuario: Pepe\n\x1D!\0Justificación: Cobro doble\n", texto);
                 factura.NumeroComprobanteElectronico = "00100001040000000015";
-                Assert.Contains("Anulación factura 00100001040000000015\n", Rest.Impreso("CocinaT3", () => utilidades.ImprimirAnulacionFactura(factura, "Pepe", "x")));
+                Assert.Contains("Anulación factura 00100001040000000015\n", AyudaRestaurante.Impreso("CocinaT3", () => utilidades.ImprimirAnulacionFactura(factura, "Pepe", "x")));
             });
         }
     }

@@ -18,7 +18,7 @@ namespace PuntoVenta.Tests
             mesas.RegistrarMesa(mesa, "01");
             Assert.Equal(siguiente, mesa.IdMesa);
             Assert.Equal(7, mesas.Consultar(new Mesa { IdMesa = siguiente }).Single().Numero);
-            Assert.Equal(new int?[] { siguiente, Rest.Mesa(tipo).IdMesa }, mesas.Consultar(new Mesa { TipoMesa = tipo }).Select(x => x.IdMesa));
+            Assert.Equal(new int?[] { siguiente, AyudaRestaurante.Mesa(tipo).IdMesa }, mesas.Consultar(new Mesa { TipoMesa = tipo }).Select(x => x.IdMesa));
             mesas.Eliminar(mesa);
             Assert.Empty(mesas.Consultar(new Mesa { IdMesa = siguiente }));
 
@@ -34,7 +34,7 @@ namespace PuntoVenta.Tests
             Assert.Equal(codigo, categoria.CategoriaMenu);
             Assert.True(categorias.Obtener(categoria).ImprimirEnPedido);
             string otra = (int.Parse(codigo) + 1).ToString("00");
-            Assert.Equal(otra, Rest.Categoria(null));
+            Assert.Equal(otra, AyudaRestaurante.Categoria(null));
             categorias.Eliminar(new CategoriasMenu { CategoriaMenu = otra });
             Assert.Null(categorias.Obtener(new CategoriasMenu { CategoriaMenu = otra }));
             categoria.ImprimirEnPedido = false;

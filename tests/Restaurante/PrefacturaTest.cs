@@ -13,13 +13,13 @@ namespace PuntoVenta.Tests
         [Fact]
         public void PrefacturaConLineasYTotalesEn80y58mm()
         {
-            var mesa = Rest.Mesa();
-            int id = Rest.Pedido(mesa.IdMesa, "Ana", Rest.Linea(Rest.Item("Casado J16"), 2, 1000, 13, true), Rest.Linea(Rest.Item("Fresco J16"), 1, 500)).IdProforma.Value;
+            var mesa = AyudaRestaurante.Mesa();
+            int id = AyudaRestaurante.Pedido(mesa.IdMesa, "Ana", AyudaRestaurante.Linea(AyudaRestaurante.Item("Casado J16"), 2, 1000, 13, true), AyudaRestaurante.Linea(AyudaRestaurante.Item("Fresco J16"), 1, 500)).IdProforma.Value;
             foreach (bool mm58 in new[] { false, true })
             {
                 string texto = null;
-                Ayuda.ConParametro(11, mm58 ? "1" : "0", () => Rest.ConImpresoras(null, "PrefacturaT3", () =>
-                    texto = Rest.Impreso("PrefacturaT3", () => logica.ImprimirPedidoRestaurantePrefactura(logica.ObtenerDetalle(id)))));
+                Ayuda.ConParametro(11, mm58 ? "1" : "0", () => AyudaRestaurante.ConImpresoras(null, "PrefacturaT3", () =>
+                    texto = AyudaRestaurante.Impreso("PrefacturaT3", () => logica.ImprimirPedidoRestaurantePrefactura(logica.ObtenerDetalle(id)))));
                 var filas = texto.Split('\n');
                 Assert.Contains(filas, x => x.Trim().EndsWith("Informe de Orden"));
                 Assert.Contains(filas, x => x.StartsWith("Casado J16*") && x.EndsWith(mm58 ? " 2   1,130   2,260" : " 2     1,130     2,260"));
@@ -36,11 +36,11 @@ namespace PuntoVenta.Tests
         public void NombresDeImpresoraDeArchivosOParametro2()
         {
             string caja = new ParametroLogicaNegocio().Obtener(new Parametro { IdParametro = 2 }).Valor;
-            Func<string> restaurante = () => new LogicaNegocios.UtilidadesLogicaNegocios().ObtenerNombreImpresoraRestaurente(Rest.Cocina, Rest.Facturar);
+            Func<string> restaurante = () => new LogicaNegocios.UtilidadesLogicaNegocios().ObtenerNombreImpresoraRestaurente(AyudaRestaurante.Cocina, AyudaRestaurante.Facturar);
             Func<string, string, string[]> nombres = (cocina, facturar) =>
             {
                 string[] r = null;
-                Rest.ConImpresoras(cocina, facturar, () => r = new[] { restaurante(), logica.ObtenerNombreImpresoraPrefactura() });
+                AyudaRestaurante.ConImpresoras(cocina, facturar, () => r = new[] { restaurante(), logica.ObtenerNombreImpresoraPrefactura() });
                 return r;
             };
             Assert.Equal(new[] { "K1", "F1" }, nombres("  K1 \nK2", "F1\n"));

@@ -18,11 +18,11 @@ namespace PuntoVenta.Tests
         [Fact]
         public void RegistrarPedidoConLineasYReceta()
         {
-            var casado = Rest.Item("Casado J15");
+            var casado = AyudaRestaurante.Item("Casado J15");
             int numero = Ayuda.Id("Proforma", "Numero");
-            var conReceta = Rest.Linea(casado, 1, 3000);
+            var conReceta = AyudaRestaurante.Linea(casado, 1, 3000);
             conReceta.ListadoProformaItemReceta.Add(new ProformaItemReceta());
-            var proforma = Rest.Pedido(Rest.Mesa().IdMesa, "Ana", conReceta, Rest.Linea(Rest.Item("Fresco J15"), 2, 800));
+            var proforma = AyudaRestaurante.Pedido(AyudaRestaurante.Mesa().IdMesa, "Ana", conReceta, AyudaRestaurante.Linea(AyudaRestaurante.Item("Fresco J15"), 2, 800));
 
             var leida = logica.ObtenerDetalle(proforma.IdProforma.Value);
             Assert.Equal(numero, leida.Numero);
@@ -35,8 +35,8 @@ namespace PuntoVenta.Tests
         [Fact]
         public void ModificarLineasPorAccionYAnularLasAEliminar()
         {
-            var a = Rest.Item("A J15");
-            var proforma = Rest.Pedido(Rest.Mesa().IdMesa, "Beto", Rest.Linea(a, 1, 100), Rest.Linea(a, 1, 200), Rest.Linea(a, 1, 300));
+            var a = AyudaRestaurante.Item("A J15");
+            var proforma = AyudaRestaurante.Pedido(AyudaRestaurante.Mesa().IdMesa, "Beto", AyudaRestaurante.Linea(a, 1, 100), AyudaRestaurante.Linea(a, 1, 200), AyudaRestaurante.Linea(a, 1, 300));
             recetas.Insertar(new ProformaItemReceta { IdProformaItemReceta = Ayuda.Id("ProformaItemReceta", "IdProformaItemReceta"), IdProformaPadre = proforma.IdProforma, IdProformaItem = 2 });
             var l = proforma.ListadoProformaItem;
             l[0].accion = "02";
@@ -44,7 +44,7 @@ namespace PuntoVenta.Tests
             l[1].accion = "03";
             l[2].RazonAnulacion = "Se cayo";
             proforma.listadoProformaItemAEliminar.Add(l[2]);
-            var nueva = Rest.Linea(a, 4, 50);
+            var nueva = AyudaRestaurante.Linea(a, 4, 50);
             nueva.accion = "01";
             nueva.ListadoProformaItemReceta.Add(new ProformaItemReceta());
             proforma.ListadoProformaItem = new List<ProformaItem> { l[0], l[1], nueva };
@@ -60,7 +60,7 @@ namespace PuntoVenta.Tests
 
             // Si viene de otra proforma: borra todas las líneas con sus recetas y vuelve a insertar las dadas
             proforma.VieneDeProforma = true;
-            proforma.ListadoProformaItem = new List<ProformaItem> { Rest.Linea(a, 9, 10) };
+            proforma.ListadoProformaItem = new List<ProformaItem> { AyudaRestaurante.Linea(a, 9, 10) };
             proforma.ListadoProformaItem[0].ListadoProformaItemReceta.Add(new ProformaItemReceta());
             logica.RegistrarProforma(proforma, "02");
             Assert.Equal(9, lineas.Consultar(new ProformaItem { IdProforma = proforma.IdProforma }, null).Single().Cantidad);
@@ -70,8 +70,8 @@ namespace PuntoVenta.Tests
         [Fact]
         public void AnularYEliminarPedido()
         {
-            var a = Rest.Item("Anular J15");
-            var proforma = Rest.Pedido(Rest.Mesa().IdMesa, "Caro", Rest.Linea(a, 1, 100), Rest.Linea(a, 2, 100));
+            var a = AyudaRestaurante.Item("Anular J15");
+            var proforma = AyudaRestaurante.Pedido(AyudaRestaurante.Mesa().IdMesa, "Caro", AyudaRestaurante.Linea(a, 1, 100), AyudaRestaurante.Linea(a, 2, 100));
             proforma.listadoProformaItemAEliminar.Add(proforma.ListadoProformaItem[1]);
             proforma.ListadoProformaItem.RemoveAt(1);
             proforma.Observaciones = " - O'Neil no pago";
@@ -89,16 +89,16 @@ namespace PuntoVenta.Tests
         [Fact]
         public void ConsultasDePedidosYLineas()
         {
-            var a = Rest.Item("Consulta J15");
+            var a = AyudaRestaurante.Item("Consulta J15");
             string tipo = Ayuda.Unico("M"), nombre = Ayuda.Unico("Cliente ");
-            var mesa = Rest.Mesa(tipo);
-            var pendiente = Rest.Linea(a, 1, 100);
-            var anulada = Rest.Linea(a, 2, 100);
+            var mesa = AyudaRestaurante.Mesa(tipo);
+            var pendiente = AyudaRestaurante.Linea(a, 1, 100);
+            var anulada = AyudaRestaurante.Linea(a, 2, 100);
             pendiente.PendienteImprimir = anulada.PendienteImprimir = true;
             pendiente.NombreImpresora = "Cocina";
             anulada.Estado = "05";
-            int vieja = Rest.Pedido(mesa.IdMesa, nombre, Rest.Linea(a, 1, 1)).IdProforma.Value;
-            var proforma = Rest.Pedido(mesa.IdMesa, nombre, pendiente, anulada, Rest.Linea(a, 3, 100));
+            int vieja = AyudaRestaurante.Pedido(mesa.IdMesa, nombre, AyudaRestaurante.Linea(a, 1, 1)).IdProforma.Value;
+            var proforma = AyudaRestaurante.Pedido(mesa.IdMesa, nombre, pendiente, anulada, AyudaRestaurante.Linea(a, 3, 100));
             int id = proforma.IdProforma.Value;
 
             Assert.Equal(3, logica.ConsultarPorMesa(mesa.IdMesa.Value, "01").ListadoProformaItem.Count(x => x.IdProforma == id));
@@ -120,13 +120,13 @@ namespace PuntoVenta.Tests
         public void TotalesSinAnuladasYConServicio()
         {
             var item = new Item();
-            var conServicio = Rest.Linea(item, 2, 1000, 13, true);
+            var conServicio = AyudaRestaurante.Linea(item, 2, 1000, 13, true);
             conServicio.DescuentoMonto = 50;
-            var sinEstado = Rest.Linea(item, 1, 500);
+            var sinEstado = AyudaRestaurante.Linea(item, 1, 500);
             sinEstado.Estado = null;
-            var servida = Rest.Linea(item, 1, 100, 0, true);
+            var servida = AyudaRestaurante.Linea(item, 1, 100, 0, true);
             servida.Estado = "03";
-            var anulada = Rest.Linea(item, 1, 7000, 13, true);
+            var anulada = AyudaRestaurante.Linea(item, 1, 7000, 13, true);
             anulada.Estado = "05";
             var proforma = new Proforma();
             logica.CalcularTotalesRestaurante(proforma, new List<ProformaItem> { conServicio, sinEstado, servida, anulada });

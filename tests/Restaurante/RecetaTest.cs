@@ -14,11 +14,11 @@ namespace PuntoVenta.Tests
         public void RegistrarRecetaYReemplazarla()
         {
             var recetas = new ItemRecetaLogicaNegocios();
-            int? combo = Rest.Item("Combo J11").IdItem, papas = Rest.Item("Papas J11").IdItem, yuca = Rest.Item("Yuca J11").IdItem;
+            int? combo = AyudaRestaurante.Item("Combo J11").IdItem, papas = AyudaRestaurante.Item("Papas J11").IdItem, yuca = AyudaRestaurante.Item("Yuca J11").IdItem;
             recetas.Registrar(new List<ItemReceta>
             {
                 new ItemReceta { IdItem = combo, IdItemHijo = papas, ListaItemRecetaIntercambiable = { new ItemRecetaIntercambiable { IdItemIntercambiable = yuca } } },
-                new ItemReceta { IdItem = combo, IdItemHijo = Rest.Item("Refresco J11").IdItem }
+                new ItemReceta { IdItem = combo, IdItemHijo = AyudaRestaurante.Item("Refresco J11").IdItem }
             });
             var leida = recetas.Consultar(new ItemReceta { IdItem = combo });
             Assert.Equal(new[] { "Papas J11", "Refresco J11" }, leida.Select(x => x.NombreItem));
@@ -26,7 +26,7 @@ namespace PuntoVenta.Tests
             Assert.Empty(leida[1].ListaItemRecetaIntercambiable);
 
             // La segunda llamada, con la receta leída y editada, la reemplaza entera con sus intercambiables
-            leida[0].ListaItemRecetaIntercambiable = new List<ItemRecetaIntercambiable> { new ItemRecetaIntercambiable { IdItemIntercambiable = Rest.Item("Ensalada J11").IdItem } };
+            leida[0].ListaItemRecetaIntercambiable = new List<ItemRecetaIntercambiable> { new ItemRecetaIntercambiable { IdItemIntercambiable = AyudaRestaurante.Item("Ensalada J11").IdItem } };
             recetas.Registrar(new List<ItemReceta> { leida[0] });
             var nueva = recetas.Consultar(new ItemReceta { IdItem = combo }).Single();
             Assert.Equal(papas, nueva.IdItemHijo);

@@ -9,7 +9,7 @@ namespace PuntoVenta.Tests
     public class BuzonTest
     {
         readonly UtilidadesLogicaNegocios utilidades = new UtilidadesLogicaNegocios();
-        readonly int puerto = int.Parse(Serv.Ajuste("ImapPuerto"));
+        readonly int puerto = int.Parse(AyudaServicios.Ajuste("ImapPuerto"));
 
         [Fact]
         public void ConectaAlBuzonConLaCuentaCorrecta()

@@ -14,7 +14,7 @@ namespace PuntoVenta.Tests
         // Peticiones atendidas que el sustituto anota en hacienda.log (la carpeta de test.sh)
         static int Atendidas(string peticion)
         {
-            using (var archivo = new FileStream(Serv.Ruta("../../../../hacienda.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            using (var archivo = new FileStream(AyudaServicios.Ruta("../../../../hacienda.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             using (var lector = new StreamReader(archivo))
                 return lector.ReadToEnd().Split('\n').Count(l => l.Contains(" GET " + peticion + " -> 200"));
         }

@@ -49,7 +49,7 @@ namespace PuntoVenta.Tests
             var emisor = emisores.Obtener(new EmisorFacturaElectronica { IdEmisorFacturaElectronica = 1 });
             var cambio = locales.Obtener(new Local { IdLocal = 1 });
             cambio.Host = "127.0.0.1";
-            cambio.Puerto = int.Parse(Serv.Ajuste("SmtpPuerto"));
+            cambio.Puerto = int.Parse(AyudaServicios.Ajuste("SmtpPuerto"));
             cambio.EnableSsl = false;
             string copia = "emisor-" + marca + "@localhost";
             try
@@ -74,7 +74,7 @@ namespace PuntoVenta.Tests
                     emisores.Modificar(emisor);
             }
 
-            var mensaje = Directory.GetFiles(Serv.Ruta(Path.Combine(Serv.Ajuste("CarpetaCorreo"), "new"))).Select(f => MimeMessage.Load(f))
+            var mensaje = Directory.GetFiles(AyudaServicios.Ruta(Path.Combine(AyudaServicios.Ajuste("CarpetaCorreo"), "new"))).Select(f => MimeMessage.Load(f))
                 .Single(m => m.Subject == "Factura " + marca);
             Assert.Equal(local.CuentaCorreo, mensaje.From.Mailboxes.Single().Address);
             Assert.Equal(new[] { "a-" + marca + "@localhost", "b-" + marca + "@localhost" }, mensaje.To.Mailboxes.Select(m => m.Address));

@@ -5,7 +5,7 @@ using System.IO;
 namespace PuntoVenta.Tests
 {
     // Ayudas de las pruebas de servicios: ajustes de tests/App.config y rutas relativas a la carpeta de las pruebas.
-    static class Serv
+    static class AyudaServicios
     {
         public static string Ajuste(string clave) => ConfigurationManager.AppSettings[clave];
 

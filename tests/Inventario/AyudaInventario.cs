@@ -5,7 +5,7 @@ using LogicaNegocios;
 
 namespace PuntoVenta.Tests
 {
-    static class Inv
+    static class AyudaInventario
     {
         public static Item Item(string nombre, decimal? existencias = null, Action<Item> datos = null)
         {

@@ -11,7 +11,7 @@ using LogicaNegocios.Restaurante;
 namespace PuntoVenta.Tests
 {
     // Ayudas de las pruebas de restaurante: ids, ítems, mesas, pedidos, Parametros y archivos de impresora restaurados, cola de impresión.
-    static class Rest
+    static class AyudaRestaurante
     {
         public const string Cocina = @"C:\MIRILIX_System\ImpresoraCocina.txt", Facturar = @"C:\MIRILIX_System\ImpresoraFacturar.txt";
 
