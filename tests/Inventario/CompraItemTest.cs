@@ -15,18 +15,18 @@ namespace PuntoVenta.Tests
         [Fact]
         public void CrearCompraItemGuardarYLeerLaCompra()
         {
-            var item = AyudaInventario.Item("Compra J24");
+            var item = AyudaInventario.Item("Compra");
             item.Costo = 100;
             item.PrecioConImpuesto = 150;
             var c = logica.CrearCompraItem(item, null);
-            Assert.Equal(new object[] { 1m, 100m, 100m, 113m, 0m, 13m, 150m, 150m, "01", "Compra J24", true }, new object[] { c.Cantidad, c.CostoSinImpuesto,
+            Assert.Equal(new object[] { 1m, 100m, 100m, 113m, 0m, 13m, 150m, 150m, "01", "Compra", true }, new object[] { c.Cantidad, c.CostoSinImpuesto,
                 c.NuevoCostoSinImp, c.Total, c.DescuentoPorcentaje, c.ImpuestoPorcentaje, c.PrecioItemActualConImp, c.PrecioItemNuevoConImp, c.Accion, c.Comentario, c.ActualizarDatos });
             c.IdCompra = Ayuda.Id("CompraItem", "IdCompra");
             c.NumeroLinea = 1;
             c.DescuentoPorcentaje = 5;
             logica.Insertar(c);
             var fila = logica.CompraItem(c.IdCompra).Tables[0].Rows.Cast<DataRow>().Single();
-            Assert.Equal(new object[] { item.IdItem, item.Codigo, "Compra J24", 113m }, new[] { fila["iditem"], fila["codigo"], fila["nombre"], fila["total"] });
+            Assert.Equal(new object[] { item.IdItem, item.Codigo, "Compra", 113m }, new[] { fila["iditem"], fila["codigo"], fila["nombre"], fila["total"] });
 
             // una compra anterior más cara deja su costo y su descuento; más barata, no
             item.Costo = 90;

@@ -22,7 +22,7 @@ namespace PuntoVenta.Tests
         {
             var sucursal = new ClienteSucursal { IdCliente = Ayuda.Id("ClienteSucursal", "IdCliente"), Accion = "01" };
             new ClienteSucursalLogicaNegocios().Registrar(sucursal);
-            var item = new Item { Nombre = "Combo J09", ListaItemRecetas = new List<ItemReceta> { new ItemReceta { IdItemHijo = AyudaInventario.Item("Hijo 1").IdItem } },
+            var item = new Item { Nombre = "Combo", ListaItemRecetas = new List<ItemReceta> { new ItemReceta { IdItemHijo = AyudaInventario.Item("Hijo 1").IdItem } },
                 ListaClienteSucursalItem = new List<ClienteSucursalItem> { new ClienteSucursalItem { IdClienteSucursal = sucursal.IdClienteSucursal, Accion = "01" } } };
             logica.RegistrarItem(item, "01", true, 7);
             Assert.Equal(item.ListaItemRecetas[0].IdItemHijo, Hijo(item));
@@ -30,11 +30,11 @@ namespace PuntoVenta.Tests
             Assert.Equal(7, Ayuda.Existencias(item.IdItem));
 
             // "02" modifica, cambia la receta y fija (no suma) las existencias; "03" elimina sin tocarlas
-            item.Nombre = "Combo J09 b";
+            item.Nombre = "Combo b";
             item.ListaItemRecetas = new List<ItemReceta> { new ItemReceta { IdItemHijo = AyudaInventario.Item("Hijo 2").IdItem } };
             item.ListaClienteSucursalItem = null;
             logica.RegistrarItem(item, "02", true, 3);
-            Assert.Equal("Combo J09 b", logica.Obtener(new Item { IdItem = item.IdItem }).Nombre);
+            Assert.Equal("Combo b", logica.Obtener(new Item { IdItem = item.IdItem }).Nombre);
             Assert.Equal(item.ListaItemRecetas[0].IdItemHijo, Hijo(item));
             Assert.Equal(3, Ayuda.Existencias(item.IdItem));
             logica.RegistrarItem(item, "03", true, 99);
@@ -47,8 +47,8 @@ namespace PuntoVenta.Tests
         {
             int proveedor = Ayuda.Id("Item", "IdProveedor");
             string marca = "Zq" + System.Guid.NewGuid().ToString("N").Substring(0, 8);
-            var bajo = AyudaInventario.Item("CAFE " + marca.ToUpper(), 2, x => { x.Codigo = "COD-" + marca; x.IdProveedor = proveedor; x.ExistenciaMinima = 5; x.MostrarEnMenu = true; x.CodigoProveedor = "P1"; x.CategoriaMenu = "J09"; });
-            var alto = AyudaInventario.Item("Sobre minimo", 8, x => { x.IdProveedor = proveedor; x.ExistenciaMinima = 5; x.MostrarEnMenu = false; x.CategoriaMenu = "J09"; });
+            var bajo = AyudaInventario.Item("CAFE " + marca.ToUpper(), 2, x => { x.Codigo = "COD-" + marca; x.IdProveedor = proveedor; x.ExistenciaMinima = 5; x.MostrarEnMenu = true; x.CodigoProveedor = "P1"; x.CategoriaMenu = "Bebidas"; });
+            var alto = AyudaInventario.Item("Sobre minimo", 8, x => { x.IdProveedor = proveedor; x.ExistenciaMinima = 5; x.MostrarEnMenu = false; x.CategoriaMenu = "Bebidas"; });
             System.Func<string, string, bool, bool, List<Item>> buscar = (nombre, codigo, like, todo) =>
                 logica.ConsultarConDetalle(new Item { Nombre = nombre, Codigo = codigo }, "10", like, todo);
             Ayuda.ConParametro(57, "0", () =>
@@ -74,7 +74,7 @@ namespace PuntoVenta.Tests
             var t = logica.ReporteInventarioBodega(bajo.IdItem + "," + alto.IdItem, 1, true, proveedor).Tables[0];
             Assert.Equal(new object[] { 2, 8m, 160m }, new[] { t.Rows.Count, t.Select("iditem = " + alto.IdItem)[0]["existencias"], t.Select("iditem = " + alto.IdItem)[0]["totalcosto"] });
             Assert.Equal(new[] { bajo.IdItem }, ids(logica.ProveedorItem(null, proveedor, true, true)));
-            Assert.Equal(new[] { alto.IdItem }, ids(logica.ItemGeneral(true, false, "J09", proveedor)));
+            Assert.Equal(new[] { alto.IdItem }, ids(logica.ItemGeneral(true, false, "Bebidas", proveedor)));
             Assert.Equal(new[] { bajo.IdItem }, ids(logica.ItemGeneral(null, true, null, proveedor)));
         }
     }

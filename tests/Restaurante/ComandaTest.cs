@@ -19,10 +19,10 @@ namespace PuntoVenta.Tests
         // Líneas pendientes de imprimir: Sopa (categoría que imprime), Vino (que no), Pan (sin categoría), Flan (categoría sin fila)
         Proforma Pedido(Mesa mesa)
         {
-            var sopa = AyudaRestaurante.Linea(AyudaRestaurante.Item("Sopa J17", AyudaRestaurante.Categoria(true)), 1, 100);
+            var sopa = AyudaRestaurante.Linea(AyudaRestaurante.Item("Sopa", AyudaRestaurante.Categoria(true)), 1, 100);
             sopa.Observaciones = "sal";
             sopa.EsParaLlevar = true;
-            var lineas = new[] { sopa, AyudaRestaurante.Linea(AyudaRestaurante.Item("Vino J17", AyudaRestaurante.Categoria(false)), 1, 1), AyudaRestaurante.Linea(AyudaRestaurante.Item("Pan J17"), 2, 1), AyudaRestaurante.Linea(AyudaRestaurante.Item("Flan J17", Ayuda.Unico("Z")), 1, 1) };
+            var lineas = new[] { sopa, AyudaRestaurante.Linea(AyudaRestaurante.Item("Vino", AyudaRestaurante.Categoria(false)), 1, 1), AyudaRestaurante.Linea(AyudaRestaurante.Item("Pan"), 2, 1), AyudaRestaurante.Linea(AyudaRestaurante.Item("Flan", Ayuda.Unico("Z")), 1, 1) };
             foreach (var linea in lineas) linea.PendienteImprimir = true;
             int id = AyudaRestaurante.Pedido(mesa.IdMesa, "", lineas).IdProforma.Value;
             return logica.ObtenerPendienteImprimir().Single(x => x.IdProforma == id);
@@ -36,16 +36,16 @@ namespace PuntoVenta.Tests
             AyudaRestaurante.ConImpresoras("ComandaT3", "CajaT3", () =>
             {
                 string texto = AyudaRestaurante.Impreso("ComandaT3", () => logica.ImprimirComanda(proforma, mesero));
-                foreach (string linea in new[] { "Mesa " + mesa.Numero, "Mesero: Mario", "1 - Sopa J17 Observaciones: sal llevar", "2 - Pan J17 ", "1 - Flan J17 " })
+                foreach (string linea in new[] { "Mesa " + mesa.Numero, "Mesero: Mario", "1 - Sopa Observaciones: sal llevar", "2 - Pan ", "1 - Flan " })
                     Assert.Contains("\n" + linea + "\n", texto);
                 Assert.DoesNotContain("Vino", texto);
 
                 proforma.ANombre = "Luis";
                 Ayuda.ConParametro(11, "1", () => texto = AyudaRestaurante.Impreso("ComandaT3", () => logica.ImprimirComanda(proforma, mesero)));
                 Assert.Contains("Barra " + mesa.IdMesa + " cliente Luis\n", texto);
-                Assert.Contains("\n1 - Sopa J17 Observaciones: sal\nllevar\n", texto);
+                Assert.Contains("\n1 - Sopa Observaciones: sal\nllevar\n", texto);
 
-                proforma.listaItemsAImprimir.RemoveAll(x => x.Item.Nombre != "Vino J17");
+                proforma.listaItemsAImprimir.RemoveAll(x => x.Item.Nombre != "Vino");
                 Assert.Equal("", AyudaRestaurante.Impreso("ComandaT3", () => logica.ImprimirComanda(proforma, mesero)));
             });
         }
@@ -59,8 +59,8 @@ namespace PuntoVenta.Tests
             string texto = AyudaRestaurante.Impreso("NuevoT3", () => logica.ImprimirComandaNuevo(proforma, mesero, "NuevoT3"));
             Assert.Contains("Orden\n", texto);
             Assert.Contains("\0Barra " + barra.Numero + "\nCliente Ana\n", texto);
-            Assert.Contains("\n1 - Sopa J17 Obs: sal. Para llevar\n", texto);
-            Assert.Contains("\n2 - Pan J17 \n", texto);
+            Assert.Contains("\n1 - Sopa Obs: sal. Para llevar\n", texto);
+            Assert.Contains("\n2 - Pan \n", texto);
             Assert.DoesNotContain("Vino", texto);
 
             var mesa = AyudaRestaurante.Mesa();

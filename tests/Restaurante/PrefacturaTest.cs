@@ -14,7 +14,7 @@ namespace PuntoVenta.Tests
         public void PrefacturaConLineasYTotalesEn80y58mm()
         {
             var mesa = AyudaRestaurante.Mesa();
-            int id = AyudaRestaurante.Pedido(mesa.IdMesa, "Ana", AyudaRestaurante.Linea(AyudaRestaurante.Item("Casado J16"), 2, 1000, 13, true), AyudaRestaurante.Linea(AyudaRestaurante.Item("Fresco J16"), 1, 500)).IdProforma.Value;
+            int id = AyudaRestaurante.Pedido(mesa.IdMesa, "Ana", AyudaRestaurante.Linea(AyudaRestaurante.Item("Casado"), 2, 1000, 13, true), AyudaRestaurante.Linea(AyudaRestaurante.Item("Fresco"), 1, 500)).IdProforma.Value;
             foreach (bool mm58 in new[] { false, true })
             {
                 string texto = null;
@@ -22,8 +22,8 @@ namespace PuntoVenta.Tests
                     texto = AyudaRestaurante.Impreso("PrefacturaT3", () => logica.ImprimirPedidoRestaurantePrefactura(logica.ObtenerDetalle(id)))));
                 var filas = texto.Split('\n');
                 Assert.Contains(filas, x => x.Trim().EndsWith("Informe de Orden"));
-                Assert.Contains(filas, x => x.StartsWith("Casado J16*") && x.EndsWith(mm58 ? " 2   1,130   2,260" : " 2     1,130     2,260"));
-                Assert.Contains(filas, x => x.StartsWith("Fresco J16 ") && x.EndsWith(" 500"));
+                Assert.Contains(filas, x => x.StartsWith("Casado*") && x.EndsWith(mm58 ? " 2   1,130   2,260" : " 2     1,130     2,260"));
+                Assert.Contains(filas, x => x.StartsWith("Fresco ") && x.EndsWith(" 500"));
                 Assert.Contains(filas, x => x.StartsWith("Subtotal......") && x.EndsWith(" 2,760"));
                 Assert.Contains(filas, x => x.StartsWith("Servicio......") && x.EndsWith(" 226"));
                 Assert.Contains(filas, x => x.StartsWith("Total.........") && x.EndsWith(" 2,986"));

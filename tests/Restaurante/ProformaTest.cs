@@ -18,16 +18,16 @@ namespace PuntoVenta.Tests
         [Fact]
         public void RegistrarPedidoConLineasYReceta()
         {
-            var casado = AyudaRestaurante.Item("Casado J15");
+            var casado = AyudaRestaurante.Item("Casado");
             int numero = Ayuda.Id("Proforma", "Numero");
             var conReceta = AyudaRestaurante.Linea(casado, 1, 3000);
             conReceta.ListadoProformaItemReceta.Add(new ProformaItemReceta());
-            var proforma = AyudaRestaurante.Pedido(AyudaRestaurante.Mesa().IdMesa, "Ana", conReceta, AyudaRestaurante.Linea(AyudaRestaurante.Item("Fresco J15"), 2, 800));
+            var proforma = AyudaRestaurante.Pedido(AyudaRestaurante.Mesa().IdMesa, "Ana", conReceta, AyudaRestaurante.Linea(AyudaRestaurante.Item("Fresco"), 2, 800));
 
             var leida = logica.ObtenerDetalle(proforma.IdProforma.Value);
             Assert.Equal(numero, leida.Numero);
             Assert.Equal(new int?[] { 1, 2 }, leida.ListadoProformaItem.Select(x => x.IdProformaItem));
-            Assert.Equal(new[] { "Casado J15", "Fresco J15" }, leida.ListadoProformaItem.Select(x => x.Item.Nombre));
+            Assert.Equal(new[] { "Casado", "Fresco" }, leida.ListadoProformaItem.Select(x => x.Item.Nombre));
             var receta = recetas.Consultar(new ProformaItemReceta { IdProformaPadre = proforma.IdProforma }).Single();
             Assert.Equal(new int?[] { 1, casado.IdItem, 1 }, new[] { receta.IdProformaItem, receta.IdItemPadre, receta.NumeroLineaPadre });
         }
@@ -35,7 +35,7 @@ namespace PuntoVenta.Tests
         [Fact]
         public void ModificarLineasPorAccionYAnularLasAEliminar()
         {
-            var a = AyudaRestaurante.Item("A J15");
+            var a = AyudaRestaurante.Item("A");
             var proforma = AyudaRestaurante.Pedido(AyudaRestaurante.Mesa().IdMesa, "Beto", AyudaRestaurante.Linea(a, 1, 100), AyudaRestaurante.Linea(a, 1, 200), AyudaRestaurante.Linea(a, 1, 300));
             recetas.Insertar(new ProformaItemReceta { IdProformaItemReceta = Ayuda.Id("ProformaItemReceta", "IdProformaItemReceta"), IdProformaPadre = proforma.IdProforma, IdProformaItem = 2 });
             var l = proforma.ListadoProformaItem;
@@ -70,7 +70,7 @@ namespace PuntoVenta.Tests
         [Fact]
         public void AnularYEliminarPedido()
         {
-            var a = AyudaRestaurante.Item("Anular J15");
+            var a = AyudaRestaurante.Item("Anular");
             var proforma = AyudaRestaurante.Pedido(AyudaRestaurante.Mesa().IdMesa, "Caro", AyudaRestaurante.Linea(a, 1, 100), AyudaRestaurante.Linea(a, 2, 100));
             proforma.listadoProformaItemAEliminar.Add(proforma.ListadoProformaItem[1]);
             proforma.ListadoProformaItem.RemoveAt(1);
@@ -89,7 +89,7 @@ namespace PuntoVenta.Tests
         [Fact]
         public void ConsultasDePedidosYLineas()
         {
-            var a = AyudaRestaurante.Item("Consulta J15");
+            var a = AyudaRestaurante.Item("Consulta");
             string tipo = Ayuda.Unico("M"), nombre = Ayuda.Unico("Cliente ");
             var mesa = AyudaRestaurante.Mesa(tipo);
             var pendiente = AyudaRestaurante.Linea(a, 1, 100);
@@ -108,7 +108,7 @@ namespace PuntoVenta.Tests
             Assert.Equal(id, logica.ObtenerPorEstado("'01'", proforma.Numero.ToString(), "", "1", null).Single().IdProforma);
             Assert.Empty(logica.ObtenerPorEstado("'01'", "", nombre, "10", true));
             Assert.Equal(1, logica.ObtenerPendienteImprimir().Single(x => x.IdProforma == id).listaItemsAImprimir.Single().IdProformaItem);
-            Assert.Equal(3, logica.ReporteProforma(id).Tables[0].Rows.Cast<DataRow>().Count(r => (string)r["nombre"] == "Consulta J15"));
+            Assert.Equal(3, logica.ReporteProforma(id).Tables[0].Rows.Cast<DataRow>().Count(r => (string)r["nombre"] == "Consulta"));
 
             Assert.Equal(new int?[] { 1, 3 }, lineas.Consultar(new ProformaItem { IdProforma = id }, "'05'").Select(x => x.IdProformaItem));
             Assert.Equal(1, lineas.ObtenerListaComandas("01", null, true, id, "Cocina").Single().IdProformaItem);
