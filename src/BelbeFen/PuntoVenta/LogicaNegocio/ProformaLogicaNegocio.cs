@@ -90,7 +90,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
             return objProformaAccesoDatos.Consultar(proforma);
         }
 
-        public Entidades.Proforma RegistrarProforma(Proforma proforma, string accion)
+        public Proforma RegistrarProforma(Proforma proforma, string accion)
         {
             ProformaAccesoDatos proformaAccesoDatos = new ProformaAccesoDatos();
             LocalLogicaNegocio localLogicaNegocio = new LocalLogicaNegocio();
@@ -337,7 +337,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 
                 else
                 {
-                    Comun.CrearTicket crearTicket = new Comun.CrearTicket();
+                    CrearTicket crearTicket = new CrearTicket();
                     LocalLogicaNegocio localLogicaNegocio = new LocalLogicaNegocio();
                     Local local = localLogicaNegocio.Obtener(new Local { IdLocal = 1 });
                     local = (local == null ? new Local() : local);
@@ -481,7 +481,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 				{
 					Parametro parametro;
 					parametro = objParametroLogicaNegocio.Obtener(new Parametro { IdParametro = 11 });
-					LogicaNegocios.Restaurante.MesaLogicaNegocios objMesaLogicaNegocios = new LogicaNegocios.Restaurante.MesaLogicaNegocios();
+					MesaLogicaNegocios objMesaLogicaNegocios = new MesaLogicaNegocios();
 
 					if (parametro != null && parametro.Valor == "1")
 					{
@@ -552,7 +552,7 @@ namespace BelbeFen.PuntoVenta.LogicaNegocio
 					}
 					else
 					{
-						Comun.CrearTicket crearTicket = new Comun.CrearTicket();						
+						CrearTicket crearTicket = new CrearTicket();						
 						crearTicket.TextoIzquierda("Informe de Orden");
 
                         if (!string.IsNullOrEmpty((proforma.ANombre ?? "").Trim()))
