@@ -39,7 +39,7 @@ public class ActividadClienteLogicaNegocios
                     }
                 }
             }
-            catch (System.Exception ex)
+            catch (System.Exception)
             {
             }
         }

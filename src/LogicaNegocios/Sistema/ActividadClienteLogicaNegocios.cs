@@ -47,7 +47,7 @@ namespace LogicaNegocios.Sistema
                         }
                     }
                 }
-                catch (Exception err)
+                catch (Exception)
                 {
                 }
              }
