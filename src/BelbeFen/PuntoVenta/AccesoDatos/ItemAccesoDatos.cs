@@ -37,9 +37,9 @@ namespace BelbeFen.PuntoVenta.AccesoDatos
 
         /// <summary>
         /// Busca por los campos llenos de item (Codigo igual o contenido, Nombre al inicio o en cualquier parte,
-        /// sin distinguir mayúsculas si sababirMinisculas), hasta top filas, con sus Existencias.
+        /// sin distinguir mayúsculas si buscarEnMinusculas), hasta top filas, con sus Existencias.
         /// </summary>
-        public List<Item> ConsultarConDetalle(Item item, string top, bool usarLikeEnCodigo, bool buscarEnTodaElNombre, bool sababirMinisculas)
+        public List<Item> ConsultarConDetalle(Item item, string top, bool usarLikeEnCodigo, bool buscarEnTodaElNombre, bool buscarEnMinusculas)
         {
             var condiciones = new List<string>();
             var valores = new List<object>();
@@ -49,7 +49,7 @@ namespace BelbeFen.PuntoVenta.AccesoDatos
                 condiciones.Add(condicion.Replace("@p", "@p" + valores.Count));
                 valores.Add(valor);
             };
-            Func<string, string> texto = c => sababirMinisculas ? "lower(" + c + ")" : c;
+            Func<string, string> texto = c => buscarEnMinusculas ? "lower(" + c + ")" : c;
             filtro("i.iditem = @p", item.IdItem);
             if (!string.IsNullOrEmpty(item.Codigo))
                 filtro(texto("i.codigo") + (usarLikeEnCodigo ? " like " : " = ") + texto("@p"), usarLikeEnCodigo ? "%" + item.Codigo + "%" : item.Codigo);

@@ -1,6 +1,0 @@
-namespace Entidades
-{
-    public class Cabys
-    {
-    }
-}
