@@ -82,6 +82,9 @@ namespace HaciendaServidor
             {
                 r = new Respuesta { Estado = 500, Causa = ex.Message.Replace('\r', ' ').Replace('\n', ' ') };
             }
+            // Se anota antes de responder: quien recibe la respuesta ya la ve en el registro
+            Console.WriteLine("{0:HH:mm:ss.fff} {1} {2} -> {3}{4}", DateTime.Now, peticion.HttpMethod, peticion.Url.PathAndQuery, r.Estado,
+                r.Causa != null ? " (" + r.Causa + ")" : "");
             try
             {
                 var respuesta = contexto.Response;
@@ -107,8 +110,6 @@ namespace HaciendaServidor
             {
                 Console.WriteLine("Error al responder: " + ex.Message);
             }
-            Console.WriteLine("{0:HH:mm:ss.fff} {1} {2} -> {3}{4}", DateTime.Now, peticion.HttpMethod, peticion.Url.PathAndQuery, r.Estado,
-                r.Causa != null ? " (" + r.Causa + ")" : "");
         }
 
         static Respuesta Enrutar(string metodo, string ruta, HttpListenerRequest peticion, string cuerpo)
